@@ -1,0 +1,147 @@
+using System;
+using java.util;
+using System.Collections;
+
+namespace com.quadazo.apptoolkit.javaish.content
+{
+    /// <summary>
+    /// Keeps an ordered list of links in memory and mirrors it to one JSON file at mPath.
+    /// </summary>
+    sealed public class FilesystemLinkSequenceStore : java.lang.Object, com.quadazo.apptoolkit.shared.content.LinkSequenceStore
+    {
+        #region 
+        private string mPath;
+        private java.util.ArrayList mLinks;
+
+
+        /// <summary>
+        /// Always writes the current layout {"items":[...]} in list order, replacing the whole
+        /// file.
+        /// </summary>
+        private void save()
+        {
+            java.io.OutputStreamWriter osw;
+            com.quadazo.apptoolkit.shared.json.stream.JsonWriter jsonWriter;
+            java.util.Iterator i;
+            try
+            {
+                // Truncates the file before writing, so a failure part way through leaves it
+                // partial.
+                osw = new java.io.OutputStreamWriter((java.io.OutputStream) (new java.io.BufferedOutputStream((java.io.OutputStream) (new java.io.FileOutputStream(mPath)))), "UTF-8");
+                jsonWriter = new com.quadazo.apptoolkit.shared.json.stream.DefaultJsonWriter(osw);
+                jsonWriter.beginObject();
+                jsonWriter.name("items");
+                jsonWriter.beginArray();
+                for (i = mLinks.iterator(); i.hasNext();
+                )
+                {
+                    com.quadazo.apptoolkit.shared.content.Link link = (com.quadazo.apptoolkit.shared.content.Link) i.next();
+                    link.writeJson(jsonWriter);
+                }
+                jsonWriter.endArray();
+                jsonWriter.endObject();
+                jsonWriter.close();
+                osw.close();
+            }
+            catch (java.io.IOException ioe)
+            {
+                // Save failures reach the caller unchecked; load failures in the constructor do
+                // not.
+                throw new java.lang.RuntimeException(ioe);
+            }
+        }
+
+        /// <summary>
+        /// Loads the sequence from path; a missing or unreadable file leaves it empty.
+        /// </summary>
+        public FilesystemLinkSequenceStore(string path)
+        {
+            mLinks = new java.util.ArrayList();
+            mPath = path;
+            try
+            {
+                global::java.io.FileInputStream fis = new java.io.FileInputStream(mPath);
+                if (fis!=null)
+                {
+                    com.quadazo.apptoolkit.shared.json.stream.JsonReader jsonReader = new com.quadazo.apptoolkit.shared.json.stream.DefaultJsonReader(new com.quadazo.apptoolkit.javaish.io.JavaishToSharedReaderAdapter(new java.io.InputStreamReader((java.io.InputStream) (new java.io.BufferedInputStream((java.io.InputStream) fis)), "UTF-8")));
+                    // A bare top-level array is the older layout; anything else must be the object
+                    // form with an "items" array.
+                    if (jsonReader.peek() == com.quadazo.apptoolkit.shared.json.stream.JsonToken.BEGIN_ARRAY)
+                    {
+                    jsonReader.beginArray();
+                        while (jsonReader.hasNext())
+                        {
+                        com.quadazo.apptoolkit.shared.content.Link newLink = com.quadazo.apptoolkit.shared.content.Link.fromJson(jsonReader);
+                        mLinks.add(newLink);
+                        }
+                        jsonReader.endArray();
+                    }
+                    else
+                    {
+                    jsonReader.beginObject();
+                    while (jsonReader.hasNext())
+                    {
+                    string name = jsonReader.nextName();
+                            if (java.lang.String.instancehelper_equals(name, "items"))
+                            {
+                            jsonReader.beginArray();
+                    while (jsonReader.hasNext())
+                    {
+                            com.quadazo.apptoolkit.shared.content.Link newLink = com.quadazo.apptoolkit.shared.content.Link.fromJson(jsonReader);
+                            mLinks.add(newLink);
+                            }
+                            jsonReader.endArray();
+                    }
+                            else
+                            {
+                            // Unknown properties of the object form are skipped.
+                            jsonReader.skipValue();
+                    }
+                    }
+                        jsonReader.endObject();
+                    }
+                    jsonReader.close();
+                }
+                else
+                {
+                return ;
+                }
+            }
+            catch (java.io.IOException)
+            {
+            }
+            catch (com.quadazo.apptoolkit.shared.json.exception.JsonDeserializationException)
+            {
+            }
+        }
+        #endregion
+
+        #region 
+        /// <summary>
+        /// Returns the live list, so it changes under a caller that holds it across setLinks.
+        /// </summary>
+        public java.lang.Iterable getLinks()
+        {
+            return mLinks;
+        }
+
+        /// <summary>
+        /// Replaces the whole sequence in the given order and rewrites the file.
+        /// </summary>
+        public void setLinks(java.lang.Iterable links)
+        {
+                // Clearing first means passing getLinks() itself would leave the list empty, since
+                // the source is the same list.
+                mLinks.clear();
+                for (java.util.Iterator i = links.iterator(); i.hasNext();
+                )
+                {
+                com.quadazo.apptoolkit.shared.content.Link link = (com.quadazo.apptoolkit.shared.content.Link) i.next();
+                mLinks.add(link);
+            }
+            save();
+        }
+
+        #endregion
+    }
+}

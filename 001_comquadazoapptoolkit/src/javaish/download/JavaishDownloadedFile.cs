@@ -1,0 +1,48 @@
+using IKVM.Attributes;
+using IKVM.Runtime;
+using System;
+using com.quadazo.apptoolkit.shared.download;
+
+namespace com.quadazo.apptoolkit.javaish.download
+{
+    public sealed class JavaishDownloadedFile : global::java.lang.Object, DownloadedFile
+    {
+        private readonly global::java.io.File mTemporaryFile;
+
+        public JavaishDownloadedFile(global::java.io.File temporaryFile)
+        {
+            this.mTemporaryFile = temporaryFile;
+        }
+
+        public JavaishDownloadedFile(string temporaryPath) : this(new global::java.io.File(temporaryPath))
+        {
+        }
+
+        /// <summary>
+        /// Moves the temporary file to the local path in a file: URL, and throws for any other
+        /// scheme.
+        /// </summary>
+        public void moveToFinalUrl(string finalUrl)
+        {
+            if (!finalUrl.StartsWith("file:", StringComparison.Ordinal))
+            {
+                string message = "finalUrl must be a file URL";
+                throw new global::java.lang.IllegalArgumentException(message);
+            }
+
+            global::java.io.File finalFile;
+            if (finalUrl.StartsWith("file://", StringComparison.Ordinal))
+            {
+                finalFile = new global::java.io.File(finalUrl.Substring(7));
+            }
+            else
+            {
+                finalFile = new global::java.io.File(finalUrl.Substring(5));
+            }
+
+            // The result of renameTo is ignored, so a failed move gives no error and leaves the
+            // temporary file in place.
+            this.mTemporaryFile.renameTo(finalFile);
+        }
+    }
+}

@@ -1,0 +1,106 @@
+using System;
+namespace com.quadazo.apptoolkit.shared.chat
+{
+	/// <summary>
+	/// Static helpers for chat sessions; the private constructor prevents instantiation.
+	/// </summary>
+	public sealed class ChatUtil : java.lang.Object
+	{
+		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private ChatUtil()
+		{
+		}
+
+		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		public static java.util.List/*<? extends ChatSession.User>*/ getSortedUserList(ChatSession session)
+		{
+			global::java.util.ArrayList users = new global::java.util.ArrayList();
+			global::java.util.Iterator it = session.getUsers().iterator();
+			while (it.hasNext())
+			{
+				// Throws ClassCastException if the session yields an element that is not a
+				// ChatSession.User.
+				ChatSession.User u = (ChatSession.User)it.next();
+				users.add(u);
+			}
+
+			java.util.Comparator comparator = new g();
+			// Collections.sort is stable, so users whose names match ignoring case keep their
+			// iteration order: "bob", "Alice", "BOB" becomes "Alice", "bob", "BOB".
+			java.util.Collections.sort(users, comparator);
+			return users;
+		}
+
+		[global::System.Runtime.CompilerServices.SpecialName]
+		[global::IKVM.Attributes.EnclosingMethod(null, "getSortedUserList", "(Lcom.quadazo.apptoolkit.shared.chat.ChatSession;)Ljava.util.List;")]
+		internal sealed class g : java.lang.Object, java.util.Comparator
+		{
+			[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+			public int compare(ChatSession.User a, ChatSession.User b)
+			{
+				return java.lang.String.CASE_INSENSITIVE_ORDER.compare(a.getDisplayName(), b.getDisplayName());
+			}
+
+			[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+			public int compare(object a, object b)
+			{
+				return this.compare((ChatSession.User)(object)a, (ChatSession.User)(object)b);
+			}
+
+			[global::IKVM.Attributes.HideFromJava]
+			public global::java.util.Comparator thenComparing(global::java.util.Comparator that)
+			{
+				return global::java.util.Comparator.__n992a14a2cb15bee3f22bad92(this, that);
+			}
+
+			[global::IKVM.Attributes.HideFromJava]
+			public global::java.util.Comparator reversed()
+			{
+				return global::java.util.Comparator.__n0fc25931f46fc65a052dbe47(this);
+			}
+
+			[global::IKVM.Attributes.HideFromJava]
+			public global::java.util.Comparator thenComparing(global::java.util.function.Function a, global::java.util.Comparator b)
+			{
+				return global::java.util.Comparator.__n992a14a2cb15bee3f22bad92(this, a, b);
+			}
+
+			[global::IKVM.Attributes.HideFromJava]
+			public global::java.util.Comparator thenComparing(global::java.util.function.Function a)
+			{
+				return global::java.util.Comparator.__n992a14a2cb15bee3f22bad92(this, a);
+			}
+
+			[global::IKVM.Attributes.HideFromJava]
+			public global::java.util.Comparator thenComparingInt(global::java.util.function.ToIntFunction a)
+			{
+				return global::java.util.Comparator.__nb04b953c84fde04b7646fdaf(this, a);
+			}
+
+			[global::IKVM.Attributes.HideFromJava]
+			public global::java.util.Comparator thenComparingLong(global::java.util.function.ToLongFunction a)
+			{
+				return global::java.util.Comparator.__na9863834c1fecd6e3862a9ac(this, a);
+			}
+
+			[global::IKVM.Attributes.HideFromJava]
+			public global::java.util.Comparator thenComparingDouble(global::java.util.function.ToDoubleFunction a)
+			{
+				return global::java.util.Comparator.__nf585929e0bbd59de4c59f838(this, a);
+			}
+
+			[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+			internal g() : base()
+			{
+			}
+
+			/// <summary>
+			/// Equality is identity-based, inherited from java.lang.Object.
+			/// </summary>
+			bool global::java.util.Comparator.equals(object a)
+			{
+				return global::java.lang.Object.instancehelper_equals(this, a);
+			}
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace AlraTec
+{
+	/// <summary>
+	/// True when the check found new mail.
+	/// </summary>
+	internal delegate void MailCheckResultHandler(bool hasNewMail);
+}
