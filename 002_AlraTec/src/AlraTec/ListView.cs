@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using com.quadazo.apptoolkit.shared.content;
@@ -50,11 +51,9 @@ namespace AlraTec {
 		/// replacements, so unchanged rows and the selection survive.
 		/// </summary>
 		public static void UpdateListViewInPlace(ListView listView, ArrayList oldItemNames, ArrayList itemNames) {
-			var operations = new com.quadazo.apptoolkit.shared.util.SequenceMatcher((java.util.List) oldItemNames, (java.util.List) itemNames).getOperations();
+			var operations = new com.quadazo.apptoolkit.shared.util.SequenceMatcher<object>(oldItemNames.Cast<object>().ToList(), itemNames.Cast<object>().ToList()).getOperations();
 			listView.BeginUpdate();
-			var iterator = ((AbstractCollection) operations).iterator();
-			while (iterator.hasNext()) {
-				var operation = (com.quadazo.apptoolkit.shared.util.SequenceMatcher.Operation) iterator.next();
+			foreach (var operation in operations) {
 				switch (operation.type) {
 					case 1: // insert
 						// Positions b are indexes into the new list; earlier operations have

@@ -19,7 +19,7 @@ namespace AlraTec {
 		/// Creates the window with no parent.
 		public MessageWindow() {
 			// -3 is HWND_MESSAGE, which makes this a message-only window
-			var HWND_MESSAGE = new IntPtr(-3);
+			var HWND_MESSAGE = new IntPtr(Environment.OSVersion.Platform == PlatformID.Win32NT ? -3 : 0);
 			// Parent HWND_MESSAGE makes this a message-only window, invisible and left out of
 			// window enumeration.
 			var cp = new CreateParams { Caption = "AlraTec", Parent = HWND_MESSAGE };

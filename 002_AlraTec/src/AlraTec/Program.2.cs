@@ -23,13 +23,11 @@ using com.quadazo.apptoolkit.shared.content;
 using com.quadazo.apptoolkit.shared.http.client;
 using com.quadazo.apptoolkit.shared.json.stream;
 using System.Runtime.InteropServices;
-using com.quadazo.apptoolkit.shared.content.code2;
 using System.Threading;
 using com.quadazo.apptoolkit.shared.mail;
 using System.Drawing;
 using AlraTec.Properties;
 using com.quadazo.apptoolkit.shared.util;
-using com.quadazo.apptoolkit.shared.code;
 using com.quadazo.apptoolkit.shared;
 using System.IO.Compression;
 
@@ -166,7 +164,7 @@ namespace AlraTec
 
             // The token store keeps the login in auth.json, so a later launch can skip credentials
             // when isLoggedIn() is already true.
-            apiClient = new OAuthCapableApiClient(httpClient, userAgent, new FilesystemAccessTokenStore(Path.Combine(LocalApplicationDirectoryPath, "auth.json")), OAuthClientId, null);
+            apiClient = new OAuthCapableApiClient(httpClient, userAgent, new BareFileAccessTokenStore(Path.Combine(LocalApplicationDirectoryPath, "auth.json")), OAuthClientId, null);
             var downloadIndex = new FilesystemDownloadIndex(Path.Combine(LocalApplicationDirectoryPath, "downloads.json"), LocalApplicationDirectoryPath);
             var itemPlaybackPositionStore = new FilesystemItemPlaybackPositionStore(Path.Combine(LocalApplicationDirectoryPath, "itemPlaybackPositions.json"));
             var keyExchangeStore = new FilesystemKeyExchangeStore(Path.Combine(LocalApplicationDirectoryPath, "userkey.kxo"));

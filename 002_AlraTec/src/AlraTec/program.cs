@@ -6,28 +6,13 @@ using System.Windows.Forms;
 using IKVM.Runtime;
 using Rivets;
 
-using com.quadazo.apptoolkit.android;
-using com.quadazo.apptoolkit.javaish.charset;
 using com.quadazo.apptoolkit.javaish.io;
-using com.quadazo.apptoolkit.javaish.net;
-using com.quadazo.apptoolkit.javaish.nio.charset;
-using com.quadazo.apptoolkit.javaish.util.js;
-using com.quadazo.apptoolkit.javaish.util.logging;
 using com.quadazo.apptoolkit.shared;
-using com.quadazo.apptoolkit.shared.bgshare;
 using com.quadazo.apptoolkit.shared.chat;
-using com.quadazo.apptoolkit.shared.command;
 using com.quadazo.apptoolkit.shared.content;
-using com.quadazo.apptoolkit.shared.content.bundled;
-using com.quadazo.apptoolkit.shared.crichton;
-using com.quadazo.apptoolkit.shared.geom;
 using com.quadazo.apptoolkit.shared.io;
 using com.quadazo.apptoolkit.shared.json.stream;
-using com.quadazo.apptoolkit.shared.util.logging;
-using com.quadazo.apptoolkit.shared.util.removablemedia;
-using com.quadazo.apptoolkit.shared.webview;
 
-using IAssetManager = com.quadazo.apptoolkit.shared.asset.IAssetManager;
 
 namespace AlraTec {
 class ChatTalkButton : Button {

@@ -32,7 +32,7 @@ namespace com.quadazo.apptoolkit.javaish.io {
         /// <summary>
         /// Dispose closes the wrapped reader, so a using block releases it.
         /// </summary>
-        void System.IDisposable.Dispose() {
+        void global::System.IDisposable.Dispose() {
             close();
         }
     }

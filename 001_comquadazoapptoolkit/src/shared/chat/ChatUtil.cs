@@ -47,59 +47,9 @@ namespace com.quadazo.apptoolkit.shared.chat
 				return this.compare((ChatSession.User)(object)a, (ChatSession.User)(object)b);
 			}
 
-			[global::IKVM.Attributes.HideFromJava]
-			public global::java.util.Comparator thenComparing(global::java.util.Comparator that)
-			{
-				return global::java.util.Comparator.__n992a14a2cb15bee3f22bad92(this, that);
-			}
-
-			[global::IKVM.Attributes.HideFromJava]
-			public global::java.util.Comparator reversed()
-			{
-				return global::java.util.Comparator.__n0fc25931f46fc65a052dbe47(this);
-			}
-
-			[global::IKVM.Attributes.HideFromJava]
-			public global::java.util.Comparator thenComparing(global::java.util.function.Function a, global::java.util.Comparator b)
-			{
-				return global::java.util.Comparator.__n992a14a2cb15bee3f22bad92(this, a, b);
-			}
-
-			[global::IKVM.Attributes.HideFromJava]
-			public global::java.util.Comparator thenComparing(global::java.util.function.Function a)
-			{
-				return global::java.util.Comparator.__n992a14a2cb15bee3f22bad92(this, a);
-			}
-
-			[global::IKVM.Attributes.HideFromJava]
-			public global::java.util.Comparator thenComparingInt(global::java.util.function.ToIntFunction a)
-			{
-				return global::java.util.Comparator.__nb04b953c84fde04b7646fdaf(this, a);
-			}
-
-			[global::IKVM.Attributes.HideFromJava]
-			public global::java.util.Comparator thenComparingLong(global::java.util.function.ToLongFunction a)
-			{
-				return global::java.util.Comparator.__na9863834c1fecd6e3862a9ac(this, a);
-			}
-
-			[global::IKVM.Attributes.HideFromJava]
-			public global::java.util.Comparator thenComparingDouble(global::java.util.function.ToDoubleFunction a)
-			{
-				return global::java.util.Comparator.__nf585929e0bbd59de4c59f838(this, a);
-			}
-
 			[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			internal g() : base()
 			{
-			}
-
-			/// <summary>
-			/// Equality is identity-based, inherited from java.lang.Object.
-			/// </summary>
-			bool global::java.util.Comparator.equals(object a)
-			{
-				return global::java.lang.Object.instancehelper_equals(this, a);
 			}
 		}
 	}

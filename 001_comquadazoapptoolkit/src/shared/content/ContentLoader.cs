@@ -877,7 +877,7 @@ public sealed class ContentLoader : object
 					// reload, where the list itself is shown.
 					if (list.hasPlaybackPosition() && !mIsReload)
 					{
-						Playlist playlist = new Playlist(list, true);
+						Playlist playlist = new Playlist(list, true, -1);
 						mClientListener.onResponse(playlist);
 						return;
 					}
@@ -1057,9 +1057,9 @@ public sealed class ContentLoader : object
 			// CachingResponseListener counts as coming back online and triggers the resync steps
 			// there.
 			mLoader.mIsOnline = false;
-			// A non-API error whose lv.lw is 403 is answered with a login prompt for the link
+			// A non-API error whose networkResponse.statusCode is 403 is answered with a login prompt for the link
 			// instead of an error, and the cached copy is not consulted.
-			if (error != null && !(error is ApiError) && error.lv != null && error.lv.lw == 403)
+			if (error != null && !(error is ApiError) && error.networkResponse != null && error.networkResponse.statusCode == 403)
 			{
 				mClientListener.onResponse(new LoginRequest(mLink));
 				return;

@@ -2391,11 +2391,11 @@ namespace com.quadazo.apptoolkit.shared.content
 				HighLevelPlayer.accessSetPositionGetCancelable(player, null);
 				// Only JSON error bodies are parsed. Without a response, or with a non-JSON type,
 				// the code goes straight to the local fallback.
-				if (error != null && error.lv != null && global::java.lang.String.instancehelper_indexOf((string)error.lv.lx.get("Content-Type"), "json") >= 0)
+				if (error != null && error.networkResponse != null && global::java.lang.String.instancehelper_indexOf((string)error.networkResponse.headers.get("Content-Type"), "json") >= 0)
 				{
 					try
 					{
-						com.quadazo.apptoolkit.shared.json.stream.JsonReader reader = new com.quadazo.apptoolkit.shared.json.stream.NonBufferedJsonReader(error.lv.getBodyString());
+						com.quadazo.apptoolkit.shared.json.stream.JsonReader reader = new com.quadazo.apptoolkit.shared.json.stream.NonBufferedJsonReader(error.networkResponse.getBodyString());
 						bool forbidPlayback = false;
 						string text = null;
 						// Fields may appear in any order. Unknown ones are skipped, so the server
@@ -2583,11 +2583,11 @@ namespace com.quadazo.apptoolkit.shared.content
 			public virtual void onErrorResponse(com.quadazo.apptoolkit.shared.http.client.HttpClientError error)
 			{
 				HighLevelPlayer.accessSetPositionGetCancelable(player, null);
-				if (error != null && error.lv != null && global::java.lang.String.instancehelper_indexOf((string)error.lv.lx.get("Content-Type"), "json") >= 0)
+				if (error != null && error.networkResponse != null && global::java.lang.String.instancehelper_indexOf((string)error.networkResponse.headers.get("Content-Type"), "json") >= 0)
 				{
 					try
 					{
-						com.quadazo.apptoolkit.shared.json.stream.JsonReader reader = new com.quadazo.apptoolkit.shared.json.stream.NonBufferedJsonReader(error.lv.getBodyString());
+						com.quadazo.apptoolkit.shared.json.stream.JsonReader reader = new com.quadazo.apptoolkit.shared.json.stream.NonBufferedJsonReader(error.networkResponse.getBodyString());
 						bool forbidPlayback = false;
 						string text = null;
 						reader.beginObject();

@@ -188,7 +188,7 @@ namespace com.quadazo.apptoolkit.shared.content
                 if (this.mDownloadManager.has((Link)link))
                     arrayList.add((object)link);
             }
-            return new Playlist(this.mLinkList.withItems(arrayList), true);
+            return new Playlist(this.mLinkList.withItems(arrayList), true, -1);
         }
         // Returns bytes written divided by bytes expected across the children that are still
         // running, plus fully counted files the manager already holds.

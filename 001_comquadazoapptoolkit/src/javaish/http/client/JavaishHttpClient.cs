@@ -9,7 +9,6 @@ using Map = java.util.Map;
 using IOException = java.io.IOException;
 using HttpURLConnection = java.net.HttpURLConnection;
 using com.quadazo.apptoolkit.javaish.http.client;
-using com.quadazo.apptoolkit.javaish.net;
 using com.quadazo.apptoolkit.shared.http.client;
 using com.quadazo.apptoolkit.shared.util;
 
@@ -381,7 +380,7 @@ namespace com.quadazo.apptoolkit.javaish.http.client
                 }
                 else
                 {
-                    request.deliverError(parsedResponse.error);
+                    request.deliverError(parsedResponse.clientError);
                 }
             }
         }

@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using com.quadazo.apptoolkit.javaish.http.client;
+using com.quadazo.apptoolkit.javaish.util;
+using com.quadazo.apptoolkit.shared.content;
+using com.quadazo.apptoolkit.shared.http.client;
+using com.quadazo.apptoolkit.shared.json.stream;
+using com.quadazo.apptoolkit.shared.util;
+using com.quadazo.apptoolkit.shared.webapi;
+using java.util.concurrent;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// JavaishHttpClient against a local HttpListener; deliveries wait in a queue until the test runs them.
+	/// </summary>
+	public class HttpClientTests : IDisposable
+	{
+		readonly HttpListener server = new HttpListener();
+		readonly string url;
+		int status = 200;
+		string contentType = "application/json";
+		string reply = "";
+		string received;
+		int hits;
+
+		public HttpClientTests()
+		{
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+			probe.Stop();
+			server.Prefixes.Add(url);
+			server.Start();
+			new Thread(() => { try { while (true) Answer(server.GetContext()); } catch (Exception) { } }) { IsBackground = true }.Start();
+		}
+
+		void Answer(HttpListenerContext c)
+		{
+			received = c.Request.HttpMethod + " " + new StreamReader(c.Request.InputStream).ReadToEnd();
+			hits++;
+			c.Response.StatusCode = status;
+			c.Response.ContentType = contentType;
+			byte[] body = Encoding.UTF8.GetBytes(reply);
+			c.Response.OutputStream.Write(body, 0, body.Length);
+			c.Response.Close();
+		}
+
+		public void Dispose()
+		{
+			server.Close();
+		}
+
+		class Loop : Executor
+		{
+			readonly BlockingCollection<java.lang.Runnable> queue = new BlockingCollection<java.lang.Runnable>();
+			public int Count { get { return queue.Count; } }
+			public void execute(java.lang.Runnable r) { queue.Add(r); }
+			public void RunNext()
+			{
+				Assert.True(queue.TryTake(out var r, 10000), "nothing was queued");
+				r.run();
+			}
+		}
+
+		class Sink : Response.Listener, Response.ErrorListener
+		{
+			public object Result;
+			public HttpClientError Error;
+			public void onResponse(object obj) { Result = obj; }
+			public void onErrorResponse(HttpClientError e) { Error = e; }
+		}
+
+		Sink LogIn()
+		{
+			var sink = new Sink();
+			var delivery = new Loop();
+			new JavaishHttpClient(new ThreadPerTaskExecutor(), delivery).performRequest(new LoginRequest(url, "desk", null, "ann", "p&ss word", sink, sink), null);
+			delivery.RunNext();
+			return sink;
+		}
+
+		[Fact]
+		public void LoginReplyIsDeliveredParsed()
+		{
+			reply = "{\"token_type\":\"bearer\",\"access_token\":\"tok-1\"}";
+			Assert.Equal("tok-1", ((LoginResult)LogIn().Result).getAccessToken());
+			Assert.StartsWith("POST ", received);
+			Assert.Contains("password=p%26ss+word", received);
+		}
+
+		[Fact]
+		public void ErrorRepliesBecomeServerApiAndDetourErrors()
+		{
+			status = 500;
+			contentType = "text/plain";
+			Assert.Equal(500, Assert.IsType<ServerError>(LogIn().Error).networkResponse.statusCode);
+			status = 401;
+			contentType = "application/json; charset=utf-8";
+			reply = "{\"error\":\"Wrong password\",\"action_name\":\"Reset\"}";
+			Assert.Equal("Wrong password", Assert.IsType<ApiError>(LogIn().Error).getMessage());
+			reply = "{\"error\":\"Moved\",\"detour_title\":\"New home\",\"detour_url\":\"https://example.invalid/new\"}";
+			Assert.Equal("https://example.invalid/new", Assert.IsType<Detour>(LogIn().Error).getDetourUrl());
+		}
+
+		[Fact]
+		public void CancelBeforeTheRequestIsSetStopsIt()
+		{
+			var requests = new Loop();
+			var delivery = new Loop();
+			var sink = new Sink();
+			var cancelable = new ForwardingCancelable();
+			cancelable.cancel();
+			cancelable.setUnderlyingCancelable(new JavaishHttpClient(requests, delivery).performRequest(new StringRequest(0, url, sink, sink), null));
+			requests.RunNext();
+			Assert.Equal(0, hits);
+			Assert.Equal(0, delivery.Count);
+		}
+
+		[Fact]
+		public void DatesSurviveTheJsonOfPositionsAndAuthorizations()
+		{
+			var text = new java.lang.StringBuilder();
+			var writer = new DefaultJsonWriter(text);
+			new ItemPlaybackPosition(new java.util.Date(1714564800250L), 5000, 60000).writeJson(writer);
+			writer.close();
+			string json = text.toString();
+			Assert.Matches("\"timestamp\"\\s*:\\s*\"\\d{4}-\\d\\d-\\d\\dT\\d\\d:\\d\\d:\\d\\d\\.250([+-]\\d\\d:\\d\\d)\"", json);
+			Assert.Equal(1714564800250L, ItemPlaybackPosition.fromJson(new NonBufferedJsonReader(json)).getTimestamp().getTime());
+			Assert.Equal(1714564800250L, ItemPlaybackPosition.fromJson(new NonBufferedJsonReader("{\"timestamp\":\"2024-05-01T14:00:00.250+02:00\",\"position\":1}")).getTimestamp().getTime());
+			string authorization = "{\"url\":\"u\",\"pdtb_authorization_url\":\"p\",\"encrypted_file_url\":\"e\",\"expiration\":\"2030-01-02T03:04:05Z\"}";
+			Assert.Equal(1893553445000L, DownloadAuthorization.fromJson(new NonBufferedJsonReader(authorization)).getExpiration().getTime());
+		}
+	}
+}

@@ -1,0 +1,76 @@
+using System.Net;
+using System.Threading;
+using System.Threading.Tasks;
+using com.quadazo.apptoolkit.javaish.media;
+using com.quadazo.apptoolkit.shared.media;
+using Xunit;
+
+namespace Tests
+{
+	public class MediaPlayerTests
+	{
+		class Inline : java.util.concurrent.Executor
+		{
+			public void execute(java.lang.Runnable r) { r.run(); }
+		}
+
+		class Listener : MediaPlayer.OnPreparedListener, MediaPlayer.OnCompletionListener, MediaPlayer.OnErrorListener
+		{
+			public readonly TaskCompletionSource<string> End = new TaskCompletionSource<string>();
+			public void onPrepared(MediaPlayer mp) { mp.start(); }
+			public void onCompletion(MediaPlayer mp) { End.TrySetResult("completed at " + mp.getCurrentPosition()); }
+			public bool onError(MediaPlayer mp, int what, int extra) { End.TrySetResult("error " + what); return true; }
+		}
+
+		static string Play(string url)
+		{
+			var player = new ZenrolioPlayMediaPlayerFactory(new Inline()).newMediaPlayer(url);
+			var listener = new Listener();
+			player.setOnPreparedListener(listener);
+			player.setOnCompletionListener(listener);
+			player.setOnErrorListener(listener);
+			player.prepareAsync();
+			Assert.True(listener.End.Task.Wait(10000));
+			player.release();
+			return listener.End.Task.Result;
+		}
+
+		[Fact]
+		public void PlaysServedFileToCompletion()
+		{
+			// 4800 bytes play for 300 ms at the stand-in's 128 kbit/s.
+			var listener = new HttpListener();
+			listener.Prefixes.Add("http://127.0.0.1:18731/");
+			listener.Start();
+			long served = 0;
+			ThreadPool.QueueUserWorkItem(_ => {
+				try {
+					while (true) {
+						var context = listener.GetContext();
+						var range = context.Request.Headers["Range"];
+						int from = range == null ? 0 : int.Parse(range.Substring(6).TrimEnd('-'));
+						context.Response.StatusCode = range == null ? 200 : 206;
+						context.Response.ContentType = "audio/mpeg";
+						context.Response.ContentLength64 = 4800 - from;
+						context.Response.OutputStream.Write(new byte[4800 - from], 0, 4800 - from);
+						Interlocked.Add(ref served, 4800 - from);
+						context.Response.Close();
+					}
+				} catch (System.Exception) {
+				}
+			});
+			try {
+				Assert.Equal("completed at 300", Play("http://127.0.0.1:18731/book.mp3"));
+				Assert.True(Interlocked.Read(ref served) >= 4800);
+			} finally {
+				listener.Close();
+			}
+		}
+
+		[Fact]
+		public void RefusesProtectedItemWithoutContentKey()
+		{
+			Assert.Equal("error 1", Play("http://127.0.0.1:18731/book.mp3#pdtb-content-id=unlicensed"));
+		}
+	}
+}
