@@ -80,7 +80,7 @@ namespace Tests
 		[Fact]
 		public void LinkListPageGivesItsLinksAndBadHtmlFails()
 		{
-			var html = "<!DOCTYPE html>\n<html><head><title>t</title><meta charset=\"utf-8\"/></head>\n"
+			var html = "<?xml version=\"1.0\"?>\n<!DOCTYPE html>\n<html><head><title>t</title><meta charset=\"utf-8\"/></head>\n"
 				+ "<body class=\"linkListPage\" data-quadazo-popup-message=\"Hi\"><h1> Books </h1>\n<ul id=\"mainLinks\">\n"
 				+ " <li class=\"backLink\"><a href=\"/back\">Back</a></li>\n <li><a href=\"/b/1\" data-quadazo-type=\"book\">Tom &amp; Jerry</a></li>\n"
 				+ " <li><a href=\"http://other.example/x\">Second</a></li>\n</ul></body></html>";

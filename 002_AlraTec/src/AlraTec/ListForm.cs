@@ -22,7 +22,7 @@ namespace AlraTec {
 		java.util.ArrayList shownNames = new java.util.ArrayList();
 
 		ListFormListView listView = new ListFormListView { Dock = DockStyle.Fill, View = View.List, MultiSelect = false, HideSelection = false };
-		FlowLayoutPanel searchPanel = new FlowLayoutPanel { Dock = DockStyle.Top, FlowDirection = FlowDirection.LeftToRight };
+		FlowLayoutPanel searchPanel = new FlowLayoutPanel { AutoSize = true, Dock = DockStyle.Top, FlowDirection = FlowDirection.LeftToRight };
 		ComboBox scopeBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, DisplayMember = "Name", AccessibleName = "Search in" };
 		ListFormSearchBox searchBox = new ListFormSearchBox { AccessibleName = "Search" };
 

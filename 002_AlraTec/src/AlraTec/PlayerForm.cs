@@ -18,7 +18,7 @@ namespace AlraTec {
 		bool hasPreset;
 		Dictionary<Keys, Action> commands = new Dictionary<Keys, Action>();
 
-		FlowLayoutPanel buttonPanel = new FlowLayoutPanel { Dock = DockStyle.Top, FlowDirection = FlowDirection.LeftToRight };
+		FlowLayoutPanel buttonPanel = new FlowLayoutPanel { AutoSize = true, Dock = DockStyle.Top, FlowDirection = FlowDirection.LeftToRight };
 		PlayerButton playPauseButton;
 		PlayerButton presetButton;
 

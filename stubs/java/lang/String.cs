@@ -29,24 +29,32 @@ namespace java.lang
 			}
 		}
 
+		// A Java method called on null throws NullPointerException.
+		private static string nn(string thiz)
+		{
+			if (thiz == null)
+				throw new NullPointerException();
+			return thiz;
+		}
+
 		public static bool instancehelper_equals(string thiz, object obj)
 		{
-			return thiz.Equals(obj);
+			return nn(thiz).Equals(obj);
 		}
 
 		public static bool instancehelper_equalsIgnoreCase(string thiz, string other)
 		{
-			return other != null && other.Length == thiz.Length && CASE_INSENSITIVE_ORDER.compare(thiz, other) == 0;
+			return other != null && other.Length == nn(thiz).Length && CASE_INSENSITIVE_ORDER.compare(thiz, other) == 0;
 		}
 
 		public static char instancehelper_charAt(string thiz, int index)
 		{
-			return thiz[index];
+			return nn(thiz)[index];
 		}
 
 		public static byte[] instancehelper_getBytes(string thiz)
 		{
-			return Encoding.Default.GetBytes(thiz);
+			return Encoding.Default.GetBytes(nn(thiz));
 		}
 
 		public static byte[] instancehelper_getBytes(string thiz, string charsetName)
@@ -60,57 +68,57 @@ namespace java.lang
 			{
 				throw new java.io.UnsupportedEncodingException(charsetName);
 			}
-			return e.GetBytes(thiz);
+			return e.GetBytes(nn(thiz));
 		}
 
 		public static void instancehelper_getChars(string thiz, int srcBegin, int srcEnd, char[] dst, int dstBegin)
 		{
-			thiz.CopyTo(srcBegin, dst, dstBegin, srcEnd - srcBegin);
+			nn(thiz).CopyTo(srcBegin, dst, dstBegin, srcEnd - srcBegin);
 		}
 
 		public static int instancehelper_indexOf(string thiz, int ch)
 		{
-			return thiz.IndexOf((char)ch);
+			return nn(thiz).IndexOf((char)ch);
 		}
 
 		public static int instancehelper_indexOf(string thiz, string str)
 		{
-			return thiz.IndexOf(str, StringComparison.Ordinal);
+			return nn(thiz).IndexOf(str, StringComparison.Ordinal);
 		}
 
 		public static int instancehelper_length(string thiz)
 		{
-			return thiz.Length;
+			return nn(thiz).Length;
 		}
 
 		public static string instancehelper_replace(string thiz, char oldChar, char newChar)
 		{
-			return thiz.Replace(oldChar, newChar);
+			return nn(thiz).Replace(oldChar, newChar);
 		}
 
 		public static string[] instancehelper_split(string thiz, string regex)
 		{
-			return java.util.regex.Pattern.compile(regex).split(CharSequence.Cast(thiz));
+			return java.util.regex.Pattern.compile(regex).split(CharSequence.Cast(nn(thiz)));
 		}
 
 		public static bool instancehelper_startsWith(string thiz, string prefix)
 		{
-			return thiz.StartsWith(prefix, StringComparison.Ordinal);
+			return nn(thiz).StartsWith(prefix, StringComparison.Ordinal);
 		}
 
 		public static string instancehelper_substring(string thiz, int begin)
 		{
-			return thiz.Substring(begin);
+			return nn(thiz).Substring(begin);
 		}
 
 		public static string instancehelper_substring(string thiz, int begin, int end)
 		{
-			return thiz.Substring(begin, end - begin);
+			return nn(thiz).Substring(begin, end - begin);
 		}
 
 		public static string instancehelper_trim(string thiz)
 		{
-			int b = 0, e = thiz.Length;
+			int b = 0, e = nn(thiz).Length;
 			while (b < e && thiz[b] <= ' ')
 				b++;
 			while (e > b && thiz[e - 1] <= ' ')

@@ -1,0 +1,251 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using AlraTec;
+using com.quadazo.apptoolkit.shared.content;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// Runs Program.Main once on its own UI thread (its root list comes from the service stand-in) and serves the
+	/// tests' own lists from a local HttpListener.
+	/// </summary>
+	public sealed class ProgramFixture : IDisposable
+	{
+		readonly HttpListener server = new HttpListener();
+		public readonly ConcurrentDictionary<string, string> Pages = new ConcurrentDictionary<string, string>();
+		public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
+		public readonly string Root;
+		readonly Control ui;
+
+		public ProgramFixture()
+		{
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			Root = "http://localhost:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+			probe.Stop();
+			server.Prefixes.Add(Root);
+			server.Start();
+			new Thread(() => { try { while (true) Answer(server.GetContext()); } catch (Exception) { } }) { IsBackground = true }.Start();
+			var profile = Path.Combine(Path.GetTempPath(), "alratec-tests-" + Guid.NewGuid());
+			Directory.CreateDirectory(profile);
+			Environment.SetEnvironmentVariable("ZENROLIO_APPDATA_DIR", profile);
+			// Offline, the root list comes from the cache.
+			new com.quadazo.apptoolkit.javaish.content.FilesystemLinkListStore(profile).put("https://member.content.example/content/api/iblink/", new LinkList("Zenrolio", Root, new java.util.ArrayList(), "sampler"));
+			var main = new Thread(() => typeof(Program).Assembly.EntryPoint.Invoke(null, null)) { IsBackground = true };
+			main.SetApartmentState(ApartmentState.STA);
+			main.Start();
+			for (int i = 0; i < 600 && ((ui = Program.MainForm) == null || !ui.IsHandleCreated); i++)
+				Thread.Sleep(50);
+			Assert.True(ui != null && ui.IsHandleCreated, "the root list never showed");
+		}
+
+		void Answer(HttpListenerContext c)
+		{
+			Requests.Enqueue(c.Request.Url.PathAndQuery);
+			string page;
+			c.Response.StatusCode = Pages.TryGetValue(c.Request.Url.AbsolutePath.Substring(1), out page) ? 200 : 404;
+			c.Response.ContentType = "application/json";
+			var body = Encoding.UTF8.GetBytes(page ?? "");
+			c.Response.OutputStream.Write(body, 0, body.Length);
+			c.Response.Close();
+		}
+
+		public void Dispose()
+		{
+			server.Close();
+		}
+
+		/// <summary>A link-list page: its items are "name|path|extra json" strings.</summary>
+		public string Serve(string path, string name, string extra, params string[] items)
+		{
+			Pages[path] = "{\"name\":\"" + name + "\"" + extra + ",\"items\":[" + string.Join(",", items.Select(item => {
+				var parts = item.Split('|');
+				return "{\"name\":\"" + parts[0] + "\",\"url\":\"" + Root + parts[1] + "\"" + (parts.Length > 2 ? parts[2] : "") + "}";
+			})) + "]}";
+			return Root + path;
+		}
+
+		public T Ui<T>(Func<T> f)
+		{
+			return (T)ui.Invoke(f);
+		}
+
+		public void Ui(Action a)
+		{
+			ui.Invoke(a);
+		}
+
+		public void WaitFor(Func<bool> condition, string what)
+		{
+			for (int i = 0; i < 200; i++) {
+				if (Ui(condition))
+					return;
+				Thread.Sleep(50);
+			}
+			Assert.True(false, "timed out waiting for " + what);
+		}
+	}
+
+	public class ProgramTests : IClassFixture<ProgramFixture>
+	{
+		readonly ProgramFixture f;
+
+		public ProgramTests(ProgramFixture fixture)
+		{
+			f = fixture;
+		}
+
+		[DllImport("user32.dll", CharSet = CharSet.Auto)]
+		static extern IntPtr FindWindowEx(IntPtr parent, IntPtr after, string className, string windowName);
+
+		static ListView List(ListForm form)
+		{
+			return form.Controls.OfType<ListFormListView>().Single();
+		}
+
+		static string[] Names(ListForm form)
+		{
+			return List(form).Items.Cast<ListViewItem>().Select(item => item.Text).ToArray();
+		}
+
+		static void Select(ListForm form, int index)
+		{
+			List(form).SelectedIndices.Clear();
+			List(form).SelectedIndices.Add(index);
+		}
+
+		ListForm Open(string url)
+		{
+			var form = f.Ui(() => {
+				var list = new ListForm(new LinkList("Start", f.Root, new java.util.ArrayList()));
+				list.Show();
+				list.LoadItem(new Link("", url));
+				return list;
+			});
+			f.WaitFor(() => form.Text != "Start", "the list to load");
+			return form;
+		}
+
+		[Fact]
+		public void BackReturnsToTheListWithItsSelection()
+		{
+			var url = f.Serve("a", "Shelf", "", "One|x", "Two|b", "Three|x");
+			f.Serve("b", "Inner", "", "Deep|x");
+			var form = Open(url);
+			f.Ui(() => {
+				Select(form, 1);
+				form.ProcessKey(Keys.Return);
+			});
+			f.WaitFor(() => form.Text == "Inner", "the drill down");
+			Assert.Equal(new[] { "Deep" }, f.Ui(() => Names(form)));
+			f.Ui(() => form.ProcessKey(Keys.Back));
+			Assert.Equal(new[] { "One", "Two", "Three" }, f.Ui(() => Names(form)));
+			Assert.Equal("Shelf", f.Ui(() => form.Text));
+			Assert.Equal(1, f.Ui(() => List(form).SelectedIndices[0]));
+			f.Ui(form.Close);
+		}
+
+		[Fact]
+		public void PagingAppendsTheNextPageAndReloadKeepsIt()
+		{
+			var url = f.Serve("p1", "Paged", ",\"next_page_url\":\"" + f.Root + "p2\"", "One|x", "Two|x");
+			f.Serve("p2", "Paged", "", "Three|x");
+			var form = Open(url);
+			Assert.Equal(new[] { "One", "Two", "More items" }, f.Ui(() => Names(form)));
+			f.Ui(() => {
+				Select(form, 2);
+				form.ProcessKey(Keys.Return);
+			});
+			f.WaitFor(() => Names(form).Length == 3 && Names(form)[2] == "Three", "the second page");
+			Assert.Equal(2, f.Ui(() => List(form).SelectedIndices[0]));
+			f.Serve("p1", "Paged", ",\"next_page_url\":\"" + f.Root + "p2\"", "One again|x", "Two|x");
+			f.Ui(() => form.ProcessKey(Keys.F5));
+			f.WaitFor(() => Names(form)[0] == "One again", "the reload");
+			Assert.Equal(new[] { "One again", "Two", "Three" }, f.Ui(() => Names(form)));
+			f.Ui(form.Close);
+		}
+
+		[Fact]
+		public void SearchBoxSearchesTheChosenScope()
+		{
+			var url = f.Serve("s", "Catalog", ",\"keyword_search_url\":\"" + f.Root + "find\"", "Alpha|x", "Books|books|,\"type\":\"search\"");
+			f.Serve("find", "Found", "", "Result|x");
+			f.Serve("books", "Book results", "", "Book|x");
+			var form = Open(url);
+			var box = f.Ui(() => form.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<ListFormSearchBox>().Single());
+			var scopes = f.Ui(() => form.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<ComboBox>().Single());
+			Assert.True(f.Ui(() => form.IsInstantSearchEnabled));
+			f.Ui(() => box.Text = "al be");
+			f.WaitFor(() => Names(form).SequenceEqual(new[] { "Result" }), "the instant results");
+			Assert.Contains("/find?keywords=al+be&search_text=al+be&instant=true", f.Requests);
+			f.Ui(form.CancelSearch);
+			Assert.Equal(new[] { "Alpha", "Books" }, f.Ui(() => Names(form)));
+			f.Ui(() => {
+				scopes.SelectedIndex = 1;
+				box.Text = "cat";
+			});
+			Assert.False(f.Ui(() => form.IsInstantSearchEnabled));
+			f.Ui(form.LoadNonInstantSearch);
+			f.WaitFor(() => form.Text == "Book results", "the search results");
+			Assert.Contains("/books?keywords=cat&search_text=cat", f.Requests);
+			f.Ui(form.Close);
+		}
+
+		[Fact]
+		public void UrlForwardedToTheGuardWindowOpensInTheMainWindow()
+		{
+			var url = f.Serve("fwd", "Forwarded", "", "Item|x");
+			var guard = FindWindowEx(new IntPtr(-3), IntPtr.Zero, null, "ZenrolioSingleInstanceGuard");
+			Assert.NotEqual(IntPtr.Zero, guard);
+			CopyData.Send(guard, 0, url, 1000, false);
+			f.WaitFor(() => Program.MainForm.Text == "Forwarded", "the forwarded list");
+			f.Ui(() => Program.MainForm.ProcessKey(Keys.Back));
+			Assert.NotEqual("Forwarded", f.Ui(() => Program.MainForm.Text));
+		}
+
+		[Fact]
+		public void DelayedCallRunsAfterItsCallerUnlessCanceled()
+		{
+			var log = new List<string>();
+			f.Ui(() => {
+				var scheduler = new WindowsFormsDelayedCallScheduler();
+				scheduler.callAfterDelay(0, new ActionAdapter(() => log.Add("run")));
+				scheduler.callAfterDelay(0, new ActionAdapter(() => log.Add("canceled"))).cancel();
+				log.Add("returned");
+			});
+			f.WaitFor(() => log.Count > 1, "the delayed call");
+			Thread.Sleep(200);
+			Assert.Equal(new[] { "returned", "run" }, f.Ui(() => log.ToArray()));
+		}
+
+		[Fact]
+		public void PlaylistOpensThePlayerWhichPlaysAndPauses()
+		{
+			f.Pages["c1.mp3"] = new string(' ', 64000);
+			var url = f.Serve("book", "Book", "", "Chapter 1|c1|,\"recording_url\":\"" + f.Root + "c1.mp3\"");
+			var form = Open(url);
+			f.Ui(() => form.ProcessKey(Keys.Return));
+			f.WaitFor(() => Program.PlayerForm != null && Program.PlayerForm.Text == "Chapter 1", "the player");
+			var player = f.Ui(() => Program.PlayerForm);
+			Assert.False(f.Ui(() => player.CanPause));
+			f.Ui(() => player.ProcessKey(Keys.Control | Keys.Space));
+			f.WaitFor(() => player.CanPause, "playback");
+			f.WaitFor(() => f.Requests.Contains("/c1.mp3"), "the media request");
+			f.Ui(() => player.ProcessKey(Keys.Control | Keys.Space));
+			Assert.False(f.Ui(() => player.CanPause));
+			f.Ui(player.Close);
+			Assert.Null(f.Ui(() => Program.PlayerForm));
+			f.Ui(form.Close);
+		}
+	}
+}
