@@ -25,6 +25,7 @@ namespace Tests
 		public readonly ConcurrentDictionary<string, string> Pages = new ConcurrentDictionary<string, string>();
 		public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
 		public readonly string Root;
+		readonly string profile = Path.Combine(Path.GetTempPath(), "alratec-tests-" + Guid.NewGuid());
 		readonly Control ui;
 
 		public ProgramFixture()
@@ -36,7 +37,6 @@ namespace Tests
 			server.Prefixes.Add(Root);
 			server.Start();
 			new Thread(() => { try { while (true) Answer(server.GetContext()); } catch (Exception) { } }) { IsBackground = true }.Start();
-			var profile = Path.Combine(Path.GetTempPath(), "alratec-tests-" + Guid.NewGuid());
 			Directory.CreateDirectory(profile);
 			Environment.SetEnvironmentVariable("ZENROLIO_APPDATA_DIR", profile);
 			// Offline, the root list comes from the cache.
@@ -63,6 +63,7 @@ namespace Tests
 		public void Dispose()
 		{
 			server.Close();
+			Directory.Delete(profile, true);
 		}
 
 		/// <summary>A link-list page: its items are "name|path|extra json" strings.</summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.Windows.Forms;
 using com.quadazo.apptoolkit.shared.content;
 using com.quadazo.apptoolkit.shared.util;
@@ -39,19 +40,19 @@ namespace AlraTec {
 			Program.ApplyDisplaySettings(this);
 			string pageUrl = playlist.getPlayerEmbeddedPageUrl(), detailHtml = playlist.getInlineDetailHtml();
 			if (showDetails && (pageUrl != null || detailHtml != null)) {
+				// The inline details become a page in the profile folder.
+				if (pageUrl == null) {
+					var path = Path.Combine(Program.LocalApplicationDirectoryPath, "details.html");
+					File.WriteAllText(path, "<html><head><meta charset=\"utf-8\"></head><body>" + detailHtml + "</body></html>");
+					pageUrl = new Uri(path).AbsoluteUri;
+				}
 				var browser = new MyWebBrowser { Dock = DockStyle.Fill };
 				((ISupportInitialize) browser).BeginInit();
 				browser.NewWindow3 += Browser_NewWindow3;
-				if (pageUrl == null)
-					browser.DocumentComplete += (sender, e) => {
-						var document = browser.Document as MSHTML.IHTMLDocument2;
-						if (document != null)
-							document.parentWindow.execScript("document.body.innerHTML = decodeURIComponent('" + Uri.EscapeDataString(detailHtml) + "')", "JScript");
-					};
 				Controls.Add(browser);
 				((ISupportInitialize) browser).EndInit();
 				object none = null;
-				browser.Navigate(pageUrl ?? "about:blank", ref none, ref none, ref none, ref none);
+				browser.Navigate(pageUrl, ref none, ref none, ref none, ref none);
 				WindowState = FormWindowState.Maximized;
 			}
 			playPauseButton = AddButton("Play", Keys.Control | Keys.Space, () => player.playOrPause());
@@ -73,11 +74,11 @@ namespace AlraTec {
 				SetHasPreset(!hasPreset);
 			});
 			Program.ApplyDisplaySettings(buttonPanel);
-			Controls.Add(buttonPanel);
 			if (WindowState != FormWindowState.Maximized) {
 				ClientSize = buttonPanel.Size;
 				StartPosition = FormStartPosition.CenterScreen;
 			}
+			Controls.Add(buttonPanel);
 			ActiveControl = playPauseButton;
 			Closed += (sender, e) => {
 				player.removeOnStateChangeListener(stateChangeListener);

@@ -1,0 +1,12 @@
+#!/usr/bin/env bash
+# Starts AlraTec.exe under Mono with its stand-ins: the service stand-in first, then the program (under Xvfb
+# where there is no display). The profile folder is $ZENROLIO_APPDATA_DIR (default ~/.zenrolio).
+set -u
+cd "$(dirname "$0")"
+./build.sh || exit 1
+bash stubs/server/setup.sh && bash stubs/server/start.sh || exit 1
+trap 'bash stubs/server/stop.sh' EXIT
+export ZENROLIO_APPDATA_DIR="${ZENROLIO_APPDATA_DIR:-$HOME/.zenrolio}" MONO_IOMAP=all
+mkdir -p "$ZENROLIO_APPDATA_DIR"
+cd 002_AlraTec/bin/Debug/net48
+if [ -n "${DISPLAY:-}" ]; then mono AlraTec.exe "$@"; else xvfb-run -a mono AlraTec.exe "$@"; fi
