@@ -15,6 +15,7 @@ JsonObject Load(string file) => JsonNode.Parse(File.ReadAllText(Path.Combine(dat
 string Key(string url) { var k = url.Contains("://") ? url[(url.IndexOf("://") + 3)..] : url; return k.Split('?')[0]; }
 
 var users = Load("users.json");
+var mail = Load("mail.json");
 var catalog = Load("catalog.json").ToDictionary(e => Key(e.Key), e => e.Value!.AsObject());
 var items = new Dictionary<string, JsonObject>();
 var played = new Dictionary<string, JsonObject>();
@@ -131,7 +132,7 @@ app.MapPost("/oauth/token/", async (HttpRequest r) =>
 app.MapGet("/profile/sa.cfg", (HttpRequest r) => UserOf(r) is string u ? Text((string)users[u]!["settings"]!, "text/plain") : Forbidden()).RequireHost("secure.example");
 
 app.MapGet("/mail/new_message_ids", (HttpRequest r) => UserOf(r) is string u
-	? Json(new JsonObject { ["ids"] = new JsonArray((Load("mail.json")[u]?.AsArray() ?? new JsonArray()).Select(m => m!["id"]!.DeepClone()).ToArray()) })
+	? Json(new JsonObject { ["ids"] = new JsonArray((mail[u]?.AsArray() ?? new JsonArray()).Select(m => m!["id"]!.DeepClone()).ToArray()) })
 	: Forbidden()).RequireHost("secure.mailservice.example");
 app.MapPost("/mail/send", async (HttpRequest r) =>
 {
@@ -139,12 +140,10 @@ app.MapPost("/mail/send", async (HttpRequest r) =>
 	var f = await r.ReadFormAsync();
 	lock (gate)
 	{
-		var mail = Load("mail.json");
 		if (users[f["to"].ToString()] == null) return Error("There is no such user.");
 		int id = mail.SelectMany(b => b.Value!.AsArray()).Select(m => (int)m!["id"]!).DefaultIfEmpty().Max() + 1;
 		var box = mail[f["to"].ToString()] ??= new JsonArray();
 		box.AsArray().Add(new JsonObject { ["id"] = id, ["from"] = u, ["subject"] = f["subject"].ToString(), ["body"] = f["body"].ToString() });
-		File.WriteAllText(Path.Combine(data, "mail.json"), "// Stand-in of the content service: the mailboxes (new mail gets the next id).\n" + mail.ToJsonString(new JsonSerializerOptions { WriteIndented = true }));
 	}
 	return Done();
 }).RequireHost("secure.mailservice.example");

@@ -7,6 +7,7 @@ dotnet build . --artifacts-path "$art" -nologo -v q >/dev/null || exit 1
 dotnet "$art/bin/Server/debug/Server.dll" . >"${LOG:-/tmp/service-stand-in.log}" 2>&1 &
 echo $! >"$pidfile"
 for i in $(seq 100); do
+	kill -0 "$(cat "$pidfile")" 2>/dev/null || break
 	curl -s -o /dev/null http://127.0.0.1/ && exit 0
 	sleep 0.2
 done
