@@ -6,4 +6,5 @@ cd "$(dirname "$0")"
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 bash stubs/server/setup.sh && bash stubs/server/start.sh || exit 1
 trap 'bash stubs/server/stop.sh' EXIT
+export PATH="$PWD/stubs/browser:$PATH"
 MONO_IOMAP=all xvfb-run -a mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow

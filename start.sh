@@ -8,5 +8,6 @@ bash stubs/server/setup.sh && bash stubs/server/start.sh || exit 1
 trap 'bash stubs/server/stop.sh' EXIT
 export ZENROLIO_APPDATA_DIR="${ZENROLIO_APPDATA_DIR:-$HOME/.zenrolio}" MONO_IOMAP=all
 mkdir -p "$ZENROLIO_APPDATA_DIR"
+export PATH="$PWD/stubs/browser:$PATH"
 cd 002_AlraTec/bin/Debug/net48
 if [ -n "${DISPLAY:-}" ]; then mono AlraTec.exe "$@"; else xvfb-run -a mono AlraTec.exe "$@"; fi

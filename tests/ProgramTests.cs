@@ -5,9 +5,12 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using AlraTec;
 using com.quadazo.apptoolkit.shared.content;
@@ -23,7 +26,14 @@ namespace Tests
 	{
 		readonly HttpListener server = new HttpListener();
 		public readonly ConcurrentDictionary<string, string> Pages = new ConcurrentDictionary<string, string>();
+		/// <summary>Bodies answered with 403, as the service answers a detour or an API error.</summary>
+		public readonly ConcurrentDictionary<string, string> Errors = new ConcurrentDictionary<string, string>();
 		public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
+		/// <summary>The last body sent to each path.</summary>
+		public readonly ConcurrentDictionary<string, string> Bodies = new ConcurrentDictionary<string, string>();
+		/// <summary>Content types of pages that are not JSON lists.</summary>
+		public readonly ConcurrentDictionary<string, string> Types = new ConcurrentDictionary<string, string>();
+		public readonly ConcurrentDictionary<string, System.Collections.Specialized.NameValueCollection> Headers = new ConcurrentDictionary<string, System.Collections.Specialized.NameValueCollection>();
 		public readonly string Root;
 		readonly string profile = Path.Combine(Path.GetTempPath(), "alratec-tests-" + Guid.NewGuid());
 		readonly Control ui;
@@ -52,9 +62,12 @@ namespace Tests
 		void Answer(HttpListenerContext c)
 		{
 			Requests.Enqueue(c.Request.Url.PathAndQuery);
+			Headers[c.Request.Url.AbsolutePath] = c.Request.Headers;
+			if (c.Request.HasEntityBody)
+				Bodies[c.Request.Url.AbsolutePath] = new StreamReader(c.Request.InputStream).ReadToEnd();
 			string page;
-			c.Response.StatusCode = Pages.TryGetValue(c.Request.Url.AbsolutePath.Substring(1), out page) ? 200 : 404;
-			c.Response.ContentType = "application/json";
+			c.Response.StatusCode = Pages.TryGetValue(c.Request.Url.AbsolutePath.Substring(1), out page) ? 200 : Errors.TryGetValue(c.Request.Url.AbsolutePath.Substring(1), out page) ? 403 : 404;
+			c.Response.ContentType = Types.TryGetValue(c.Request.Url.AbsolutePath.Substring(1), out var type) ? type : "application/json";
 			var body = Encoding.UTF8.GetBytes(page ?? "");
 			c.Response.OutputStream.Write(body, 0, body.Length);
 			c.Response.Close();
@@ -62,6 +75,13 @@ namespace Tests
 
 		public void Dispose()
 		{
+			// Program.Main ends as after its last window, disposing on its own thread what it made (the download notifier's tray icon).
+			if (!ui.IsDisposed)
+			{
+				var main = Ui(() => Thread.CurrentThread);
+				Ui(Application.ExitThread);
+				main.Join(10000);
+			}
 			server.Close();
 			Directory.Delete(profile, true);
 		}
@@ -97,7 +117,14 @@ namespace Tests
 		}
 	}
 
-	public class ProgramTests : IClassFixture<ProgramFixture>
+	/// <summary>Program.Main runs once per process, so every test class that needs it shares this collection.</summary>
+	[CollectionDefinition("Program")]
+	public class ProgramCollection : ICollectionFixture<ProgramFixture>
+	{
+	}
+
+	[Collection("Program")]
+	public class ProgramTests
 	{
 		readonly ProgramFixture f;
 
@@ -117,6 +144,23 @@ namespace Tests
 		static string[] Names(ListForm form)
 		{
 			return List(form).Items.Cast<ListViewItem>().Select(item => item.Text).ToArray();
+		}
+
+		static IEnumerable<Control> All(Control control)
+		{
+			return control.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(All(child)));
+		}
+
+		/// <summary>Waits for a message box, answers it with the button and returns its text (Mono keeps it in a private field).</summary>
+		string Reply(string button)
+		{
+			Func<Form> box = () => Application.OpenForms.Cast<Form>().SingleOrDefault(x => x.GetType().DeclaringType == typeof(MessageBox));
+			f.WaitFor(() => box() != null, "a message box");
+			return f.Ui(() => {
+				var form = box();
+				form.Controls.OfType<Button>().Single(b => b.Text.Contains(button)).PerformClick();
+				return (string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+			});
 		}
 
 		static void Select(ListForm form, int index)
@@ -247,6 +291,120 @@ namespace Tests
 			f.Ui(player.Close);
 			Assert.Null(f.Ui(() => Program.PlayerForm));
 			f.Ui(form.Close);
+		}
+
+		[Fact]
+		public void LoginDialogWaitsForBothBoxesAndShowsTheServicesRefusal()
+		{
+			f.Errors["locked"] = "Please sign in.";
+			f.Types["locked"] = "text/plain";
+			var form = f.Ui(() => {
+				var list = new ListForm(new LinkList("Start", f.Root, new java.util.ArrayList()));
+				list.Show();
+				list.LoadItem(new Link("", f.Root + "locked"));
+				return list;
+			});
+			f.WaitFor(() => Application.OpenForms.OfType<LoginForm>().Any(), "the login form");
+			var login = f.Ui(() => Application.OpenForms.OfType<LoginForm>().Single());
+			var boxes = f.Ui(() => All(login).OfType<TextBox>().ToArray());
+			var button = f.Ui(() => All(login).OfType<Button>().Single(b => b.Text == "Log In"));
+			f.Ui(() => boxes[0].Text = "alice");
+			Assert.False(f.Ui(() => button.Enabled));
+			f.Ui(() => boxes[1].Text = "not-the-password");
+			f.Ui(button.PerformClick);
+			Assert.Equal("The username or password is incorrect.", Reply("OK"));
+			Assert.False(f.Ui(() => Program.ApiClient.isLoggedIn()));
+			f.Ui(login.Close);
+			f.Ui(form.Close);
+		}
+
+		[Fact]
+		public void EnterInAnEmptySearchBoxSendsNothing()
+		{
+			var form = Open(f.Serve("stacks", "Stacks", "", "Find|stacks-search|,\"type\":\"search\""));
+			f.Serve("stacks-search", "Stack results", "", "Found|x");
+			var box = f.Ui(() => All(form).OfType<ListFormSearchBox>().Single());
+			Func<bool> enter = () => {
+				var key = Message.Create(box.Handle, 0x100, (IntPtr)Keys.Return, IntPtr.Zero);
+				return box.PreProcessMessage(ref key);
+			};
+			Assert.False(f.Ui(enter));
+			f.Ui(() => box.Text = "owl");
+			Assert.True(f.Ui(enter));
+			f.WaitFor(() => form.Text == "Stack results", "the search");
+			Assert.Equal(new[] { "/stacks-search?keywords=owl&search_text=owl" }, f.Requests.Where(r => r.StartsWith("/stacks-search")));
+			f.Ui(form.Close);
+		}
+
+		[Fact]
+		public void SavedPositionBringsTheResumeOfferAndTheItemIsThenRecentlyPlayed()
+		{
+			f.Pages["talk-position"] = "{\"timestamp\":\"" + DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'+00:00'") + "\",\"position\":3000,\"duration\":7500}";
+			var form = Open(f.Serve("talks", "Talks", "", "Talk|talk|,\"recording_url\":\"http://audio.content.example/tests/talk.mp3\",\"playback_position_url\":\"" + f.Root + "talk-position\""));
+			f.Ui(() => form.ProcessKey(Keys.Return));
+			f.WaitFor(() => Program.PlayerForm != null && Program.PlayerForm.Text == "Talk", "the player");
+			var player = f.Ui(() => Program.PlayerForm);
+			f.Ui(() => player.ProcessKey(Keys.Control | Keys.Space));
+			f.WaitFor(() => Application.OpenForms.OfType<SimpleChoiceForm>().Any(), "the resume offer");
+			var offer = f.Ui(() => Application.OpenForms.OfType<SimpleChoiceForm>().Single());
+			Assert.StartsWith("You were less than 1 minute into this item.", f.Ui(() => All(offer).OfType<Label>().Single().Text));
+			f.Ui(() => All(offer).OfType<Button>().Single(b => b.Text == "Resume where I left off").PerformClick());
+			f.WaitFor(() => player.CanPause, "playback");
+			Thread.Sleep(1000);
+			f.Ui(player.Close);
+			f.WaitFor(() => f.Bodies.ContainsKey("/talk-position"), "the position");
+			Assert.InRange(int.Parse(Regex.Match(f.Bodies["/talk-position"], "\"position\":(\\d+)").Groups[1].Value), 3000, 7500);
+			f.Ui(() => form.ProcessKey(Keys.Alt | Keys.R));
+			f.WaitFor(() => form.Text == "Recently Played", "recently played");
+			Assert.Contains("Talk", f.Ui(() => Names(form)));
+			f.Ui(form.Close);
+		}
+
+		[Fact]
+		public void PresetKeyAddsToThePresetsListWhereDeleteRemovesIt()
+		{
+			var form = Open(f.Serve("keep", "Keep", "", "Keeper|keeper"));
+			var reply = Task.Run(() => Reply("OK"));
+			f.Ui(() => {
+				Select(form, 0);
+				form.ProcessKey(Keys.Control | Keys.P);
+			});
+			Assert.Equal("Added to your presets.", reply.Result);
+			f.Ui(() => form.ProcessKey(Keys.Alt | Keys.P));
+			f.WaitFor(() => form.Text == "Presets", "the presets");
+			Assert.Equal(new[] { "Keeper" }, f.Ui(() => Names(form)));
+			f.Ui(() => {
+				Select(form, 0);
+				form.ProcessKey(Keys.Delete);
+				form.ProcessKey(Keys.Back);
+				form.ProcessKey(Keys.Alt | Keys.P);
+			});
+			f.WaitFor(() => form.Text == "Presets", "the presets again");
+			Assert.Empty(f.Ui(() => Names(form)));
+			f.Ui(form.Close);
+		}
+
+		[Fact]
+		public void DeleteSendsTheItemToTheListsDeleteUrl()
+		{
+			f.Pages["shelf-delete"] = "{}";
+			var form = Open(f.Serve("shelf", "Shelf", ",\"item_delete_url\":\"" + f.Root + "shelf-delete\"", "One|one", "Two|two"));
+			f.Ui(() => form.ProcessKey(Keys.Delete));
+			Assert.Equal(new[] { "Two" }, f.Ui(() => Names(form)));
+			f.WaitFor(() => f.Bodies.ContainsKey("/shelf-delete"), "the delete");
+			Assert.Contains(WebUtility.UrlEncode(f.Root + "one"), f.Bodies["/shelf-delete"]);
+			f.Ui(form.Close);
+		}
+
+		[Fact]
+		public void ClosingTheMainWindowAsksFirst()
+		{
+			var main = f.Ui(() => Program.MainForm);
+			var reply = Task.Run(() => Reply("No"));
+			f.Ui(main.Close);
+			Assert.Equal("Do you want to close Zenrolio now?", reply.Result);
+			Assert.Same(main, f.Ui(() => Program.MainForm));
+			Assert.False(f.Ui(() => main.IsDisposed));
 		}
 	}
 }

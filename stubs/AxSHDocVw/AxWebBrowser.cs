@@ -44,19 +44,21 @@ namespace AxSHDocVw
 			var context = SynchronizationContext.Current;
 			var headers = (string)Headers;
 			ThreadPool.QueueUserWorkItem(state => {
-				var request = (HttpWebRequest)WebRequest.Create(URL);
-				foreach (var line in (headers ?? "").Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries)) {
+				// about: pages are not requested, and a file: URL is read without headers.
+				var request = URL.StartsWith("about:") ? null : WebRequest.Create(URL);
+				var http = request as HttpWebRequest;
+				foreach (var line in http == null ? new string[0] : (headers ?? "").Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries)) {
 					var colon = line.IndexOf(':');
 					var name = line.Substring(0, colon).Trim();
 					var value = line.Substring(colon + 1).Trim();
 					if (name.Equals("User-Agent", StringComparison.OrdinalIgnoreCase))
-						request.UserAgent = value;
+						http.UserAgent = value;
 					else
-						request.Headers.Add(name, value);
+						http.Headers.Add(name, value);
 				}
-				WebResponse response;
+				WebResponse response = null;
 				try {
-					response = request.GetResponse();
+					response = request?.GetResponse();
 				} catch (WebException e) {
 					response = e.Response;
 				}

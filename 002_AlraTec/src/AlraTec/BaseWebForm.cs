@@ -30,6 +30,11 @@ namespace AlraTec {
 			return parsed.Scheme == Uri.UriSchemeHttp || parsed.Scheme == Uri.UriSchemeHttps || parsed.Scheme == Uri.UriSchemeMailto;
 		}
 
+		// Mono's shell execute finds xdg-open but never starts it, so off Windows xdg-open is started by name.
+		internal static void StartInSystemBrowser(string url) {
+			Process.Start(System.Environment.OSVersion.Platform == System.PlatformID.Win32NT ? new ProcessStartInfo(url) { UseShellExecute = true } : new ProcessStartInfo("xdg-open", "\"" + url + "\""));
+		}
+
 		protected void Browser_NewWindow3(object sender, DWebBrowserEvents2_NewWindow3Event e) {
 			var url = (string) e.bstrUrl;
 			// Throws UriFormatException for a URL that is not absolute, before any internal-link
@@ -39,10 +44,7 @@ namespace AlraTec {
 				// open it in their default browser instead of here
 				e.cancel = true;
 				if (IsShellSafeUrl(url)) {
-					Process.Start(new ProcessStartInfo() {
-						FileName = url,
-						UseShellExecute = true,
-					});
+					StartInSystemBrowser(url);
 				}
 				return;
 			}

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Windows.Forms;
 using com.quadazo.apptoolkit.shared.chat;
@@ -35,7 +34,8 @@ namespace AlraTec {
 			WindowState = FormWindowState.Maximized;
 			Program.ApplyDisplaySettings(this);
 			Program.ApplyDisplaySettings(listView);
-			listView.ItemActivate += (sender, e) => LoadSelected();
+			// Not ItemActivate: Mono's list view raises it for the Enter that ProcessKey already handles.
+			listView.MouseDoubleClick += (sender, e) => LoadSelected();
 			Controls.Add(listView);
 			var searchLabel = new Label { Text = "Search" };
 			Program.ApplyDisplaySettings(searchLabel);
@@ -156,6 +156,7 @@ namespace AlraTec {
 				backStack.Push(current);
 				current = Entry(list);
 				ShowCurrent(0);
+				FocusListView();
 			} else if (response is Playlist) {
 				new PlayerForm((Playlist) response, true).Show();
 			} else if (response is ContentLoader.InternalWebLink) {
@@ -163,7 +164,7 @@ namespace AlraTec {
 			} else if (response is ContentLoader.ExternalWebLink) {
 				var url = ((ContentLoader.ExternalWebLink) response).getUrl();
 				if (!Program.OpenUrlInOldBrowser(url) && (url.StartsWith("http:") || url.StartsWith("https:") || url.StartsWith("mailto:")))
-					Process.Start(new ProcessStartInfo { FileName = url, UseShellExecute = true });
+					BaseWebForm.StartInSystemBrowser(url);
 			} else if (response is ContentLoader.LoginRequest) {
 				var request = (ContentLoader.LoginRequest) response;
 				// Logging in to the home page replaces the main window; other content opens beside it.
@@ -257,7 +258,6 @@ namespace AlraTec {
 
 		public bool ProcessKey(Keys keyData) {
 			var link = SelectedLink;
-			var downloads = Program.DownloadManager;
 			switch (keyData) {
 				case Keys.Return:
 					LoadSelected();
@@ -283,12 +283,11 @@ namespace AlraTec {
 					}
 					return true;
 				case Keys.Control | Keys.D:
-					if (link != null && (downloads.isInQueue(link) || link.isDownloadable() && !downloads.has(link)))
-						new DownloadForm(downloads.isInQueue(link) ? downloads.getCurrentDownload(link) : downloads.enqueue(link)).Show();
+					if (link != null)
+						DownloadForm.Open(link, null);
 					return true;
 				case Keys.Control | Keys.Shift | Keys.D:
-					if (downloads.isInQueue(current.List.getLink()) || downloads.canDownloadSequence(current.List))
-						new DownloadForm(downloads.isInQueue(current.List.getLink()) ? downloads.getCurrentDownload(current.List.getLink()) : downloads.enqueueSequence(current.List)).Show();
+					DownloadForm.Open(current.List.getLink(), current.List);
 					return true;
 				case Keys.Control | Keys.P:
 					if (link != null)

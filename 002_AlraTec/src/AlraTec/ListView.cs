@@ -52,7 +52,9 @@ namespace AlraTec {
 		/// </summary>
 		public static void UpdateListViewInPlace(ListView listView, ArrayList oldItemNames, ArrayList itemNames) {
 			var operations = new com.quadazo.apptoolkit.shared.util.SequenceMatcher<object>(oldItemNames.Cast<object>().ToList(), itemNames.Cast<object>().ToList()).getOperations();
-			listView.BeginUpdate();
+			// Mono lays out no rows while updating, so FocusedItem would look up stale positions there.
+			if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+				listView.BeginUpdate();
 			foreach (var operation in operations) {
 				switch (operation.type) {
 					case 1: // insert

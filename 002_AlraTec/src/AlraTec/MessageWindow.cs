@@ -27,7 +27,9 @@ namespace AlraTec {
 		}
 
 		public void Dispose() {
-			DestroyHandle();
+			// Mono's DestroyHandle throws for a window of no control, so there the window lives on with the process.
+			if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+				DestroyHandle();
 		}
 
 		protected override void WndProc(ref Message m) {

@@ -73,6 +73,7 @@ namespace AlraTec {
 					Program.PresetManager.add(playlist.getLink());
 				SetHasPreset(!hasPreset);
 			});
+			commands[Keys.Control | Keys.D] = () => DownloadForm.Open(playlist.getLink(), playlist.getLinkList());
 			Program.ApplyDisplaySettings(buttonPanel);
 			if (WindowState != FormWindowState.Maximized) {
 				ClientSize = buttonPanel.Size;
@@ -116,6 +117,8 @@ namespace AlraTec {
 			button.Text = text;
 			Program.ApplyDisplaySettings(button);
 			Program.ApplyDisplaySettings(buttonPanel);
+			if (WindowState != FormWindowState.Maximized)
+				ClientSize = buttonPanel.PreferredSize;
 		}
 
 		void SetHasPreset(bool hasPreset) {

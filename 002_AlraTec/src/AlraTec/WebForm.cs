@@ -138,10 +138,7 @@ namespace AlraTec {
 				// open it in their default browser instead of here
 				e.cancel = true;
 				if (IsShellSafeUrl(url)) {
-					Process.Start(new ProcessStartInfo() {
-						FileName = url,
-						UseShellExecute = true,
-					});
+					StartInSystemBrowser(url);
 				}
 				return;
 			}

@@ -529,6 +529,15 @@ class DownloadForm : Form {
 		KeyDown += new KeyEventHandler(Form_KeyDown);
 	}
 
+	// Shows the download of the link, or of the recording sequence when one is given, queueing it first if need be.
+	public static void Open(Link link, LinkList sequence) {
+		var downloads = Program.DownloadManager;
+		if (downloads.isInQueue(link))
+			new DownloadForm(downloads.getCurrentDownload(link)).Show();
+		else if (sequence != null ? downloads.canDownloadSequence(sequence) : link.isDownloadable() && !downloads.has(link))
+			new DownloadForm(sequence != null ? downloads.enqueueSequence(sequence) : downloads.enqueue(link)).Show();
+	}
+
 	private void PlayDownload() {
 		var form = new PlayerForm(download.getPlaylist(), false);
 		form.Show();
