@@ -229,7 +229,13 @@ namespace Tests
 				main.BeginInvoke((Action)main.Close);
 			});
 			f.WaitFor(() => closing, "closing without a question");
-			f.Ui(() => main.Closing -= keepOpen);
+			// The session goes on here: the main window asks again.
+			f.Ui(() => {
+				main.Closing -= keepOpen;
+				typeof(Program).GetField("systemShuttingDown", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+				Program.MainForm = null;
+				Program.MainForm = main;
+			});
 		}
 	}
 }

@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using com.quadazo.apptoolkit.javaish.content;
 using com.quadazo.apptoolkit.javaish.download;
@@ -160,10 +159,7 @@ namespace Tests
 		public void DownloadTaskResumesPartialFileWithRange()
 		{
 			byte[] content = Enumerable.Range(0, 100000).Select(i => (byte)(i * 7)).ToArray();
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
+			int port = LocalPort.Free();
 			var http = new HttpListener();
 			http.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			http.Start();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using com.quadazo.apptoolkit.javaish.http.client;
@@ -32,10 +31,7 @@ namespace Tests
 
 		public HttpClientTests()
 		{
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-			probe.Stop();
+			url = "http://127.0.0.1:" + LocalPort.Free() + "/";
 			server.Prefixes.Add(url);
 			server.Start();
 			new Thread(() => { try { while (true) Answer(server.GetContext()); } catch (Exception) { } }) { IsBackground = true }.Start();

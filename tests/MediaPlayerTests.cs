@@ -9,6 +9,8 @@ namespace Tests
 {
 	public class MediaPlayerTests
 	{
+		static readonly string Url = "http://127.0.0.1:" + LocalPort.Free() + "/";
+
 		class Inline : java.util.concurrent.Executor
 		{
 			public void execute(java.lang.Runnable r) { r.run(); }
@@ -40,7 +42,7 @@ namespace Tests
 		{
 			// 4800 bytes play for 300 ms at the stand-in's 128 kbit/s.
 			var listener = new HttpListener();
-			listener.Prefixes.Add("http://127.0.0.1:18731/");
+			listener.Prefixes.Add(Url);
 			listener.Start();
 			long served = 0;
 			ThreadPool.QueueUserWorkItem(_ => {
@@ -60,7 +62,7 @@ namespace Tests
 				}
 			});
 			try {
-				Assert.Equal("completed at 300", Play("http://127.0.0.1:18731/book.mp3"));
+				Assert.Equal("completed at 300", Play(Url + "book.mp3"));
 				Assert.True(Interlocked.Read(ref served) >= 4800);
 			} finally {
 				listener.Close();
@@ -70,7 +72,7 @@ namespace Tests
 		[Fact]
 		public void RefusesProtectedItemWithoutContentKey()
 		{
-			Assert.Equal("error 1", Play("http://127.0.0.1:18731/book.mp3#pdtb-content-id=unlicensed"));
+			Assert.Equal("error 1", Play(Url + "book.mp3#pdtb-content-id=unlicensed"));
 		}
 	}
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -40,10 +39,7 @@ namespace Tests
 
 		public ProgramFixture()
 		{
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			Root = "http://localhost:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-			probe.Stop();
+			Root = "http://localhost:" + LocalPort.Free() + "/";
 			server.Prefixes.Add(Root);
 			server.Start();
 			new Thread(() => { try { while (true) Answer(server.GetContext()); } catch (Exception) { } }) { IsBackground = true }.Start();

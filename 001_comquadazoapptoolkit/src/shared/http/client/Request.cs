@@ -75,7 +75,7 @@ namespace com.quadazo.apptoolkit.shared.http.client
 		/// </summary>
 		public int getTimeoutMs()
 		{
-			return 2500;
+			return 15000;
 		}
 
 		/// <summary>
