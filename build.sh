@@ -5,4 +5,5 @@ pkgs="mono-devel xvfb xauth gcc make libx11-dev openssl curl ca-certificates-mon
 if ! dpkg -s $pkgs >/dev/null 2>&1; then
 	apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y $pkgs || exit 1
 fi
+[ -e /etc/asound.conf ] || cp stubs/alsa/asound.conf /etc/asound.conf
 dotnet build AlraTec.slnx -v q -nologo
