@@ -80,18 +80,6 @@ namespace Tests
 			return control.Controls.Cast<Control>().Select(c => c is Button && c.Text == text ? (Button)c : Button(c, text)).FirstOrDefault(b => b != null);
 		}
 
-		ListForm Open(string url)
-		{
-			var form = f.Ui(() => {
-				var list = new ListForm(new LinkList("Start", f.Root, new java.util.ArrayList()));
-				list.Show();
-				list.LoadItem(new Link("", url));
-				return list;
-			});
-			f.WaitFor(() => form.Text != "Start", "the list to load");
-			return form;
-		}
-
 		[Fact]
 		public void ListAndPlayerQueueDownloadsInOrderAndTheirWindowsCancelThem()
 		{
@@ -99,7 +87,7 @@ namespace Tests
 			var silent = new TcpListener(IPAddress.Loopback, 0);
 			silent.Start();
 			var audio = "|,\"recording_url\":\"http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/";
-			var form = Open(f.Serve("queue", "Queue", "", "First|q1" + audio + "1.mp3\"", "Second|q2" + audio + "2.mp3\""));
+			var form = f.Open(f.Serve("queue", "Queue", "", "First|q1" + audio + "1.mp3\"", "Second|q2" + audio + "2.mp3\""));
 			f.Ui(() => {
 				Press(form, 0, Keys.Control | Keys.D);
 				Press(form, 1, Keys.Return);
@@ -128,7 +116,7 @@ namespace Tests
 				f.Pages["dl/" + name + ".mp3"] = new string('x', 8000);
 			var audio = "|,\"recording_url\":\"" + f.Root + "dl/";
 			f.Serve("dl/saga", "Saga", ",\"is_recording_sequence\":true", "Part 1|dl/p1" + audio + "1.mp3\"", "Part 2|dl/p2" + audio + "2.mp3\"");
-			var form = Open(f.Serve("dl", "Shelf", "", "Saga|dl/saga|,\"type\":\"category\"", "Single|dl/single" + audio + "s.mp3\""));
+			var form = f.Open(f.Serve("dl", "Shelf", "", "Saga|dl/saga|,\"type\":\"category\"", "Single|dl/single" + audio + "s.mp3\""));
 			// The download windows go to the background at once, so completion brings no "play it now?" question.
 			f.Ui(() => {
 				Press(form, 1, Keys.Control | Keys.D);

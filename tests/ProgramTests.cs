@@ -102,6 +102,19 @@ namespace Tests
 			ui.Invoke(a);
 		}
 
+		/// <summary>A list window of its own, showing the list at url once loaded.</summary>
+		internal ListForm Open(string url)
+		{
+			var form = Ui(() => {
+				var list = new ListForm(new LinkList("Start", Root, new java.util.ArrayList()));
+				list.Show();
+				list.LoadItem(new Link("", url));
+				return list;
+			});
+			WaitFor(() => form.Text != "Start", "the list to load");
+			return form;
+		}
+
 		public void WaitFor(Func<bool> condition, string what)
 		{
 			for (int i = 0; i < 200; i++) {
@@ -165,24 +178,12 @@ namespace Tests
 			List(form).SelectedIndices.Add(index);
 		}
 
-		ListForm Open(string url)
-		{
-			var form = f.Ui(() => {
-				var list = new ListForm(new LinkList("Start", f.Root, new java.util.ArrayList()));
-				list.Show();
-				list.LoadItem(new Link("", url));
-				return list;
-			});
-			f.WaitFor(() => form.Text != "Start", "the list to load");
-			return form;
-		}
-
 		[Fact]
 		public void BackReturnsToTheListWithItsSelection()
 		{
 			var url = f.Serve("a", "Shelf", "", "One|x", "Two|b", "Three|x");
 			f.Serve("b", "Inner", "", "Deep|x");
-			var form = Open(url);
+			var form = f.Open(url);
 			f.Ui(() => {
 				Select(form, 1);
 				form.ProcessKey(Keys.Return);
@@ -201,7 +202,7 @@ namespace Tests
 		{
 			var url = f.Serve("p1", "Paged", ",\"next_page_url\":\"" + f.Root + "p2\"", "One|x", "Two|x");
 			f.Serve("p2", "Paged", "", "Three|x");
-			var form = Open(url);
+			var form = f.Open(url);
 			Assert.Equal(new[] { "One", "Two", "More items" }, f.Ui(() => Names(form)));
 			f.Ui(() => {
 				Select(form, 2);
@@ -222,7 +223,7 @@ namespace Tests
 			var url = f.Serve("s", "Catalog", ",\"keyword_search_url\":\"" + f.Root + "find\"", "Alpha|x", "Books|books|,\"type\":\"search\"");
 			f.Serve("find", "Found", "", "Result|x");
 			f.Serve("books", "Book results", "", "Book|x");
-			var form = Open(url);
+			var form = f.Open(url);
 			var box = f.Ui(() => form.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<ListFormSearchBox>().Single());
 			var scopes = f.Ui(() => form.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<ComboBox>().Single());
 			Assert.True(f.Ui(() => form.IsInstantSearchEnabled));
@@ -274,7 +275,7 @@ namespace Tests
 		{
 			f.Pages["c1.mp3"] = new string(' ', 64000);
 			var url = f.Serve("book", "Book", "", "Chapter 1|c1|,\"recording_url\":\"" + f.Root + "c1.mp3\"");
-			var form = Open(url);
+			var form = f.Open(url);
 			f.Ui(() => form.ProcessKey(Keys.Return));
 			f.WaitFor(() => Program.PlayerForm != null && Program.PlayerForm.Text == "Chapter 1", "the player");
 			var player = f.Ui(() => Program.PlayerForm);
@@ -317,7 +318,7 @@ namespace Tests
 		[Fact]
 		public void EnterInAnEmptySearchBoxSendsNothing()
 		{
-			var form = Open(f.Serve("stacks", "Stacks", "", "Find|stacks-search|,\"type\":\"search\""));
+			var form = f.Open(f.Serve("stacks", "Stacks", "", "Find|stacks-search|,\"type\":\"search\""));
 			f.Serve("stacks-search", "Stack results", "", "Found|x");
 			var box = f.Ui(() => All(form).OfType<ListFormSearchBox>().Single());
 			Func<bool> enter = () => {
@@ -336,7 +337,7 @@ namespace Tests
 		public void SavedPositionBringsTheResumeOfferAndTheItemIsThenRecentlyPlayed()
 		{
 			f.Pages["talk-position"] = "{\"timestamp\":\"" + DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'+00:00'") + "\",\"position\":3000,\"duration\":7500}";
-			var form = Open(f.Serve("talks", "Talks", "", "Talk|talk|,\"recording_url\":\"http://audio.content.example/tests/talk.mp3\",\"playback_position_url\":\"" + f.Root + "talk-position\""));
+			var form = f.Open(f.Serve("talks", "Talks", "", "Talk|talk|,\"recording_url\":\"http://audio.content.example/tests/talk.mp3\",\"playback_position_url\":\"" + f.Root + "talk-position\""));
 			f.Ui(() => form.ProcessKey(Keys.Return));
 			f.WaitFor(() => Program.PlayerForm != null && Program.PlayerForm.Text == "Talk", "the player");
 			var player = f.Ui(() => Program.PlayerForm);
@@ -359,7 +360,7 @@ namespace Tests
 		[Fact]
 		public void PresetKeyAddsToThePresetsListWhereDeleteRemovesIt()
 		{
-			var form = Open(f.Serve("keep", "Keep", "", "Keeper|keeper"));
+			var form = f.Open(f.Serve("keep", "Keep", "", "Keeper|keeper"));
 			var reply = Task.Run(() => Reply("OK"));
 			f.Ui(() => {
 				Select(form, 0);
@@ -384,7 +385,7 @@ namespace Tests
 		public void DeleteSendsTheItemToTheListsDeleteUrl()
 		{
 			f.Pages["shelf-delete"] = "{}";
-			var form = Open(f.Serve("shelf", "Shelf", ",\"item_delete_url\":\"" + f.Root + "shelf-delete\"", "One|one", "Two|two"));
+			var form = f.Open(f.Serve("shelf", "Shelf", ",\"item_delete_url\":\"" + f.Root + "shelf-delete\"", "One|one", "Two|two"));
 			f.Ui(() => form.ProcessKey(Keys.Delete));
 			Assert.Equal(new[] { "Two" }, f.Ui(() => Names(form)));
 			f.WaitFor(() => f.Bodies.ContainsKey("/shelf-delete"), "the delete");

@@ -40,18 +40,6 @@ namespace Tests
 			return Application.OpenForms.OfType<WebForm>().LastOrDefault();
 		}
 
-		ListForm Open(string url)
-		{
-			var form = f.Ui(() => {
-				var list = new ListForm(new LinkList("Start", f.Root, new java.util.ArrayList()));
-				list.Show();
-				list.LoadItem(new Link("", url));
-				return list;
-			});
-			f.WaitFor(() => form.Text != "Start", "the list to load");
-			return form;
-		}
-
 		static string[] Names(ListForm form)
 		{
 			return form.Controls.OfType<ListFormListView>().Single().Items.Cast<ListViewItem>().Select(item => item.Text).ToArray();
@@ -82,7 +70,7 @@ namespace Tests
 		public void InternalPageOpensInAWebFormWithTheClientsHeadersAndEscapeClosesIt()
 		{
 			f.Pages["guide.html"] = "<html><head><title>The Guide</title></head></html>";
-			var list = Open(f.Serve("web", "Web", "", "Guide|x|,\"body_url\":\"" + f.Root + "guide.html\""));
+			var list = f.Open(f.Serve("web", "Web", "", "Guide|x|,\"body_url\":\"" + f.Root + "guide.html\""));
 			LogIn();
 			try {
 				Activate(list, 0);
@@ -105,7 +93,7 @@ namespace Tests
 			string station = "https://secure.example/station.html", forced = f.Root + "x#disposition=external";
 			Func<string, string, string> item = (name, url) => "{\"name\":\"" + name + "\",\"url\":\"" + url + "\",\"type\":\"web_link\"}";
 			f.Pages["out"] = "{\"name\":\"Out\",\"items\":[" + item("Station", station) + "," + item("Archive", "ftp://secure.example/archive/") + "," + item("Forced", forced) + "]}";
-			var list = Open(f.Root + "out");
+			var list = f.Open(f.Root + "out");
 			LogIn();
 			try {
 				for (int i = 0; i < 3; i++)
@@ -137,7 +125,7 @@ namespace Tests
 		[Fact]
 		public void CustomizingTheNetworkHomeHandsItsPageOnAndReloadsTheHomeListWhenClosed()
 		{
-			var home = Open(f.Serve("home", "Home", ",\"type\":\"home\"", "One|x"));
+			var home = f.Open(f.Serve("home", "Home", ",\"type\":\"home\"", "One|x"));
 			f.Ui(Program.CustomizeNetworkHome);
 			var form = f.Ui(() => Web());
 			Assert.Equal("Personalize Your SAMNet Home Page", f.Ui(() => form.Text));
