@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using AlraTec;
 using com.quadazo.apptoolkit.shared.chat;
@@ -24,12 +23,6 @@ namespace Tests
 		readonly string log = Path.GetTempFileName();
 		readonly string settings = Path.Combine(Environment.GetEnvironmentVariable("ZENROLIO_APPDATA_DIR"), "chat_settings.json");
 		readonly List<ChatSession> others = new List<ChatSession>();
-
-		[DllImport("user32.dll")]
-		static extern IntPtr FindWindow(string className, string windowName);
-
-		[DllImport("user32.dll")]
-		static extern int PostMessage(IntPtr hwnd, int msg, int wParam, int lParam);
 
 		public ChatFormTests(ProgramFixture fixture)
 		{
@@ -81,7 +74,7 @@ namespace Tests
 
 		void Companion(string user, int port, string path = "/Chat/", bool fullDuplex = false)
 		{
-			CopyData.Send(FindWindow(null, "AlraTec"), 0, "chat:" + Json(user, port, path, fullDuplex), 1000, false);
+			CopyData.Send(User32.FindWindow(null, "AlraTec"), 0, "chat:" + Json(user, port, path, fullDuplex), 1000, false);
 		}
 
 		ChatForm Room(string user)
@@ -144,9 +137,9 @@ namespace Tests
 			var form = Room("carol");
 			var box = f.Ui(() => All(form).OfType<ChatTextBox>().Single());
 			f.Ui(() => box.Focus());
-			PostMessage(f.Ui(() => box.Handle), WM_KEYDOWN, (int)Keys.Return, 0);
+			User32.PostMessage(f.Ui(() => box.Handle), WM_KEYDOWN, (int)Keys.Return, 0);
 			f.Ui(() => box.Text = "hello");
-			PostMessage(f.Ui(() => box.Handle), WM_KEYDOWN, (int)Keys.Return, 0);
+			User32.PostMessage(f.Ui(() => box.Handle), WM_KEYDOWN, (int)Keys.Return, 0);
 			Until(heard, "carol: hello");
 			f.Ui(() => bob.sendTextMessageToRoom("hi carol"));
 			Until(heard, "bob: hi carol");
@@ -171,15 +164,15 @@ namespace Tests
 				return box.Handle;
 			});
 			foreach (var (target, down, up, key) in new[] { (talk, WM_LBUTTONDOWN, WM_LBUTTONUP, 1), (talk, WM_KEYDOWN, WM_KEYUP, (int)Keys.Space), (history, WM_KEYDOWN, WM_KEYUP, (int)Keys.Return) }) {
-				PostMessage(target, down, key, 0);
+				User32.PostMessage(target, down, key, 0);
 				Until(heard, "talking dave");
-				PostMessage(target, up, key, 0);
+				User32.PostMessage(target, up, key, 0);
 				Until(heard, "quiet dave");
 			}
-			PostMessage(window, WM_ACTIVATE, 1, 0);
-			PostMessage(history, WM_KEYDOWN, (int)Keys.Return, 0);
+			User32.PostMessage(window, WM_ACTIVATE, 1, 0);
+			User32.PostMessage(history, WM_KEYDOWN, (int)Keys.Return, 0);
 			Until(heard, "talking dave");
-			PostMessage(window, WM_ACTIVATE, 0, 0);
+			User32.PostMessage(window, WM_ACTIVATE, 0, 0);
 			Until(heard, "quiet dave");
 			Assert.Equal(8, heard.Count);
 			f.Ui(form.Close);
@@ -233,7 +226,7 @@ namespace Tests
 			var one = Room("hal");
 			Companion("ida", 10406);
 			var two = Room("ida");
-			PostMessage(f.Ui(() => All(one).OfType<ListView>().Single().Handle), WM_KEYDOWN, (int)Keys.Escape, 0);
+			User32.PostMessage(f.Ui(() => All(one).OfType<ListView>().Single().Handle), WM_KEYDOWN, (int)Keys.Escape, 0);
 			Until(heard, "left hal");
 			Assert.True(one.IsDisposed);
 			f.Ui(() => two.ProcessKey(Keys.Control | Keys.W));

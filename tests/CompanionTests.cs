@@ -26,12 +26,6 @@ namespace Tests
 		readonly ProgramFixture f;
 		readonly string log = Path.GetTempFileName();
 
-		[DllImport("user32.dll")]
-		static extern IntPtr FindWindow(string className, string windowName);
-
-		[DllImport("user32.dll")]
-		static extern int PostMessage(IntPtr hwnd, int msg, int wParam, int lParam);
-
 		public CompanionTests(ProgramFixture fixture)
 		{
 			f = fixture;
@@ -57,7 +51,7 @@ namespace Tests
 
 		static IntPtr MessageWindow
 		{
-			get { return FindWindow(null, "AlraTec"); }
+			get { return User32.FindWindow(null, "AlraTec"); }
 		}
 
 		/// <summary>Delivers msg to the window at once, as SendMessage does, and returns its answer.</summary>
@@ -89,7 +83,7 @@ namespace Tests
 			Companions("Quadazo:SAMNDesktopForm");
 			Environment.SetEnvironmentVariable("SHOW_ZENROLIO_INTRO", "true");
 			try {
-				Assert.NotEqual(IntPtr.Zero, FindWindow(null, "ZenrolioSingleInstanceGuard"));
+				Assert.NotEqual(IntPtr.Zero, User32.FindWindow(null, "ZenrolioSingleInstanceGuard"));
 				typeof(Program).Assembly.EntryPoint.Invoke(null, null);
 				f.Ui(() => Program.HandleUrl("quadazo-zenrolio://open?al_applink_data=" + Uri.EscapeDataString("{\"target_url\":\"" + url + "\"}")));
 				f.WaitFor(() => Program.MainForm != null && Program.MainForm.Text == "Later", "the URL in the new main window");
@@ -163,11 +157,11 @@ namespace Tests
 			var sent = "Quadazo:SAMNDesktopForm WM_COPYDATA " + f.Root + "terms.html";
 			f.WaitFor(() => Received().Contains(sent), "the detour");
 			f.Serve("terms", "Terms accepted", "");
-			PostMessage(MessageWindow, WM_USER + 2, 0, 0);
+			User32.PostMessage(MessageWindow, WM_USER + 2, 0, 0);
 			f.WaitFor(() => form.Text == "Terms accepted", "the retry");
 			bool retried = false, gaveUp = false;
 			f.Ui(() => Program.HandleDetour(new Detour("Read first", "Terms", f.Root + "terms.html", null), () => retried = true, () => gaveUp = true));
-			PostMessage(MessageWindow, WM_USER + 3, 0, 0);
+			User32.PostMessage(MessageWindow, WM_USER + 3, 0, 0);
 			f.WaitFor(() => gaveUp, "the cancel");
 			Assert.False(retried);
 			Assert.Equal(2, Received().Count(line => line == sent));
@@ -201,8 +195,8 @@ namespace Tests
 				form.Show();
 				return form;
 			});
-			PostMessage(box, 0x100, (int)Keys.F7, 0);
-			PostMessage(f.Ui(() => page.Browser.Handle), 0x100, (int)Keys.F7, 0);
+			User32.PostMessage(box, 0x100, (int)Keys.F7, 0);
+			User32.PostMessage(f.Ui(() => page.Browser.Handle), 0x100, (int)Keys.F7, 0);
 			f.WaitFor(() => Received().Length == 2, "both F7 keys");
 			Assert.All(Received(), line => Assert.Equal("Quadazo:SAMNDesktopForm PostMessage 1025 0 0", line));
 			f.Ui(page.Close);
