@@ -5,7 +5,7 @@ set -u
 cd "$(dirname "$0")"
 ./build.sh || exit 1
 bash stubs/server/setup.sh && bash stubs/server/start.sh || exit 1
-trap 'bash stubs/server/stop.sh' EXIT
+trap "bash '$PWD/stubs/server/stop.sh'" EXIT
 export ZENROLIO_APPDATA_DIR="${ZENROLIO_APPDATA_DIR:-$HOME/.zenrolio}" MONO_IOMAP=all
 mkdir -p "$ZENROLIO_APPDATA_DIR"
 export PATH="$PWD/stubs/browser:$PATH"

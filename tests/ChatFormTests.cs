@@ -235,6 +235,16 @@ namespace Tests
 		}
 
 		[Fact]
+		public void RoomWhoseChannelPathIsUnknownReportsTheErrorAndCloses()
+		{
+			Companion("kim", 10409, "/Old/");
+			Func<Form> box = () => Application.OpenForms.Cast<Form>().SingleOrDefault(x => x.GetType().DeclaringType == typeof(MessageBox));
+			f.WaitFor(() => box() != null, "the error");
+			f.Ui(() => All(box()).OfType<Button>().Single().PerformClick());
+			f.WaitFor(() => !f.Ui(() => Application.OpenForms.OfType<ChatForm>().Any(x => x.Text == "kim's room")), "the room to close");
+		}
+
+		[Fact]
 		public void UsersAreSortedIgnoringCaseAndEqualNamesKeepTheirOrder()
 		{
 			Join("bob", 10407);

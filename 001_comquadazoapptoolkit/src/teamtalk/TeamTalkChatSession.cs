@@ -455,11 +455,14 @@ namespace com.quadazo.apptoolkit.teamtalk {
 		
 		private void onLoginSuccess() {
 			mUserId = mClient.getMyUserID();
-			// Channel ids are only valid when greater than 0; a missing path throws instead of
-			// joining.
+			// Channel ids are only valid when greater than 0; a missing path is reported to the
+			// listeners as a join error instead of joining.
 			mChannelId = mClient.getChannelIDFromPath(mParameters.getChannelPath());
 			if (mChannelId <= 0) {
-				throw new java.lang.RuntimeException("can't find channel");
+				ClientErrorMsg errorMessage = new ClientErrorMsg();
+				errorMessage.szErrorMsg = "can't find channel";
+				onJoinError(errorMessage);
+				return;
 			}
 			
 			int commandId = mClient.doJoinChannelByID(mChannelId, mParameters.getChannelPassword());
