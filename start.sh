@@ -4,8 +4,12 @@
 set -u
 cd "$(dirname "$0")"
 ./build.sh || exit 1
-bash stubs/server/setup.sh && bash stubs/server/start.sh || exit 1
-trap "bash '$PWD/stubs/server/stop.sh'" EXIT
+bash stubs/server/setup.sh || exit 1
+# A second start (a second instance) uses the stand-in the first one started.
+if ! curl -s -o /dev/null http://127.0.0.1/; then
+	bash stubs/server/start.sh || exit 1
+	trap "bash '$PWD/stubs/server/stop.sh'" EXIT
+fi
 export ZENROLIO_APPDATA_DIR="${ZENROLIO_APPDATA_DIR:-$HOME/.zenrolio}" MONO_IOMAP=all
 mkdir -p "$ZENROLIO_APPDATA_DIR"
 export PATH="$PWD/stubs/browser:$PATH"

@@ -297,6 +297,7 @@ app.MapFallback("{**path}", async (HttpContext c) =>
 {
 	var u = UserOf(c.Request);
 	var k = c.Request.Host.Host + c.Request.Path;
+	if (k == "member.content.example/home.html" && u != null && users[u]!["home_detour"] is JsonObject d) return Json(d.DeepClone(), status: 403);
 	if (catalog.TryGetValue(k, out var e)) return Serve(c, e, u);
 	if (c.Request.Method == "POST" && catalog.Values.Any(l => Key((string?)(l["body"] as JsonObject)?["item_delete_url"] ?? "") == k))
 	{
