@@ -183,9 +183,7 @@ namespace Tests
 		{
 			var (_, heard) = Join("bob", 10404, "/Duplex/");
 			Companion("erin", 10404, "/Duplex/", true);
-			Func<Form> question = () => Application.OpenForms.Cast<Form>().SingleOrDefault(x => x.GetType().DeclaringType == typeof(MessageBox));
-			f.WaitFor(() => question() != null, "the headphones question");
-			f.Ui(() => All(question()).OfType<Button>().Single(b => b.Text.Contains("Yes")).PerformClick());
+			f.Reply("Yes");
 			var form = Room("erin");
 			Until(heard, "talking erin");
 			Assert.Empty(f.Ui(() => All(form).OfType<ChatTalkButton>()));
@@ -238,9 +236,7 @@ namespace Tests
 		public void RoomWhoseChannelPathIsUnknownReportsTheErrorAndCloses()
 		{
 			Companion("kim", 10409, "/Old/");
-			Func<Form> box = () => Application.OpenForms.Cast<Form>().SingleOrDefault(x => x.GetType().DeclaringType == typeof(MessageBox));
-			f.WaitFor(() => box() != null, "the error");
-			f.Ui(() => All(box()).OfType<Button>().Single().PerformClick());
+			Assert.Equal("can't find channel", f.Reply("OK"));
 			f.WaitFor(() => !f.Ui(() => Application.OpenForms.OfType<ChatForm>().Any(x => x.Text == "kim's room")), "the room to close");
 		}
 

@@ -124,6 +124,18 @@ namespace Tests
 			}
 			Assert.True(false, "timed out waiting for " + what);
 		}
+
+		/// <summary>Waits for a message box, answers it with the button and returns its text (Mono keeps it in a private field).</summary>
+		public string Reply(string button)
+		{
+			Func<Form> box = () => Application.OpenForms.Cast<Form>().SingleOrDefault(x => x.GetType().DeclaringType == typeof(MessageBox));
+			WaitFor(() => box() != null, "a message box");
+			return Ui(() => {
+				var form = box();
+				form.Controls.OfType<Button>().Single(b => b.Text.Contains(button)).PerformClick();
+				return (string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+			});
+		}
 	}
 
 	/// <summary>Program.Main runs once per process, so every test class that needs it shares this collection.</summary>
@@ -158,18 +170,6 @@ namespace Tests
 		static IEnumerable<Control> All(Control control)
 		{
 			return control.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(All(child)));
-		}
-
-		/// <summary>Waits for a message box, answers it with the button and returns its text (Mono keeps it in a private field).</summary>
-		string Reply(string button)
-		{
-			Func<Form> box = () => Application.OpenForms.Cast<Form>().SingleOrDefault(x => x.GetType().DeclaringType == typeof(MessageBox));
-			f.WaitFor(() => box() != null, "a message box");
-			return f.Ui(() => {
-				var form = box();
-				form.Controls.OfType<Button>().Single(b => b.Text.Contains(button)).PerformClick();
-				return (string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-			});
 		}
 
 		static void Select(ListForm form, int index)
@@ -309,7 +309,7 @@ namespace Tests
 			Assert.False(f.Ui(() => button.Enabled));
 			f.Ui(() => boxes[1].Text = "not-the-password");
 			f.Ui(button.PerformClick);
-			Assert.Equal("The username or password is incorrect.", Reply("OK"));
+			Assert.Equal("The username or password is incorrect.", f.Reply("OK"));
 			Assert.False(f.Ui(() => Program.ApiClient.isLoggedIn()));
 			f.Ui(login.Close);
 			f.Ui(form.Close);
@@ -361,7 +361,7 @@ namespace Tests
 		public void PresetKeyAddsToThePresetsListWhereDeleteRemovesIt()
 		{
 			var form = f.Open(f.Serve("keep", "Keep", "", "Keeper|keeper"));
-			var reply = Task.Run(() => Reply("OK"));
+			var reply = Task.Run(() => f.Reply("OK"));
 			f.Ui(() => {
 				Select(form, 0);
 				form.ProcessKey(Keys.Control | Keys.P);
@@ -397,7 +397,7 @@ namespace Tests
 		public void ClosingTheMainWindowAsksFirst()
 		{
 			var main = f.Ui(() => Program.MainForm);
-			var reply = Task.Run(() => Reply("No"));
+			var reply = Task.Run(() => f.Reply("No"));
 			f.Ui(main.Close);
 			Assert.Equal("Do you want to close Zenrolio now?", reply.Result);
 			Assert.Same(main, f.Ui(() => Program.MainForm));
