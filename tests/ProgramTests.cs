@@ -218,6 +218,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void LeftAndRightKeysMoveOneItemAcrossColumnsAndStopAtTheFirst()
+		{
+			var form = f.Open(f.Serve("columns", "Columns", "", Enumerable.Range(0, 100).Select(i => "Item " + i + "|x").ToArray()));
+			Func<Keys, int> press = key => f.Ui(() => {
+				var msg = Message.Create(List(form).Handle, 0x100, (IntPtr)(int)key, IntPtr.Zero);
+				List(form).PreProcessControlMessage(ref msg);
+				return List(form).SelectedIndices[0];
+			});
+			f.Ui(() => Select(form, 0));
+			Assert.Equal(new[] { 1, 0, 0 }, new[] { press(Keys.Right), press(Keys.Left), press(Keys.Left) });
+			f.Ui(form.Close);
+		}
+
+		[Fact]
 		public void SearchBoxSearchesTheChosenScope()
 		{
 			var url = f.Serve("s", "Catalog", ",\"keyword_search_url\":\"" + f.Root + "find\"", "Alpha|x", "Books|books|,\"type\":\"search\"");

@@ -616,6 +616,19 @@ class DownloadForm : Form {
 }
 
 class ListFormListView : ListView {
+	const int WM_KEYDOWN = 0x100;
+
+	public override bool PreProcessMessage(ref Message msg) {
+		// Mono's ListView moves Left and Right by a whole column before ProcessCmdKey runs, so they go there first.
+		if (Environment.OSVersion.Platform != PlatformID.Win32NT && msg.Msg == WM_KEYDOWN) {
+			Keys keyData = (Keys) msg.WParam.ToInt32() | ModifierKeys;
+			if ((keyData == Keys.Left || keyData == Keys.Right) && ProcessCmdKey(ref msg, keyData)) {
+				return true;
+			}
+		}
+		return base.PreProcessMessage(ref msg);
+	}
+
 	protected override bool ProcessCmdKey(ref Message msg, Keys keyData) {
 		// The form's key handling runs first; Left and Right move the selection one item at a time
 		// and are consumed even at the ends of the list.
