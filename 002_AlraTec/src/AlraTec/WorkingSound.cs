@@ -51,7 +51,16 @@ namespace AlraTec
 					{
 						player = new SoundPlayer(Properties.Resources.working);
 					}
-					player.PlayLooping();
+					// Mono's PlayLooping plays once, then loops on a pool thread whose own restart undoes a
+					// Stop that came first, so it spins for good; there a single play stands in for the loop.
+					if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+					{
+						player.PlayLooping();
+					}
+					else
+					{
+						player.Play();
+					}
 				}
 			}
 		}
