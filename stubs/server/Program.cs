@@ -1,5 +1,7 @@
 // Stand-in of the content service: sign-in, settings, mail, content in every format the client parses, search,
 // presets, recently played, website history, playback positions, DRM documents and audio, from the JSON files beside it.
+// What it records (tokens, presets, history, positions, removed items, download authorizations, mail) it keeps in the
+// state file named by its second argument, written after each request that may change it and read at start.
 using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -15,7 +17,6 @@ JsonObject Load(string file) => JsonNode.Parse(File.ReadAllText(Path.Combine(dat
 string Key(string url) { var k = url.Contains("://") ? url[(url.IndexOf("://") + 3)..] : url; return k.Split('?')[0]; }
 
 var users = Load("users.json");
-var mail = Load("mail.json");
 var catalog = Load("catalog.json").ToDictionary(e => Key(e.Key), e => e.Value!.AsObject());
 var items = new Dictionary<string, JsonObject>();
 var played = new Dictionary<string, JsonObject>();
@@ -32,12 +33,11 @@ foreach (var (k, e) in catalog)
 }
 
 var gate = new object();
-var tokens = new Dictionary<string, string>();
-var presets = new Dictionary<string, JsonArray>();
-var history = new Dictionary<string, JsonArray>();
-var positions = new Dictionary<string, (string Body, DateTime At)>();
-var removed = new HashSet<string>();
-var grants = new Dictionary<string, string>();
+var stateFile = args.ElementAtOrDefault(1);
+var fields = new JsonSerializerOptions { IncludeFields = true };
+var (tokens, presets, history, positions, removed, grants, mail) = File.Exists(stateFile)
+	? JsonSerializer.Deserialize<State>(File.ReadAllText(stateFile), fields)!
+	: new State(new(), new(), new(), new(), new(), new(), Load("mail.json"));
 
 string? UserOf(HttpRequest r) { var a = r.Headers.Authorization.ToString(); lock (gate) return a.StartsWith("Bearer ") && tokens.TryGetValue(a[7..], out var u) ? u : null; }
 IResult Text(string body, string type, int status = 200) => Results.Text(body, type, Encoding.UTF8, status);
@@ -115,6 +115,8 @@ var app = builder.Build();
 app.Use(async (c, next) =>
 {
 	await next();
+	if (stateFile != null && c.Request.Method != "GET")
+		lock (gate) File.WriteAllText(stateFile, JsonSerializer.Serialize(new State(tokens, presets, history, positions, removed, grants, mail), fields));
 	Console.WriteLine($"{c.Request.Method} {c.Request.GetDisplayUrl()} {c.Response.StatusCode}");
 });
 
@@ -314,3 +316,6 @@ app.MapFallback("{**path}", async (HttpContext c) =>
 
 Console.WriteLine("Content service stand-in listening on 127.0.0.1:80 and :443");
 app.Run();
+
+record State(Dictionary<string, string> Tokens, Dictionary<string, JsonArray> Presets, Dictionary<string, JsonArray> History,
+	Dictionary<string, (string Body, DateTime At)> Positions, HashSet<string> Removed, Dictionary<string, string> Grants, JsonObject Mail);
