@@ -305,6 +305,31 @@ namespace Tests
 		}
 
 		[Fact]
+		public void CtrlSpaceLetGoCtrlFirstTogglesOnceAndSpaceAloneClicksTheFocusedButton()
+		{
+			f.Pages["c2.mp3"] = new string(' ', 64000);
+			var form = f.Open(f.Serve("tape", "Tape", "", "Side A|c2|,\"recording_url\":\"" + f.Root + "c2.mp3\""));
+			f.Ui(() => form.ProcessKey(Keys.Return));
+			f.WaitFor(() => Program.PlayerForm != null && Program.PlayerForm.Text == "Side A", "the player");
+			var player = f.Ui(() => Program.PlayerForm);
+			var play = f.Ui(() => All(player).OfType<PlayerButton>().Single(b => b.Focused).Handle);
+			// The framework hands the Ctrl+Space key-down to the focused button's ProcessCmdKey; Space is let go last.
+			f.Ui(() => {
+				var down = Message.Create(play, 0x100, (IntPtr)Keys.Space, IntPtr.Zero);
+				return typeof(Control).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Control.FromHandle(play), new object[] { down, Keys.Control | Keys.Space });
+			});
+			User32.PostMessage(play, 0x101, (int)Keys.Space, 0);
+			f.WaitFor(() => player.CanPause, "playback");
+			Thread.Sleep(500);
+			Assert.True(f.Ui(() => player.CanPause));
+			User32.PostMessage(play, 0x100, (int)Keys.Space, 0);
+			User32.PostMessage(play, 0x101, (int)Keys.Space, 0);
+			f.WaitFor(() => !player.CanPause, "the pause");
+			f.Ui(player.Close);
+			f.Ui(form.Close);
+		}
+
+		[Fact]
 		public void LoginDialogWaitsForBothBoxesAndShowsTheServicesRefusal()
 		{
 			f.Errors["locked"] = "Please sign in.";

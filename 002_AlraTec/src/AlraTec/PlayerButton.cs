@@ -7,6 +7,8 @@ namespace AlraTec
     /// </summary>
     sealed class PlayerButton : Button
     {
+        bool spaceDown;
+
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
             var parent = Parent;
@@ -24,6 +26,26 @@ namespace AlraTec
             }
             // Keys PlayerForm does not handle go to normal button processing.
             return base.ProcessCmdKey(ref msg, keyData);
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            spaceDown |= e.KeyData == Keys.Space;
+            base.OnKeyDown(e);
+        }
+
+        protected override void OnKeyUp(KeyEventArgs e)
+        {
+            // Mono clicks on any bare Space key-up; only one after this button's own Space key-down is a click.
+            if(e.KeyData == Keys.Space)
+            {
+                if(!spaceDown)
+                {
+                    return;
+                }
+                spaceDown = false;
+            }
+            base.OnKeyUp(e);
         }
     }
 }
