@@ -16,6 +16,8 @@ namespace Tests
 		{
 			readonly List<java.lang.Runnable> due = new List<java.lang.Runnable>();
 
+			public int Pending { get { return due.Count; } }
+
 			public Cancelable callAfterDelay(int delayMs, java.lang.Runnable r)
 			{
 				due.Add(r);
@@ -41,6 +43,7 @@ namespace Tests
 		class Recorder : ChatSession.Listener
 		{
 			public readonly List<string> Events = new List<string>();
+			public System.Action OnText = () => { };
 			public void onError(string message) { Events.Add("error " + message); }
 			public void onOpen() { Events.Add("open"); }
 			public void onUserJoin(ChatSession.User u) { Events.Add("join " + u.getDisplayName()); }
@@ -48,7 +51,7 @@ namespace Tests
 			public void onUserUpdate(ChatSession.User u) { }
 			public void onUserStartTalking(ChatSession.User u) { Events.Add("talking " + u.getDisplayName()); }
 			public void onUserStopTalking(ChatSession.User u) { Events.Add("quiet " + u.getDisplayName()); }
-			public void onTextMessageFromRoom(ChatSession.TextMessage m) { Events.Add(m.getSender().getDisplayName() + ": " + m.getMessage()); }
+			public void onTextMessageFromRoom(ChatSession.TextMessage m) { Events.Add(m.getSender().getDisplayName() + ": " + m.getMessage()); OnText(); }
 		}
 
 		readonly Scheduler scheduler = new Scheduler();
@@ -80,6 +83,29 @@ namespace Tests
 			Assert.Equal(new[] { "open", "Ann: hello", "talking Ann" }, bobEvents.Events);
 			ann.Dispose();
 			bob.Dispose();
+		}
+
+		[Fact]
+		public void TextFromASenderWhoHasLeftIsSkippedAndTheLeaveStillArrives()
+		{
+			var (ann, annEvents) = Open("Ann", 10335, "/Chat/", "");
+			var (bob, _) = Open("Bob", 10335, "/Chat/", "");
+			bob.sendTextMessageToRoom("bye");
+			bob.Dispose();
+			scheduler.RunDue();
+			Assert.Equal(new[] { "open", "join Bob", "leave Bob" }, annEvents.Events);
+			ann.Dispose();
+		}
+
+		[Fact]
+		public void ClosingFromAListenerStopsThePolling()
+		{
+			var (ann, annEvents) = Open("Ann", 10336, "/Chat/", "");
+			annEvents.OnText = ann.Dispose;
+			ann.sendTextMessageToRoom("bye");
+			scheduler.RunDue();
+			Assert.Equal(new[] { "open", "Ann: bye" }, annEvents.Events);
+			Assert.Equal(0, scheduler.Pending);
 		}
 
 		[Fact]

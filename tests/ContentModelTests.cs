@@ -104,6 +104,8 @@ namespace Tests
 			var related = playlist.getRelatedLinks().Cast<Link>().Select(l => l.getName() + "=" + l.getUrl()).ToArray();
 			Assert.Equal(new[] { "Phone: 555=tel:555", "Email: a@b.example=mailto:a@b.example", "Web site=https://site.example",
 				"Show notes=https://secure.example/page", "Search for a trailer on S=https://t.example" }, related);
+			// PLS text without its "[playlist]" header gives an empty playlist.
+			Assert.Equal(0, Playlist.fromPls("File1=https://audio.content.example/1.mp3", null).getNumberOfItems());
 		}
 
 		[Fact]
@@ -117,6 +119,13 @@ namespace Tests
 			Assert.True(store.has(item));
 			store.remove(item);
 			Assert.False(new FilesystemPresetStore(path).has(new Link("", "https://secure.example/p/1")));
+
+			// A file broken partway is kept aside, so adding a preset doesn't lose the ones after the break.
+			string broken = "{\"items\":[{\"name\":\"A\",\"url\":\"https://secure.example/a\"},{\"name\": oops},{\"name\":\"B\",\"url\":\"https://secure.example/b\"}]}";
+			File.WriteAllText(path, broken);
+			new FilesystemPresetStore(path).add(new Link("C", "https://secure.example/c"));
+			Assert.Equal(broken, File.ReadAllText(path + ".corrupt"));
+			Assert.True(new FilesystemPresetStore(path).has(new Link("", "https://secure.example/a")));
 		}
 
 		[Fact]
@@ -131,6 +140,11 @@ namespace Tests
 			var entry = (ItemPlaybackPositionStore.Entry)store.getAllEntries().iterator().next();
 			Assert.True(entry.isSynced());
 			Assert.Equal(FullLink, Json(entry.getLink()));
+
+			// The older layout keeps an entry without a link, which the next save writes too.
+			File.WriteAllText(path, "{\"https://secure.example/pos/0\":{\"position\":{\"position\":5000,\"duration\":9000}}}");
+			new FilesystemItemPlaybackPositionStore(path).put("https://secure.example/pos/1", position, ReadLink(FullLink), true);
+			Assert.Equal(5000, new FilesystemItemPlaybackPositionStore(path).get("https://secure.example/pos/0").getPosition());
 		}
 
 		sealed class QueueExecutor : java.util.concurrent.Executor
@@ -195,6 +209,7 @@ namespace Tests
 				Assert.Equal("resumed 30000/100000", recorder.Events.First());
 				Assert.Equal(new[] { "wrote 100000/100000", "completed" }, recorder.Events.Skip(recorder.Events.Count - 2));
 				string final = Path.Combine(dir, "a.mp3");
+				Assert.Throws<java.io.IOException>(() => recorder.File.moveToFinalUrl("file://" + Path.Combine(dir, "missing", "a.mp3")));
 				recorder.File.moveToFinalUrl("file://" + final);
 				Assert.Equal(content, File.ReadAllBytes(final));
 			}

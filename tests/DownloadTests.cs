@@ -268,12 +268,17 @@ namespace Tests
 			var started = new StartedDownloads();
 			Func<DownloadManager> start = () => new DownloadManager(new OAuthCapableApiClient(null, "", new BareFileAccessTokenStore(Path.Combine(dir, "auth.json")), "", null), started, new FilesystemDownloadIndex(Path.Combine(dir, "downloads.json"), dir), new FilesystemKeyExchangeStore(Path.Combine(dir, "userkey.kxo")), new FilesystemLinkListStore(dir), new FilesystemPdtbAuthorizationStore(dir), new FilesystemLinkSequenceStore(Path.Combine(dir, "pendingDownloads.json")), null);
 			var first = start();
-			foreach (var name in new[] { "c", "a", "b" })
+			foreach (var name in new[] { "c", "a", "b", "d" })
 				first.enqueue(Read("{\"name\":\"" + name + "\",\"url\":\"https://secure.example/" + name + "\",\"recording_url\":\"https://audio.content.example/" + name + ".mp3\"}"));
+			// A waiting download that is removed is gone from the file too.
+			first.remove(new Link("", "https://secure.example/d"));
 			var restarted = start();
 			Assert.Equal(new[] { "c", "a", "b" }, Names(restarted.getAllLinks()));
 			// Only the head runs, and after the restart it runs again.
 			Assert.Equal(new[] { "https://audio.content.example/c.mp3", "https://audio.content.example/c.mp3" }, started.Urls);
+			var pending = new FilesystemLinkSequenceStore(Path.Combine(dir, "pendingDownloads.json"));
+			pending.setLinks(pending.getLinks());
+			Assert.Equal(new[] { "c", "a", "b" }, Names(new FilesystemLinkSequenceStore(Path.Combine(dir, "pendingDownloads.json")).getLinks()));
 			Directory.Delete(dir, true);
 		}
 	}

@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using com.quadazo.apptoolkit.javaish.http.client;
 using com.quadazo.apptoolkit.javaish.util;
+using com.quadazo.apptoolkit.javaish.webapi;
 using com.quadazo.apptoolkit.shared.content;
 using com.quadazo.apptoolkit.shared.http.client;
 using com.quadazo.apptoolkit.shared.json.stream;
@@ -28,6 +29,7 @@ namespace Tests
 		string reply = "";
 		string received;
 		int hits;
+		readonly System.Collections.Generic.List<string> clients = new System.Collections.Generic.List<string>();
 
 		public HttpClientTests()
 		{
@@ -41,6 +43,7 @@ namespace Tests
 		{
 			received = c.Request.HttpMethod + " " + new StreamReader(c.Request.InputStream).ReadToEnd();
 			hits++;
+			clients.Add(c.Request.RemoteEndPoint.ToString());
 			c.Response.StatusCode = status;
 			c.Response.ContentType = contentType;
 			byte[] body = Encoding.UTF8.GetBytes(reply);
@@ -103,6 +106,56 @@ namespace Tests
 			Assert.Equal("Wrong password", Assert.IsType<ApiError>(LogIn().Error).getMessage());
 			reply = "{\"error\":\"Moved\",\"detour_title\":\"New home\",\"detour_url\":\"https://example.invalid/new\"}";
 			Assert.Equal("https://example.invalid/new", Assert.IsType<Detour>(LogIn().Error).getDetourUrl());
+		}
+
+		/// <summary>A PATCH that carries a form body.</summary>
+		sealed class Patch : VoidRequest
+		{
+			public Patch(string url, Sink sink) : base(7, url, sink, sink) { }
+			public override byte[] getBodyBytes() { return Encoding.UTF8.GetBytes("name=new"); }
+		}
+
+		[Fact]
+		public void PatchSendsItsBodyAndEachReplyFreesTheConnectionForTheNext()
+		{
+			var delivery = new Loop();
+			var client = new JavaishHttpClient(new ThreadPerTaskExecutor(), delivery);
+			var sink = new Sink();
+			client.performRequest(new Patch(url, sink), null);
+			delivery.RunNext();
+			Assert.Equal("PATCH name=new", received);
+			client.performRequest(new StringRequest(0, url, sink, sink), null);
+			delivery.RunNext();
+			Assert.Null(sink.Error);
+			Assert.Equal(clients[0], clients[1]);
+		}
+
+		/// <summary>Sends every request, whatever its host, to the test's own server.</summary>
+		sealed class ToLocal : HttpURLConnectionFactory
+		{
+			readonly string local;
+			public ToLocal(string local) { this.local = local; }
+			public java.net.HttpURLConnection openConnection(java.net.URL url)
+			{
+				return (java.net.HttpURLConnection)new java.net.URL(local + new Uri(url.ToString()).AbsolutePath.TrimStart('/')).openConnection();
+			}
+		}
+
+		[Fact]
+		public void CookieSessionWhoseStoredTokenIsRefusedLogsOut()
+		{
+			var tokens = new BareFileAccessTokenStore(Path.GetTempFileName());
+			tokens.put("expired-token");
+			var delivery = new Loop();
+			var client = new CookieSessionApiClient(new JavaishHttpClient(new ThreadPerTaskExecutor(), delivery, new ToLocal(url)), "Zenrolio-Windows/1.0 Windows", tokens, "desk", "1.0", new java.util.ArrayList(), "device-1", new byte[] { 1, 2, 3 });
+			reply = "{\"error\":\"Your session has expired.\"}";
+			var sink = new Sink();
+			client.performRequest(new StringRequest(0, url, sink, sink));
+			// Client auth, token login and the request itself; a logout follows the refused token.
+			for (int i = 0; i < 3; i++)
+				delivery.RunNext();
+			Assert.False(client.isLoggedIn());
+			Assert.False(tokens.exists());
 		}
 
 		[Fact]

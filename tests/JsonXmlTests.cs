@@ -26,6 +26,16 @@ namespace Tests
 			Assert.Equal("http://a.example/p\n1", first.getPdtbAuthorizationUrl());
 			Assert.Equal("http://a.example/é", first.getEncryptedFileUrl());
 			Assert.Equal("http://a.example/e2", list.get("http://a.example/2").getEncryptedFileUrl());
+
+			var urls = new java.util.ArrayList();
+			urls.add("http://a.example/1");
+			text = new java.lang.StringBuilder();
+			writer = new DefaultJsonWriter(text);
+			new DownloadAuthorizationSet("user-1", urls).writeJson(writer);
+			writer.close();
+			var set = DownloadAuthorizationSet.fromJson(new NonBufferedJsonReader(text.toString()));
+			Assert.Equal("user-1", set.getUserKeyName());
+			Assert.True(set.hasUrl("http://a.example/1"));
 		}
 
 		[Fact]
@@ -56,7 +66,7 @@ namespace Tests
 		[Fact]
 		public void KeyExchangeTakesKeyNamesAndCipherValueByNamespace()
 		{
-			var xml = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<KeyExchange xmlns=\"http://www.daisy.org/DRM/2005/KeyExchange\" xmlns:ds=\"http://www.w3.org/2000/09/xmldsig#\" xmlns:enc=\"http://www.w3.org/2000/09/xmldenc#\">\n"
+			var xml = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<KeyExchange xmlns=\"http://www.daisy.org/DRM/2005/KeyExchange\" xmlns:ds=\"http://www.w3.org/2000/09/xmldsig#\" xmlns:enc=\"http://www.w3.org/2001/04/xmlenc#\">\n"
 				+ " <KeyName>decoy</KeyName>\n <ds:KeyInfo><ds:KeyName>device-1</ds:KeyName></ds:KeyInfo>\n"
 				+ " <KeyPair><ds:KeyInfo><ds:KeyName>user-1</ds:KeyName></ds:KeyInfo><enc:CipherData><enc:CipherValue>AQID</enc:CipherValue></enc:CipherData></KeyPair>\n</KeyExchange>";
 			var exchange = KeyExchange.fromXml(new StringReader(xml));

@@ -2,6 +2,7 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using com.quadazo.apptoolkit.javaish.media;
+using com.quadazo.apptoolkit.shared.content;
 using com.quadazo.apptoolkit.shared.media;
 using Xunit;
 
@@ -73,6 +74,17 @@ namespace Tests
 		public void RefusesProtectedItemWithoutContentKey()
 		{
 			Assert.Equal("error 1", Play(Url + "book.mp3#pdtb-content-id=unlicensed"));
+
+			// The playlist player left without a media player by that error can still have the item removed.
+			var items = new java.util.ArrayList();
+			items.add(new PlaylistItem(Url + "book.mp3#pdtb-content-id=unlicensed", false, "https://member.content.example/content/api/positions/books/1001/"));
+			var player = new HighLevelPlayer.Factory(null, null, null, null, new ZenrolioPlayMediaPlayerFactory(new Inline()), null, null).newPlayer(new Playlist(null, items, false, null, null));
+			player.startPlaybackAtPlaylistPosition(0);
+			for (int i = 0; i < 100 && player.getErrorMessage() == null; i++)
+				Thread.Sleep(50);
+			Assert.Equal("Zenrolio was unable to play this content.", player.getErrorMessage());
+			player.removePlaylistItem(0);
+			Assert.Equal(-1, player.getPlaylistPosition());
 		}
 	}
 }

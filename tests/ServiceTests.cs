@@ -57,6 +57,13 @@ namespace Tests
 			}
 		}
 
+		/// <summary>A listener for one mail check that removes itself when called.</summary>
+		sealed class OneCheck : MailChecker.OnCompletionListener
+		{
+			public int Calls;
+			public void onCompletion(MailChecker checker) { Calls++; checker.removeOnCompletionListener(this); }
+		}
+
 		sealed class Sink : Response.Listener, Response.ErrorListener, PresetManager.CheckCallback, MailChecker.Callback
 		{
 			public readonly BlockingCollection<object> Results = new BlockingCollection<object>();
@@ -123,7 +130,14 @@ namespace Tests
 			Assert.Equal("home", ((Link)sampler.getItems().get(0)).getType());
 			Assert.IsType<ContentLoader.LoginRequest>(Load(Api + "music/"));
 			LogIn();
-			Assert.Equal(true, Next(s => new MailChecker(apiClient).check(s)));
+			var checker = new MailChecker(apiClient);
+			var first = new OneCheck();
+			var second = new OneCheck();
+			checker.addOnCompletionListener(first);
+			checker.addOnCompletionListener(second);
+			Assert.Equal(true, Next(s => checker.check(s)));
+			Assert.IsType<bool>(Next(s => checker.check(s)));
+			Assert.Equal(new[] { 1, 1 }, new[] { first.Calls, second.Calls });
 			var home = (LinkList)Next(s => contentLoader.loadContent(contentLoader.getEntryPointLink(), s, s));
 			Assert.Equal("home", home.getType());
 			Assert.Contains("Music Library", Names(home));

@@ -244,7 +244,7 @@ app.MapPost("/content/api/user_key/", async (HttpRequest r) =>
 {
 	if (UserOf(r) is not string u) return Forbidden();
 	var device = (await r.ReadFormAsync())["device_key"].ToString();
-	return Text("<?xml version=\"1.0\" encoding=\"utf-8\"?><KeyExchange xmlns=\"http://www.daisy.org/DRM/2005/KeyExchange\" xmlns:ds=\"http://www.w3.org/2000/09/xmldsig#\" xmlns:xenc=\"http://www.w3.org/2000/09/xmldenc#\"><KeyPair>"
+	return Text("<?xml version=\"1.0\" encoding=\"utf-8\"?><KeyExchange xmlns=\"http://www.daisy.org/DRM/2005/KeyExchange\" xmlns:ds=\"http://www.w3.org/2000/09/xmldsig#\" xmlns:xenc=\"http://www.w3.org/2001/04/xmlenc#\"><KeyPair>"
 		+ $"<ds:KeyInfo><ds:KeyName>{WebUtility.HtmlEncode(device)}</ds:KeyName></ds:KeyInfo><ds:KeyInfo><ds:KeyName>{KeyName(u)}</ds:KeyName></ds:KeyInfo>"
 		+ $"<xenc:EncryptedKey><xenc:CipherData><xenc:CipherValue>{Secret($"user {u} {device}")}</xenc:CipherValue></xenc:CipherData></xenc:EncryptedKey></KeyPair></KeyExchange>", "application/x-pdtbkxo+xml");
 }).RequireHost("secure.content-library.example");

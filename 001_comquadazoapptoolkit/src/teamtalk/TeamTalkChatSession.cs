@@ -298,11 +298,15 @@ namespace com.quadazo.apptoolkit.teamtalk {
 		}
 
 		public void onCmdUserTextMessage(dk.bearware.TextMessage ttTextMessage) {
-			// Creating the adapter looks up the sender and throws if the sender is unknown. That
-			// happens for every message type, not only the room messages forwarded below.
-			TextMessageAdapter textMessageAdapter = new TextMessageAdapter(mClient, ttTextMessage);
-			
 			if (ttTextMessage.nMsgType == 2) {
+				// Creating the adapter looks up the sender and throws if the sender is unknown, e.g.
+				// already logged out; such a message is skipped so poll() goes on.
+				TextMessageAdapter textMessageAdapter;
+				try {
+					textMessageAdapter = new TextMessageAdapter(mClient, ttTextMessage);
+				} catch (java.lang.RuntimeException) {
+					return;
+				}
 				java.util.Iterator iterator = mListeners.iterator();
 				while (iterator.hasNext()) {
 					ChatSession.Listener listener = (ChatSession.Listener)iterator.next();
@@ -422,10 +426,12 @@ namespace com.quadazo.apptoolkit.teamtalk {
 		
 		/// <summary>
 		/// Clears mOpen and cancels both timers before removing listeners and closing the client,
-		/// so no poll or reconnect runs against the closed client.
+		/// so no poll or reconnect runs against the closed client; mClosed stops a running poll
+		/// from scheduling the next one.
 		/// </summary>
 		public void close() {
 			mOpen = false;
+			mClosed = true;
 			
 			cancelReconnect();
 			cancelPoll();
@@ -534,13 +540,15 @@ namespace com.quadazo.apptoolkit.teamtalk {
 		}
 		
 		/// <summary>
-		/// Handles every queued event without waiting (timeout 0), then schedules the next pass in
-		/// 100 ms.
+		/// Handles every queued event without waiting (timeout 0), then, unless a listener closed
+		/// the session meanwhile, schedules the next pass in 100 ms.
 		/// </summary>
 		private void poll() {
 			while (mEventHandler.processEvent(mClient, 0)) {
 			}
-			schedulePoll();
+			if (!mClosed) {
+				schedulePoll();
+			}
 		}
 		
 		private void cancelPoll() {
@@ -987,6 +995,7 @@ namespace com.quadazo.apptoolkit.teamtalk {
 		private readonly ArrayList mListeners = new ArrayList();
 		private bool mIOSVolumeWorkAround = false;
 		private bool mOpen = false;
+		private bool mClosed = false;
 		private readonly Parameters mParameters;
 		private readonly HashMap mPendingCommands = new HashMap();
 		private Cancelable mPollCancelable = null;

@@ -105,11 +105,13 @@ namespace com.quadazo.apptoolkit.javaish.content
             this.mAudioDirectoryPath = audioDirectoryPath;
             // The inner handler swallows IOException. A JsonDeserializationException reaching the
             // outer handler marks the index corrupt, and items parsed before it stay in the map.
+            // The file is closed on every path.
+            FileInputStream fileInputStream = null;
             try
             {
                 try
                 {
-                    FileInputStream fileInputStream = new FileInputStream(
+                    fileInputStream = new FileInputStream(
                         this.mIndexPath);
                     DefaultJsonReader jsonReader = new DefaultJsonReader(new JavaishToSharedReaderAdapter(new InputStreamReader(new BufferedInputStream(fileInputStream), "UTF-8")));
                     jsonReader.beginObject();
@@ -144,6 +146,13 @@ namespace com.quadazo.apptoolkit.javaish.content
             catch (JsonDeserializationException)
             {
                 this.mCorrupt = true;
+            }
+            finally
+            {
+                if (fileInputStream != null)
+                {
+                    fileInputStream.close();
+                }
             }
         }
 

@@ -206,18 +206,23 @@ namespace com.quadazo.apptoolkit.javaish.content
             }
 
             /// <summary>
-            /// Writes position and link unconditionally, so an entry with a null position or link
-            /// cannot be saved.
+            /// A null position or link is left out, as fromJson reads a missing field back as null.
             /// </summary>
             public void writeJson(com.quadazo.apptoolkit.shared.json.stream.JsonWriter jsonWriter)
             {
                 jsonWriter.beginObject();
             jsonWriter.name("url");
             jsonWriter.value(mUrl);
+            if (mPosition != null)
+            {
             jsonWriter.name("position");
             mPosition.writeJson(jsonWriter);
+            }
+            if (mLink != null)
+            {
             jsonWriter.name("link");
             mLink.writeJson(jsonWriter);
+            }
             jsonWriter.name("synced");
             jsonWriter.value(mSynced);
             jsonWriter.endObject();

@@ -58,9 +58,10 @@ namespace com.quadazo.apptoolkit.javaish.content
         {
             mLinks = new java.util.ArrayList();
             mPath = path;
+            global::java.io.FileInputStream fis = null;
             try
             {
-                global::java.io.FileInputStream fis = new java.io.FileInputStream(mPath);
+                fis = new java.io.FileInputStream(mPath);
                 if (fis!=null)
                 {
                     com.quadazo.apptoolkit.shared.json.stream.JsonReader jsonReader = new com.quadazo.apptoolkit.shared.json.stream.DefaultJsonReader(new com.quadazo.apptoolkit.javaish.io.JavaishToSharedReaderAdapter(new java.io.InputStreamReader((java.io.InputStream) (new java.io.BufferedInputStream((java.io.InputStream) fis)), "UTF-8")));
@@ -113,12 +114,20 @@ namespace com.quadazo.apptoolkit.javaish.content
             catch (com.quadazo.apptoolkit.shared.json.exception.JsonDeserializationException)
             {
             }
+            finally
+            {
+                if (fis != null)
+                {
+                    fis.close();
+                }
+            }
         }
         #endregion
 
         #region 
         /// <summary>
-        /// Returns the live list, so it changes under a caller that holds it across setLinks.
+        /// Returns the current list; setLinks puts a new list in its place, so a caller holding
+        /// this one across setLinks keeps the old sequence.
         /// </summary>
         public java.lang.Iterable getLinks()
         {
@@ -130,9 +139,9 @@ namespace com.quadazo.apptoolkit.javaish.content
         /// </summary>
         public void setLinks(java.lang.Iterable links)
         {
-                // Clearing first means passing getLinks() itself would leave the list empty, since
-                // the source is the same list.
-                mLinks.clear();
+                // A new list is filled, so passing getLinks() itself copies it rather than
+                // clearing it first.
+                mLinks = new java.util.ArrayList();
                 for (java.util.Iterator i = links.iterator(); i.hasNext();
                 )
                 {

@@ -40,11 +40,12 @@ namespace com.quadazo.apptoolkit.javaish.content
 
         private void save()
         {
+            java.io.OutputStreamWriter writer = null;
             try
             {
                 // FileOutputStream truncates the existing file, so an exception partway through
                 // leaves a partial file on disk.
-                java.io.OutputStreamWriter writer = new java.io.OutputStreamWriter(new java.io.BufferedOutputStream(new java.io.FileOutputStream(this.mPath)), "UTF-8");
+                writer = new java.io.OutputStreamWriter(new java.io.BufferedOutputStream(new java.io.FileOutputStream(this.mPath)), "UTF-8");
                 com.quadazo.apptoolkit.shared.json.stream.DefaultJsonWriter jsonWriter = new com.quadazo.apptoolkit.shared.json.stream.DefaultJsonWriter(writer);
                 ((com.quadazo.apptoolkit.shared.json.stream.JsonWriter)jsonWriter).beginObject();
                 ((com.quadazo.apptoolkit.shared.json.stream.JsonWriter)jsonWriter).name("items");
@@ -69,6 +70,14 @@ namespace com.quadazo.apptoolkit.javaish.content
                 // map has already changed.
                 throw new global::java.lang.RuntimeException(ex);
             }
+            finally
+            {
+                // Closes the file on a failure too; closing it again after success does nothing.
+                if (writer != null)
+                {
+                    writer.close();
+                }
+            }
         }
 
         public FilesystemPresetStore(string path) : base()
@@ -77,7 +86,8 @@ namespace com.quadazo.apptoolkit.javaish.content
             this.mPath = path;
 
             // A missing or unreadable file leaves the store empty, and so does malformed JSON,
-            // keeping any links read before the failure.
+            // keeping any links read before the failure; that file is moved aside to path +
+            // ".corrupt", so the next save doesn't overwrite the links after the broken point.
             try
             {
                 try
@@ -130,6 +140,7 @@ namespace com.quadazo.apptoolkit.javaish.content
             }
             catch (JsonDeserializationException)
             {
+                new java.io.File(this.mPath).renameTo(new java.io.File(this.mPath + ".corrupt"));
             }
         }
 

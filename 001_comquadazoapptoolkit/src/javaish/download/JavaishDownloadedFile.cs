@@ -20,7 +20,7 @@ namespace com.quadazo.apptoolkit.javaish.download
 
         /// <summary>
         /// Moves the temporary file to the local path in a file: URL, and throws for any other
-        /// scheme.
+        /// scheme, and an IOException when the move fails.
         /// </summary>
         public void moveToFinalUrl(string finalUrl)
         {
@@ -40,9 +40,10 @@ namespace com.quadazo.apptoolkit.javaish.download
                 finalFile = new global::java.io.File(finalUrl.Substring(5));
             }
 
-            // The result of renameTo is ignored, so a failed move gives no error and leaves the
-            // temporary file in place.
-            this.mTemporaryFile.renameTo(finalFile);
+            if (!this.mTemporaryFile.renameTo(finalFile))
+            {
+                throw new global::java.io.IOException("couldn't move the download to " + finalFile.getAbsolutePath());
+            }
         }
     }
 }

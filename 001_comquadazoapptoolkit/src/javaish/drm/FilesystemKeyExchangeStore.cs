@@ -80,9 +80,10 @@ namespace com.quadazo.apptoolkit.javaish.drm
 			// IO and XML parse failures both surface as unchecked RuntimeException, so callers see
 			// no checked exceptions.
 			KeyExchange result;
+			FileInputStream fileInputStream = null;
 			try
 			{
-				FileInputStream fileInputStream = new FileInputStream(this.mPath);
+				fileInputStream = new FileInputStream(this.mPath);
 				InputStreamReader inputStreamReader = new InputStreamReader(new BufferedInputStream(fileInputStream), "UTF-8");
 				KeyExchange keyExchange = KeyExchange.fromXml(new JavaishToSharedReaderAdapter(inputStreamReader));
 				inputStreamReader.close();
@@ -95,6 +96,13 @@ namespace com.quadazo.apptoolkit.javaish.drm
 			catch (XmlPullParserException e2)
 			{
 				throw new RuntimeException(e2);
+			}
+			finally
+			{
+				if (fileInputStream != null)
+				{
+					fileInputStream.close();
+				}
 			}
 			return result;
 		}

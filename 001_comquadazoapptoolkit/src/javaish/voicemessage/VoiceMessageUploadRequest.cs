@@ -10,9 +10,10 @@ namespace com.quadazo.apptoolkit.javaish.voicemessage
         /// </summary>
         private static java.util.HashMap getFiles(string filePath, string externalFileName, string contentType)
         {
+            java.io.FileInputStream fis = null;
             try
             {
-                java.io.FileInputStream fis = new java.io.FileInputStream(filePath);
+                fis = new java.io.FileInputStream(filePath);
                 java.io.ByteArrayOutputStream bos = new java.io.ByteArrayOutputStream();
                 byte[] buffer = new byte[65536];
                 while (true)
@@ -26,8 +27,7 @@ namespace com.quadazo.apptoolkit.javaish.voicemessage
                     else
                     {
                         byte[] data = bos.toByteArray();
-                        // The stream is closed only on the success path; a read failure throws
-                        // before this line.
+                        // A read failure closes the stream in the finally block below instead.
                         fis.close();
                         com.quadazo.apptoolkit.shared.webapi.MimePostRequest.FilePart fp = new com.quadazo.apptoolkit.shared.webapi.MimePostRequest.FilePart(externalFileName, contentType, data);
                         java.util.HashMap files = new java.util.HashMap();
@@ -42,6 +42,13 @@ namespace com.quadazo.apptoolkit.javaish.voicemessage
                 // Runs inside the base constructor call, so a missing or unreadable file makes
                 // construction itself throw RuntimeException.
                 throw new java.lang.RuntimeException(x);
+            }
+            finally
+            {
+                if (fis != null)
+                {
+                    fis.close();
+                }
             }
         }
 

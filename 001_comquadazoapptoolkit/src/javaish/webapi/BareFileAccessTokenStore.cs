@@ -57,9 +57,10 @@ namespace com.quadazo.apptoolkit.javaish.webapi
         public BareFileAccessTokenStore(string path)
         {
             this.mPath = path;
+            java.io.FileInputStream fileInputStream = null;
             try
             {
-                java.io.FileInputStream fileInputStream = new java.io.FileInputStream(this.mPath);
+                fileInputStream = new java.io.FileInputStream(this.mPath);
                 byte[] bytes = readAll(fileInputStream);
                 fileInputStream.close();
                 this.mAccessToken = java.lang.String.instancehelper_trim(java.lang.String.newhelper(bytes));
@@ -74,6 +75,10 @@ namespace com.quadazo.apptoolkit.javaish.webapi
             {
                 // A missing or unreadable file starts the store empty without error.
                 this.mAccessToken = null;
+                if (fileInputStream != null)
+                {
+                    fileInputStream.close();
+                }
             }
         }
 

@@ -70,9 +70,9 @@ namespace com.quadazo.apptoolkit.shared.content
 		}
 
 		/// <summary>
-		/// Reads the object written by writeJson and fails with IllegalArgumentException when
-		/// "url", the authorization URL or "encrypted_file_url" is missing. Unknown keys are
-		/// skipped.
+		/// Reads the object written by writeJson and fails with JsonDeserializationException when
+		/// "url", the authorization URL or "encrypted_file_url" is missing, as for other malformed
+		/// JSON. Unknown keys are skipped.
 		/// </summary>
 		public static DownloadAuthorization fromJson(JsonReader @in)
 		{
@@ -117,7 +117,7 @@ namespace com.quadazo.apptoolkit.shared.content
 			@in.endObject();
 			if (url == null || pdtbAuthorizationUrl == null || encryptedFileUrl == null)
 			{
-				throw new java.lang.IllegalArgumentException();
+				throw new com.quadazo.apptoolkit.shared.json.exception.JsonDeserializationException();
 			}
 			return new DownloadAuthorization(url, pdtbAuthorizationUrl, encryptedFileUrl, expiration);
 		}

@@ -67,8 +67,8 @@ namespace com.quadazo.apptoolkit.shared.content
 		}
 
 		/// <summary>
-		/// The key is read from "user_key_name" and unknown keys are skipped. Missing fields give a
-		/// null key and an empty URL list.
+		/// The key is read from "user_key", as writeJson writes it, and unknown keys are skipped.
+		/// Missing fields give a null key and an empty URL list.
 		/// </summary>
 		public static DownloadAuthorizationSet fromJson(JsonReader @in)
 		{
@@ -82,7 +82,7 @@ namespace com.quadazo.apptoolkit.shared.content
 					break;
 				}
 				string text = @in.nextName();
-				if (String.instancehelper_equals(text, "user_key_name"))
+				if (String.instancehelper_equals(text, "user_key"))
 				{
 					userKeyName = @in.nextString();
 				}

@@ -158,12 +158,13 @@ namespace com.quadazo.apptoolkit.shared.content
 				com.quadazo.apptoolkit.shared.content.RecordingDownload recordingDownload = (com.quadazo.apptoolkit.shared.content.RecordingDownload)mQueue.get(i);
 				if (recordingDownload.getLink().getUrl().Equals(link.getUrl()))
 				{
-					// Only the head of the queue is running. A waiting entry is simply dropped and
-					// cleanup continues below; the running one is canceled, and this call removes
-					// nothing else.
+					// Only the head of the queue is running. A waiting entry is dropped, also from the
+					// pending store, and cleanup continues below; the running one is canceled, and
+					// this call removes nothing else.
 					if (i != 0)
 					{
 						mQueue.remove(i);
+						savePending();
 						break;
 					}
 					recordingDownload.cancel();
@@ -495,8 +496,16 @@ namespace com.quadazo.apptoolkit.shared.content
 				return;
 			}
 			// The file is moved to the index's audio location before finish(), so it is in place
-			// when listeners hear of completion.
-			file.moveToFinalUrl(mIndex.getAudioFileUrl(downloadByTask.getLink()));
+			// when listeners hear of completion; a failed move fails the download.
+			try
+			{
+				file.moveToFinalUrl(mIndex.getAudioFileUrl(downloadByTask.getLink()));
+			}
+			catch (java.io.IOException e)
+			{
+				downloadByTask.onError(e);
+				return;
+			}
 			downloadByTask.finish();
 		}
 

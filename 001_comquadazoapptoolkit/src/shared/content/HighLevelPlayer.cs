@@ -1541,9 +1541,12 @@ namespace com.quadazo.apptoolkit.shared.content
 		{
 			if (mPlaylistPosition == position)
 			{
-				// The position is saved before stopPlayback. stopPlayback saves again if the
-				// player is prepared.
-				sendPosition();
+				// A prepared player's position is saved before stopPlayback, which saves it
+				// again; one still loading or failed has no position to save.
+				if (mPlayer != null && mPlayerPrepared)
+				{
+					sendPosition();
+				}
 				stopPlayback();
 				mExtendedPausePlaylistPosition = -1;
 				mExtendedPauseItemPosition = -1;

@@ -363,8 +363,8 @@ namespace com.quadazo.apptoolkit.shared.content
             @in.endObject();
             // This runs after the whole object is read because "url" may come after "items". It
             // only fills links whose parent category URL is missing and never replaces one that is
-            // set.
-            if ((url != null)) {
+            // set. Without "items" the constructor rejects the list.
+            if ((url != null) && (arrayList != null)) {
                 for (int i = 0; (i < arrayList.size()); i++) {
                     global::com.quadazo.apptoolkit.shared.content.Link link = ((global::com.quadazo.apptoolkit.shared.content.Link)(arrayList.get(i)));
                     if ((link.getParentCategoryUrl() == null)) {

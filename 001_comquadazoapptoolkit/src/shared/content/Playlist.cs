@@ -157,7 +157,7 @@ namespace com.quadazo.apptoolkit.shared.content
         public static Playlist fromPls(string pls, Link link)
         {
         	plsPlaylistParseUtility utility = new plsPlaylistParseUtility(pls);
-        	ArrayList items = new ArrayList(utility.getNumberOfEntries());
+        	ArrayList items = new ArrayList();
         	for (int i = 0; i < utility.getNumberOfEntries(); i++)
         	{
         		string temp = utility.getFileAtIndex(i);

@@ -16,7 +16,7 @@ namespace com.quadazo.apptoolkit.shared.drm
     {
         private const string NS_KEYEXCHANGE = "http://www.daisy.org/DRM/2005/KeyExchange";
         private const string NS_DSIG = "http://www.w3.org/2000/09/xmldsig#";
-        private const string NS_DENC = "http://www.w3.org/2000/09/xmldenc#";
+        private const string NS_DENC = "http://www.w3.org/2001/04/xmlenc#";
         private const string TAG_CIPHERVALUE = "CipherValue";
         private const string TAG_KEYINFO = "KeyInfo";
         private const string TAG_KEYNAME = "KeyName";

@@ -136,8 +136,9 @@ namespace com.quadazo.apptoolkit.shared.mail
 				// the next check compares against this response alone.
 				global::com.quadazo.apptoolkit.shared.mail.MailChecker.setMessageIds(this.mailChecker, messageIds);
 				// Listeners run on every successful check, whether or not there is new mail, and
-				// always before the callback.
-				global::java.util.Iterator listenerIterator = global::com.quadazo.apptoolkit.shared.mail.MailChecker.getOnCompletionListeners(this.mailChecker).iterator();
+				// always before the callback. A copy is iterated, so a listener may add or remove
+				// listeners during its call.
+				global::java.util.Iterator listenerIterator = new global::java.util.ArrayList(global::com.quadazo.apptoolkit.shared.mail.MailChecker.getOnCompletionListeners(this.mailChecker)).iterator();
 				while (listenerIterator.hasNext())
 				{
 					global::com.quadazo.apptoolkit.shared.mail.MailChecker.OnCompletionListener listener = (global::com.quadazo.apptoolkit.shared.mail.MailChecker.OnCompletionListener)listenerIterator.next();

@@ -320,10 +320,12 @@ namespace com.quadazo.apptoolkit.shared.webapi
             [LineNumberTable(new byte[] { 25, 104, 141 }), MethodImpl(MethodImplOptions.NoInlining)]
             public void onResponse(CookieSessionLoginResult response)
             {
-                // The server can answer a token login with an error inside a successful response.
-                // That also makes the next request redo set-up. The stored token is kept.
+                // The server can answer a token login with an error inside a successful response,
+                // e.g. for an expired token. The client then logs out, dropping the token, and the
+                // next request redoes set-up without it.
                 if (response.getError() != null)
                 {
+                    this.mClient.logOut();
                     this.mClient.mSessionAuthenticated = false;
                 }
             }

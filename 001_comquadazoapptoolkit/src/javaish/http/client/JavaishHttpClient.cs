@@ -118,7 +118,8 @@ namespace com.quadazo.apptoolkit.javaish.http.client
 
         /// <summary>
         /// Returns null when canceled mid-read and an empty array when there is no stream, so
-        /// callers must check cancel before using the result.
+        /// callers must check cancel before using the result. The stream is closed on every path,
+        /// which releases the connection.
         /// </summary>
         private byte[] getResponseBodyFromConnection (java.net.HttpURLConnection conn, JavaishHttpClient.RequestCancelable cancel) 
         {
@@ -145,16 +146,23 @@ namespace com.quadazo.apptoolkit.javaish.http.client
 	        byte[] b = new byte[1024];
 	        int l;
 
-	        while ((l = inputStream.read(b)) != -1) {
+            try
+            {
+	            while ((l = inputStream.read(b)) != -1) {
 
-		        byteArrayOutputStream.write(b, 0, l);
+		            byteArrayOutputStream.write(b, 0, l);
 
-                // Checked after each 1024-byte chunk, so cancel stops a large download within one
-                // chunk.
-                if (cancel.canceled)
-                {
-                    return null;
+                    // Checked after each 1024-byte chunk, so cancel stops a large download within
+                    // one chunk.
+                    if (cancel.canceled)
+                    {
+                        return null;
+                    }
                 }
+            }
+            finally
+            {
+                inputStream.close();
             }
 
 	        return byteArrayOutputStream.toByteArray ();
@@ -253,8 +261,8 @@ namespace com.quadazo.apptoolkit.javaish.http.client
 		        }
 	        }
 
-	        // Only POST and PUT send a body; a PATCH body is never written.
-	        if (method == 1 || method == 2) {
+	        // POST, PUT and PATCH send a body.
+	        if (method == 1 || method == 2 || method == 7) {
 		        byte[] body;
 		        try {
                     body = request.getBodyBytes();
