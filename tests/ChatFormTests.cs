@@ -214,6 +214,13 @@ namespace Tests
 			var next = Room("gina");
 			Assert.False(f.Ui(() => Box(next, "Announce when").Checked || Box(next, "Announce text").Checked));
 			f.Ui(next.Close);
+			// A value that is not a boolean keeps what came before it and the defaults after it.
+			File.WriteAllText(settings, "{\"should_announce_come_and_go\":false,\"should_announce_text_messages\":\"no\"}");
+			Companion("hugo", 10405);
+			var last = Room("hugo");
+			Assert.False(f.Ui(() => Box(last, "Announce when").Checked));
+			Assert.True(f.Ui(() => Box(last, "Announce text").Checked));
+			f.Ui(last.Close);
 		}
 
 		[Fact]

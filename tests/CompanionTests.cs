@@ -165,6 +165,16 @@ namespace Tests
 			f.WaitFor(() => gaveUp, "the cancel");
 			Assert.False(retried);
 			Assert.Equal(2, Received().Count(line => line == sent));
+
+			// Without the companion desktop the detour is canceled after a while instead of waiting for ever.
+			Companions("");
+			bool canceled = false;
+			var detour = System.Threading.Tasks.Task.Run(() => f.Ui(() => Program.HandleDetour(new Detour("Read first", "Terms", f.Root + "terms.html", null), () => retried = true, () => canceled = true)));
+			bool ended = detour.Wait(15000);
+			Companions("Quadazo:SAMNDesktopForm");
+			detour.Wait();
+			Assert.True(ended && canceled);
+			Assert.False(retried);
 			f.Ui(form.Close);
 		}
 

@@ -38,7 +38,7 @@ namespace AlraTec {
 
 		struct NMHDR {
 			public IntPtr hwndFrom;
-			public uint idFrom;
+			public UIntPtr idFrom;
 			public uint code;
 		}
 	}

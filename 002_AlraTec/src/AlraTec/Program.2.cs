@@ -765,9 +765,9 @@ namespace AlraTec
         {
             IntPtr hwnd = IntPtr.Zero;
 
-            // Blocks the UI thread, polling every 100 ms, with no limit, until the companion
-            // browser window appears.
-            while (true)
+            // Blocks the UI thread, polling every 100 ms for up to 5 s, until the companion
+            // browser window appears; without it there is no intro.
+            for (int tries = 0; tries < 50; tries++)
             {
                 // Wait for the webbrowser to come up
                 hwnd = FindWindow("Quadazo:SAMNDesktopForm", null);
@@ -775,6 +775,8 @@ namespace AlraTec
                     break;
                 java.lang.Thread.sleep(100);
             }
+            if (hwnd == IntPtr.Zero)
+                return;
 
             // Give the window permission to take focus away from us
             AllowSetForegroundWindowByTargetAppWindow(hwnd);
@@ -794,12 +796,20 @@ namespace AlraTec
 
             IntPtr hwnd = IntPtr.Zero;
 
-            while (true)
+            // Waits up to 5 s, as OpenIntro does, for the companion browser window; without it
+            // the detour can't be taken and counts as canceled.
+            for (int tries = 0; tries < 50; tries++)
             {
                 hwnd = FindWindow("Quadazo:SAMNDesktopForm", null);
                 if (hwnd != IntPtr.Zero)
                     break;
                 java.lang.Thread.sleep(100);
+            }
+            if (hwnd == IntPtr.Zero)
+            {
+                WorkingSound.Stop();
+                DetourCanceled();
+                return;
             }
 
             // Give the window permission to take focus away from us

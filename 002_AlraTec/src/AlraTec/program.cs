@@ -410,15 +410,21 @@ class ChatForm : Form, ChatSession.Listener {
 		// so extra keys in the file are tolerated.
 		if (!file.exists()) return;
 		var reader = new DefaultJsonReader(new JavaishToSharedReaderAdapter(new java.io.InputStreamReader(new java.io.BufferedInputStream(new java.io.FileInputStream(SettingsPath)))));
-		reader.beginObject();
-		while (reader.hasNext()) {
-			string name = reader.nextName();
-			if (name == "should_announce_come_and_go") announceComeAndGo = reader.nextBoolean();
-			else if (name == "should_announce_text_messages") announceTextMessages = reader.nextBoolean();
-			else reader.skipValue();
+		try {
+			reader.beginObject();
+			while (reader.hasNext()) {
+				string name = reader.nextName();
+				if (name == "should_announce_come_and_go") announceComeAndGo = reader.nextBoolean();
+				else if (name == "should_announce_text_messages") announceTextMessages = reader.nextBoolean();
+				else reader.skipValue();
+			}
+			reader.endObject();
+			reader.close();
+		} catch (com.quadazo.apptoolkit.shared.json.exception.JsonDeserializationException) {
+			// A malformed file or value keeps what was read before it and the defaults for the
+			// rest, so the room still opens.
+			reader.close();
 		}
-		reader.endObject();
-		reader.close();
 	}
 
 	private void SaveSettings() {
