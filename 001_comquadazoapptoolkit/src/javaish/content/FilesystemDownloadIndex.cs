@@ -183,11 +183,12 @@ namespace com.quadazo.apptoolkit.javaish.content
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void commit()
         {
+            OutputStreamWriter outputStreamWriter = null;
             try
             {
                 // Rewrites the whole index in the layout the constructor reads. Items come out in
                 // HashMap order, not insertion order.
-                OutputStreamWriter outputStreamWriter = new OutputStreamWriter(
+                outputStreamWriter = new OutputStreamWriter(
                     new BufferedOutputStream(new FileOutputStream(this.mIndexPath)),
                     "UTF-8");
                 DefaultJsonWriter jsonWriter = new DefaultJsonWriter(
@@ -214,6 +215,14 @@ namespace com.quadazo.apptoolkit.javaish.content
             {
                 // On failure the corrupt flag is left as it was.
                 throw new RuntimeException(ex);
+            }
+            finally
+            {
+                // Closes the file on a failure too; closing it again after success does nothing.
+                if (outputStreamWriter != null)
+                {
+                    outputStreamWriter.close();
+                }
             }
             // Cleared only after the full index has been written.
             this.mCorrupt = false;

@@ -24,7 +24,7 @@ namespace com.quadazo.apptoolkit.javaish.content
         /// </summary>
         private void save()
         {
-            java.io.OutputStreamWriter osw;
+            java.io.OutputStreamWriter osw = null;
             com.quadazo.apptoolkit.shared.json.stream.JsonWriter jsonWriter;
             java.util.Iterator i;
             try
@@ -56,6 +56,14 @@ namespace com.quadazo.apptoolkit.javaish.content
                 // which swallows them.
                 throw new java.lang.RuntimeException(ioe);
             }
+            finally
+            {
+                // Closes the file on a failure too; closing it again after success does nothing.
+                if (osw != null)
+                {
+                    osw.close();
+                }
+            }
         }
 
         /// <summary>
@@ -66,9 +74,10 @@ namespace com.quadazo.apptoolkit.javaish.content
         {
             mMap = new java.util.HashMap();
             mPath = path;
+            global::java.io.FileInputStream fis = null;
             try
             {
-                global::java.io.FileInputStream fis = new java.io.FileInputStream(mPath);
+                fis = new java.io.FileInputStream(mPath);
                 if (fis!=null)
                 {
                     com.quadazo.apptoolkit.shared.json.stream.JsonReader jsonReader = new com.quadazo.apptoolkit.shared.json.stream.DefaultJsonReader(new com.quadazo.apptoolkit.javaish.io.JavaishToSharedReaderAdapter(new java.io.InputStreamReader((java.io.InputStream) (new java.io.BufferedInputStream((java.io.InputStream) fis)), "UTF-8")));
@@ -159,6 +168,13 @@ namespace com.quadazo.apptoolkit.javaish.content
             }
             catch (com.quadazo.apptoolkit.shared.json.exception.JsonDeserializationException)
             {
+            }
+            finally
+            {
+                if (fis != null)
+                {
+                    fis.close();
+                }
             }
         }
         #endregion

@@ -66,9 +66,10 @@ namespace com.quadazo.apptoolkit.javaish.content
         /// </summary>
         public com.quadazo.apptoolkit.shared.content.LinkList get(string url)
         {
+            global::java.io.FileInputStream fis = null;
             try
             {
-                global::java.io.FileInputStream fis = new java.io.FileInputStream(getFile(url));
+                fis = new java.io.FileInputStream(getFile(url));
                 java.io.InputStreamReader isr = new java.io.InputStreamReader((java.io.InputStream) (new java.io.BufferedInputStream((java.io.InputStream) fis)), "UTF-8");
                 com.quadazo.apptoolkit.shared.json.stream.JsonReader jsonReader = new com.quadazo.apptoolkit.shared.json.stream.DefaultJsonReader(new com.quadazo.apptoolkit.javaish.io.JavaishToSharedReaderAdapter(isr));
                 com.quadazo.apptoolkit.shared.content.LinkList _result = com.quadazo.apptoolkit.shared.content.LinkList.fromJson(jsonReader, null, url, null);
@@ -79,15 +80,23 @@ namespace com.quadazo.apptoolkit.javaish.content
             {
                 throw new java.lang.RuntimeException(ioe);
             }
+            finally
+            {
+                if (fis != null)
+                {
+                    fis.close();
+                }
+            }
         }
 
         public void put(string url, com.quadazo.apptoolkit.shared.content.LinkList linkList)
         {
+            java.io.OutputStreamWriter osw = null;
             try
             {
                 // Overwrites any earlier list for this address; a failed write can leave a
                 // truncated file.
-                java.io.OutputStreamWriter osw = new java.io.OutputStreamWriter((java.io.OutputStream) (new java.io.BufferedOutputStream((java.io.OutputStream) (new java.io.FileOutputStream(getFile(url))))), "UTF-8");
+                osw = new java.io.OutputStreamWriter((java.io.OutputStream) (new java.io.BufferedOutputStream((java.io.OutputStream) (new java.io.FileOutputStream(getFile(url))))), "UTF-8");
                 com.quadazo.apptoolkit.shared.json.stream.JsonWriter jsonWriter = new com.quadazo.apptoolkit.shared.json.stream.DefaultJsonWriter(osw);
                 linkList.writeJson(jsonWriter);
                 // Closing flushes the buffered output; without it the file may stay empty.
@@ -97,6 +106,14 @@ namespace com.quadazo.apptoolkit.javaish.content
             catch (java.io.IOException ioe)
             {
                 throw new java.lang.RuntimeException(ioe);
+            }
+            finally
+            {
+                // Closes the file on a failure too; closing it again after success does nothing.
+                if (osw != null)
+                {
+                    osw.close();
+                }
             }
         }
 

@@ -20,7 +20,7 @@ namespace com.quadazo.apptoolkit.javaish.content
         /// </summary>
         private void save()
         {
-            java.io.OutputStreamWriter osw;
+            java.io.OutputStreamWriter osw = null;
             com.quadazo.apptoolkit.shared.json.stream.JsonWriter jsonWriter;
             java.util.Iterator i;
             try
@@ -48,6 +48,14 @@ namespace com.quadazo.apptoolkit.javaish.content
                 // Save failures reach the caller unchecked; load failures in the constructor do
                 // not.
                 throw new java.lang.RuntimeException(ioe);
+            }
+            finally
+            {
+                // Closes the file on a failure too; closing it again after success does nothing.
+                if (osw != null)
+                {
+                    osw.close();
+                }
             }
         }
 

@@ -88,11 +88,12 @@ namespace com.quadazo.apptoolkit.javaish.content
             // A missing or unreadable file leaves the store empty, and so does malformed JSON,
             // keeping any links read before the failure; that file is moved aside to path +
             // ".corrupt", so the next save doesn't overwrite the links after the broken point.
+            java.io.FileInputStream input = null;
             try
             {
                 try
                 {
-                    java.io.FileInputStream input = new java.io.FileInputStream(this.mPath);
+                    input = new java.io.FileInputStream(this.mPath);
                     com.quadazo.apptoolkit.shared.json.stream.DefaultJsonReader reader = new com.quadazo.apptoolkit.shared.json.stream.DefaultJsonReader(new JavaishToSharedReaderAdapter(new java.io.InputStreamReader(new java.io.BufferedInputStream(input), "UTF-8")));
                     // Reads both a bare top-level array and an object with an "items" array; save
                     // always writes the object form.
@@ -136,6 +137,14 @@ namespace com.quadazo.apptoolkit.javaish.content
                 }
                 catch (global::java.io.IOException)
                 {
+                }
+                finally
+                {
+                    // Closed before a corrupt file is moved aside below.
+                    if (input != null)
+                    {
+                        input.close();
+                    }
                 }
             }
             catch (JsonDeserializationException)

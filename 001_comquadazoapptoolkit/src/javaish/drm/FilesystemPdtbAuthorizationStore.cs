@@ -98,9 +98,10 @@ namespace com.quadazo.apptoolkit.javaish.drm
 		public PdtbAuthorization get(string contentId)
 		{
 			PdtbAuthorization result;
+			FileInputStream fileInputStream = null;
 			try
 			{
-				FileInputStream fileInputStream = new FileInputStream(this.contentFile(contentId));
+				fileInputStream = new FileInputStream(this.contentFile(contentId));
 				InputStreamReader inputStreamReader = new InputStreamReader(new BufferedInputStream(fileInputStream), "UTF-8");
 				PdtbAuthorization pdtbAuthorization = PdtbAuthorization.fromXml(new JavaishToSharedReaderAdapter(inputStreamReader));
 				inputStreamReader.close();
@@ -113,6 +114,13 @@ namespace com.quadazo.apptoolkit.javaish.drm
 			catch (XmlPullParserException e2)
 			{
 				throw new RuntimeException(e2);
+			}
+			finally
+			{
+				if (fileInputStream != null)
+				{
+					fileInputStream.close();
+				}
 			}
 			return result;
 		}

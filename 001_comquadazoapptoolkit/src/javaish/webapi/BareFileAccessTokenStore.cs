@@ -39,17 +39,22 @@ namespace com.quadazo.apptoolkit.javaish.webapi
                 file.delete();
                 return;
             }
+            java.io.FileWriter fileWriter = null;
             try
             {
                 // Overwrites the file, writing the token in plain text with the platform default
                 // encoding.
-                java.io.FileWriter fileWriter = new java.io.FileWriter(this.mPath);
+                fileWriter = new java.io.FileWriter(this.mPath);
                 fileWriter.write(this.mAccessToken);
                 fileWriter.close();
             }
             catch (java.io.IOException x)
             {
                 x.printStackTrace();
+                if (fileWriter != null)
+                {
+                    fileWriter.close();
+                }
                 throw new java.lang.RuntimeException(x);
             }
         }

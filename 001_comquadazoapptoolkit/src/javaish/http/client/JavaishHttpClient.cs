@@ -282,6 +282,7 @@ namespace com.quadazo.apptoolkit.javaish.http.client
 
 			        DataOutputStream dos = new DataOutputStream (httpURLConnection.getOutputStream ());
 			        dos.write (body);
+			        dos.close ();
 
 		        }
 	        }
