@@ -419,10 +419,10 @@ class ChatForm : Form, ChatSession.Listener {
 				else reader.skipValue();
 			}
 			reader.endObject();
-			reader.close();
 		} catch (com.quadazo.apptoolkit.shared.json.exception.JsonDeserializationException) {
 			// A malformed file or value keeps what was read before it and the defaults for the
 			// rest, so the room still opens.
+		} finally {
 			reader.close();
 		}
 	}
