@@ -25,8 +25,7 @@ namespace com.quadazo.apptoolkit.shared.content
 		private const int PREVIOUS_TRACK_MAX_POSITION = 5000;
 
 		/// <summary>
-		/// Interval between periodic position uploads while playing. The schedule calls pass the
-		/// literal, so a change here must be made there too.
+		/// Interval between periodic position uploads while playing.
 		/// </summary>
 		private const int SEND_POSITION_INTERVAL = 30000;
 
@@ -586,7 +585,7 @@ namespace com.quadazo.apptoolkit.shared.content
 			// Cancel first so at most one upload timer is pending. Calling this repeatedly
 			// restarts the 30 s wait rather than stacking timers.
 			cancelSendPosition();
-			mSendPositionCancelable = mScheduler.callAfterDelay(30000, mSendPositionRunnable);
+			mSendPositionCancelable = mScheduler.callAfterDelay(SEND_POSITION_INTERVAL, mSendPositionRunnable);
 		}
 
 		/// <summary>
@@ -991,7 +990,7 @@ namespace com.quadazo.apptoolkit.shared.content
 		private void scheduleExtendedPause()
 		{
 			cancelExtendedPause();
-			mExtendedPauseCancelable = mScheduler.callAfterDelay(30000, mExtendedPauseRunnable);
+			mExtendedPauseCancelable = mScheduler.callAfterDelay(EXTENDED_PAUSE_DELAY, mExtendedPauseRunnable);
 		}
 
 		/// <summary>
@@ -1314,7 +1313,7 @@ namespace com.quadazo.apptoolkit.shared.content
 			{
 				throw new global::java.lang.IllegalStateException();
 			}
-			if (mPlaylistPosition > 0 && mPlayer.getCurrentPosition() <= 5000)
+			if (mPlaylistPosition > 0 && mPlayer.getCurrentPosition() <= PREVIOUS_TRACK_MAX_POSITION)
 			{
 				mPlaylistPosition--;
 			}
