@@ -321,12 +321,12 @@ namespace com.quadazo.apptoolkit.shared.content
 		{
 			// A local file URL carrying this marker is protected content. Its keys must be
 			// registered with the factory before the player is created, or it cannot be decrypted.
-			string str = "#pdtb-content-id=";
-			int markerIndex = global::java.lang.String.instancehelper_indexOf(url, str);
+			string marker = "#pdtb-content-id=";
+			int markerIndex = global::java.lang.String.instancehelper_indexOf(url, marker);
 			if (markerIndex >= 0 && global::java.lang.String.instancehelper_startsWith(url, "file:"))
 			{
 				// Content id: everything after the marker.
-				string value = global::java.lang.String.instancehelper_substring(url, markerIndex + global::java.lang.String.instancehelper_length(str));
+				string contentId = global::java.lang.String.instancehelper_substring(url, markerIndex + global::java.lang.String.instancehelper_length(marker));
 				// Key registration is skipped when the stores are absent or hold nothing. The
 				// player is still created either way.
 				if (mKeyExchangeStore != null && mKeyExchangeStore.exists())
@@ -334,10 +334,10 @@ namespace com.quadazo.apptoolkit.shared.content
 					global::com.quadazo.apptoolkit.shared.drm.KeyExchange keyExchange = mKeyExchangeStore.get();
 					mPlayerFactory.addUserKeyEncryptedDer(keyExchange.getUserKeyName(), keyExchange.getDeviceKeyName(), keyExchange.getUserKeyEncryptedDer());
 				}
-				if (mPdtbAuthorizationStore != null && mPdtbAuthorizationStore.has(value))
+				if (mPdtbAuthorizationStore != null && mPdtbAuthorizationStore.has(contentId))
 				{
-					global::com.quadazo.apptoolkit.shared.drm.PdtbAuthorization pdtbAuthorization = mPdtbAuthorizationStore.get(value);
-					mPlayerFactory.addContentKeyEncrypted(value, pdtbAuthorization.getUserKeyName(), pdtbAuthorization.getContentKeyEncrypted());
+					global::com.quadazo.apptoolkit.shared.drm.PdtbAuthorization pdtbAuthorization = mPdtbAuthorizationStore.get(contentId);
+					mPlayerFactory.addContentKeyEncrypted(contentId, pdtbAuthorization.getUserKeyName(), pdtbAuthorization.getContentKeyEncrypted());
 				}
 			}
 			// The previous player must already be released. Every caller reaches here after
