@@ -406,17 +406,17 @@ namespace com.quadazo.apptoolkit.shared.content
 				DownloadAuthorization downloadAuthorization = mDownloadManager.getDownloadAuthorization(itemAtActualIndex.getLink());
 				if (downloadAuthorization != null)
 				{
-					java.util.Date date = downloadAuthorization.getExpiration();
+					java.util.Date expiration = downloadAuthorization.getExpiration();
 					// A null expiration means the download authorization never expires.
-					if (date != null)
+					if (expiration != null)
 					{
-						java.util.Date date2 = new java.util.Date();
+						java.util.Date now = new java.util.Date();
 						// Expired authorizations are refreshed before playback. now is passed
 						// along so the recheck after sync uses the same instant.
-						if (date2.getTime() >= date.getTime())
+						if (now.getTime() >= expiration.getTime())
 						{
 							// The handle keeps canPlay false until the sync callback clears it.
-							mDownloadAuthorizationSyncCancelable = mDownloadManager.syncDownloadAuthorizations(new HighLevelPlayer.DownloadAuthorizationSyncRunnable(this, itemAtActualIndex, date2, itemPosition));
+							mDownloadAuthorizationSyncCancelable = mDownloadManager.syncDownloadAuthorizations(new HighLevelPlayer.DownloadAuthorizationSyncRunnable(this, itemAtActualIndex, now, itemPosition));
 							return;
 						}
 					}
@@ -2052,10 +2052,10 @@ namespace com.quadazo.apptoolkit.shared.content
 					HighLevelPlayer.accessOnStateChange(player);
 					return;
 				}
-				java.util.Date date = downloadAuthorization.getExpiration();
+				java.util.Date expiration = downloadAuthorization.getExpiration();
 				// Still expired after syncing, which suggests no connection. It uses the pre-sync
 				// now, so a slow sync cannot make this check pass.
-				if (date != null && now.getTime() >= date.getTime())
+				if (expiration != null && now.getTime() >= expiration.getTime())
 				{
 					player.stopPlayback();
 					HighLevelPlayer.accessSetErrorMessage(player, "This content is currently unavailable because it has been too long since you've run Zenrolio with an Internet connection. Please connect to the Internet and try again.");
