@@ -283,8 +283,7 @@ namespace com.quadazo.apptoolkit.shared.content
 			{
 				// Persistent indexes skip adverts, and mPlaylistPosition counts them, so the index
 				// must be converted before use.
-				int actualIndexFor = mPlaylist.getActualIndexFor(persistentIndex);
-				gotInitialPosition(actualIndexFor, position.getPosition(), position.getDuration());
+				gotInitialPosition(mPlaylist.getActualIndexFor(persistentIndex), position.getPosition(), position.getDuration());
 			}
 		}
 
@@ -433,8 +432,7 @@ namespace com.quadazo.apptoolkit.shared.content
 			}
 			else
 			{
-				string message = "can't get URL for playlist item";
-				throw new global::java.lang.RuntimeException(message);
+				throw new global::java.lang.RuntimeException("can't get URL for playlist item");
 			}
 		}
 
@@ -527,13 +525,12 @@ namespace com.quadazo.apptoolkit.shared.content
 				// passes to gotInitialPosition.
 				for (int i = 0; i < mPlaylist.getNumberOfItems(); i++)
 				{
-					int index = i;
 					PlaylistItem itemAtActualIndex = mPlaylist.getItemAtActualIndex(i);
 					if (itemAtActualIndex.getPlaybackPositionUrl() != null)
 					{
 						string playbackPositionUrl2 = itemAtActualIndex.getPlaybackPositionUrl();
-						HighLevelPlayer.ItemPositionGetListener clientListener2 = new HighLevelPlayer.ItemPositionGetListener(this, index, playbackPositionUrl2);
-						HighLevelPlayer.ItemPositionGetErrorListener errorListener2 = new HighLevelPlayer.ItemPositionGetErrorListener(this, playbackPositionUrl2, index);
+						HighLevelPlayer.ItemPositionGetListener clientListener2 = new HighLevelPlayer.ItemPositionGetListener(this, i, playbackPositionUrl2);
+						HighLevelPlayer.ItemPositionGetErrorListener errorListener2 = new HighLevelPlayer.ItemPositionGetErrorListener(this, playbackPositionUrl2, i);
 						ItemPlaybackPositionGetRequest request2 = new ItemPlaybackPositionGetRequest(playbackPositionUrl2, clientListener2, errorListener2);
 						mPositionGetCancelable = mApiClient.performRequest(request2);
 						onStateChange();
