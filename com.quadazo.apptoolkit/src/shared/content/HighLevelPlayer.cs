@@ -1130,16 +1130,16 @@ namespace com.quadazo.apptoolkit.shared.content
 		})]
 		public void rejectOldPosition(com.quadazo.apptoolkit.shared.http.client.Response.Listener clientListener)
 		{
-			string text = null;
+			string positionUrl = null;
 			if (mPlaylist.getLinkList() != null && mPlaylist.getLinkList().isRecordingSequence() && mPlaylist.getLinkList().getPlaybackPositionUrl() != null)
 			{
-				text = mPlaylist.getLinkList().getPlaybackPositionUrl();
+				positionUrl = mPlaylist.getLinkList().getPlaybackPositionUrl();
 			}
 			else if (mPlaylistPosition != -1)
 			{
-				text = mPlaylist.getItemAtActualIndex(mPlaylistPosition).getPlaybackPositionUrl();
+				positionUrl = mPlaylist.getItemAtActualIndex(mPlaylistPosition).getPlaybackPositionUrl();
 			}
-			if (text == null)
+			if (positionUrl == null)
 			{
 				// With nothing to delete, the listener is still called so callers can always
 				// continue.
@@ -1151,7 +1151,7 @@ namespace com.quadazo.apptoolkit.shared.content
 			}
 			HighLevelPlayer.DeleteListener deleteListener = new HighLevelPlayer.DeleteListener(this, clientListener);
 			HighLevelPlayer.DeleteErrorListener deleteErrorListener = new HighLevelPlayer.DeleteErrorListener(this, clientListener);
-			mApiClient.performRequest(new com.quadazo.apptoolkit.shared.webapi.DeleteRequest(text, deleteListener, deleteErrorListener));
+			mApiClient.performRequest(new com.quadazo.apptoolkit.shared.webapi.DeleteRequest(positionUrl, deleteListener, deleteErrorListener));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
