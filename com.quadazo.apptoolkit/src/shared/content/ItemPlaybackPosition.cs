@@ -113,13 +113,13 @@ namespace com.quadazo.apptoolkit.shared.content
             // its default: null for timestamp and link, -1 for position and duration.
             @in.beginObject();
             global::java.util.Date date = null;
-            string text = null;
-            int num = -1;
-            int count = -1;
+            string sequenceMemberUrl = null;
+            int position = -1;
+            int duration = -1;
             while (@in.hasNext())
             {
-                string text2 = @in.nextName();
-                if (global::java.lang.String.instancehelper_equals(text2, "timestamp"))
+                string name = @in.nextName();
+                if (global::java.lang.String.instancehelper_equals(name, "timestamp"))
                 {
                     // A numeric timestamp is taken as whole seconds since the epoch, so 1700000000
                     // becomes 1700000000000 ms. A very large value can overflow the multiply
@@ -133,20 +133,20 @@ namespace com.quadazo.apptoolkit.shared.content
                         date = global::com.quadazo.apptoolkit.shared.util.DateTimeFormat.getFormat(global::com.quadazo.apptoolkit.shared.util.DateTimeFormat.PredefinedFormat.ISO_8601).parse(@in.nextString());
                     }
                 }
-                else if (global::java.lang.String.instancehelper_equals(text2, "sequence_member_url"))
+                else if (global::java.lang.String.instancehelper_equals(name, "sequence_member_url"))
                 {
                     // Accepts either a string or a JSON null for the link.
-                    text = global::com.quadazo.apptoolkit.shared.json.JsonUtil.nextStringOrNull(@in);
+                    sequenceMemberUrl = global::com.quadazo.apptoolkit.shared.json.JsonUtil.nextStringOrNull(@in);
                 }
-                else if (global::java.lang.String.instancehelper_equals(text2, "position"))
+                else if (global::java.lang.String.instancehelper_equals(name, "position"))
                 {
                     // Unlike duration, position has no null branch, so a null position reaches
                     // nextInt as is.
-                    num = @in.nextInt();
+                    position = @in.nextInt();
                 }
                 else
                 {
-                    if (!global::java.lang.String.instancehelper_equals(text2, "duration"))
+                    if (!global::java.lang.String.instancehelper_equals(name, "duration"))
                     {
                         @in.skipValue();
                         continue;
@@ -155,16 +155,16 @@ namespace com.quadazo.apptoolkit.shared.content
                     if (@in.peek() == global::com.quadazo.apptoolkit.shared.json.stream.JsonToken.NULL)
                     {
                         @in.nextNull();
-                        count = -1;
+                        duration = -1;
                         continue;
                     }
-                    count = @in.nextInt();
+                    duration = @in.nextInt();
                 }
             }
             // Must match beginObject; if the object is not closed properly the reader raises the
             // error, not this method.
             @in.endObject();
-            return new global::com.quadazo.apptoolkit.shared.content.ItemPlaybackPosition(date, text, num, count);
+            return new global::com.quadazo.apptoolkit.shared.content.ItemPlaybackPosition(date, sequenceMemberUrl, position, duration);
         }
     }
 }
