@@ -126,7 +126,7 @@ namespace com.quadazo.apptoolkit.shared.content
                     // without any error.
                     if (@in.peek() == global::com.quadazo.apptoolkit.shared.json.stream.JsonToken.NUMBER)
                     {
-                        date = new global::java.util.Date(@in.nextLong() * unchecked((long)1000));
+                        date = new global::java.util.Date(@in.nextLong() * 1000L);
                     }
                     else
                     {
