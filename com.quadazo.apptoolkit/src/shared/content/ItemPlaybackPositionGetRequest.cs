@@ -22,7 +22,7 @@ namespace com.quadazo.apptoolkit.shared.content
         })]
         [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public ItemPlaybackPositionGetRequest(string url, global::com.quadazo.apptoolkit.shared.http.client.Response.Listener listener, global::com.quadazo.apptoolkit.shared.http.client.Response.ErrorListener errorListener)
-            : base(0, url, errorListener)
+            : base(global::com.quadazo.apptoolkit.shared.http.client.Request.Method.GET, url, errorListener)
         {
             // Asks for JSON and turns off caching, so each call reads the current stored position
             // instead of an earlier reply.

@@ -23,7 +23,7 @@ namespace com.quadazo.apptoolkit.shared.content
         })]
         [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public ItemPlaybackPositionPutRequest(string url, global::com.quadazo.apptoolkit.shared.content.ItemPlaybackPosition position, global::com.quadazo.apptoolkit.shared.http.client.Response.Listener listener, global::com.quadazo.apptoolkit.shared.http.client.Response.ErrorListener errorListener)
-            : base(2, url, errorListener)
+            : base(global::com.quadazo.apptoolkit.shared.http.client.Request.Method.PUT, url, errorListener)
         {
             // Caching is off so a repeated upload is always sent, not answered from a cache.
             this.addHeader("Accept", "application/json");
