@@ -32,11 +32,11 @@ namespace com.quadazo.apptoolkit.shared.content
         	Iterator itemIterator = linkList.getItems().iterator();
         	while (itemIterator.hasNext())
         	{
-        		Link temp = (Link)itemIterator.next();
+        		Link link = (Link)itemIterator.next();
         		// Links with neither a recording URL nor a stream authorization URL can't be
         		// played, so they are dropped; item count can be smaller than the link list's.
-        		if (temp.getRecordingUrl() == null && temp.getStreamAuthorizationUrl() == null) continue;
-        		mItems.add(new PlaylistItem(temp));
+        		if (link.getRecordingUrl() == null && link.getStreamAuthorizationUrl() == null) continue;
+        		mItems.add(new PlaylistItem(link));
         	}
         	mShouldAutoPlay = shouldAutoPlay;
         	mPlayerEmbeddedPageUrl = linkList.getPlayerEmbeddedPageUrl();
@@ -160,8 +160,7 @@ namespace com.quadazo.apptoolkit.shared.content
         	ArrayList items = new ArrayList();
         	for (int i = 0; i < utility.getNumberOfEntries(); i++)
         	{
-        		string temp = utility.getFileAtIndex(i);
-        		items.add(new PlaylistItem(temp, false, null));
+        		items.add(new PlaylistItem(utility.getFileAtIndex(i), false, null));
         	}
         	return new Playlist(link, items, true, null, null);
         }
