@@ -75,10 +75,10 @@ namespace com.quadazo.apptoolkit.shared.content
         	if (link != null && relatedLinks == null)
         	{
         		relatedLinks = new ArrayList();
-        		if (link.getPhone() != null) ((ArrayList)relatedLinks).add(new Link("Phone: "+link.getPhone(), "tel:"+link.getPhone()));
-        		if (link.getEmail() != null) ((ArrayList)relatedLinks).add(new Link("Email: "+link.getEmail(), "mailto:"+link.getEmail()));
-        		if (link.getSiteUrl() != null) ((ArrayList)relatedLinks).add(new Link("Web site", link.getSiteUrl()));
-        		if (link.getPageUrl() != null) ((ArrayList)relatedLinks).add(new Link("Show notes", link.getPageUrl()));
+        		if (link.getPhone() != null) relatedLinks.add(new Link("Phone: "+link.getPhone(), "tel:"+link.getPhone()));
+        		if (link.getEmail() != null) relatedLinks.add(new Link("Email: "+link.getEmail(), "mailto:"+link.getEmail()));
+        		if (link.getSiteUrl() != null) relatedLinks.add(new Link("Web site", link.getSiteUrl()));
+        		if (link.getPageUrl() != null) relatedLinks.add(new Link("Show notes", link.getPageUrl()));
         		if (link.getTrailerLinks() != null)
         		{
         			Iterator trailerIterator = link.getTrailerLinks().iterator();
@@ -88,9 +88,9 @@ namespace com.quadazo.apptoolkit.shared.content
         				// Only the "search" and "video_page" trailer types make a link; any other
         				// type is skipped.
         				if (trailerLink.getType().Equals("search"))
-        					((ArrayList)relatedLinks).add(new Link("Search for a trailer on "+trailerLink.getSourceName(), trailerLink.getUrl()));
+        					relatedLinks.add(new Link("Search for a trailer on "+trailerLink.getSourceName(), trailerLink.getUrl()));
         				else if (trailerLink.getType().Equals("video_page"))
-        					((ArrayList)relatedLinks).add(new Link("View trailer from "+trailerLink.getSourceName(), trailerLink.getUrl()));
+        					relatedLinks.add(new Link("View trailer from "+trailerLink.getSourceName(), trailerLink.getUrl()));
 	        		}
         		}
         	}
