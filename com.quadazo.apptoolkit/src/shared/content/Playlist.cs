@@ -406,11 +406,11 @@ namespace com.quadazo.apptoolkit.shared.content
         {
             return this.File[index];
         }
-        private string[] splitStringToLines(string a)
+        private string[] splitStringToLines(string text)
         {
         	// CRLF and CR line endings are normalised before splitting. Trim removes leading and
         	// trailing blank lines, so the header can be on line 0.
-        	return a.Replace("\r\n", "\n").Replace("\r", "\n").Trim().Split('\n');
+        	return text.Replace("\r\n", "\n").Replace("\r", "\n").Trim().Split('\n');
         }
         private int getManualFileNum()
         {
@@ -428,12 +428,12 @@ namespace com.quadazo.apptoolkit.shared.content
 
             return numEntries;
         }
-        private string getFileUrl(int a)
+        private string getFileUrl(int entryNumber)
         {
             for (int i = 0; i < this.pls_Data.Length; i++)
             {
                 // The trailing '=' keeps "file1" from matching "file10".
-                if (this.pls_Data[i].ToLower().StartsWith("file" + Integer.toString(a) + "=", System.StringComparison.Ordinal))
+                if (this.pls_Data[i].ToLower().StartsWith("file" + Integer.toString(entryNumber) + "=", System.StringComparison.Ordinal))
                 {
                     return this.pls_Data[i].Split(new char[] { '=' }, 2)[1];
                 }
@@ -441,11 +441,11 @@ namespace com.quadazo.apptoolkit.shared.content
 
             return "undefined";
         }
-        private int getFileLen(int a)
+        private int getFileLen(int entryNumber)
         {
             for (int i = 0; i < this.pls_Data.Length; i++)
             {
-                if (this.pls_Data[i].ToLower().StartsWith("length" + Integer.toString(a) + "=", System.StringComparison.Ordinal))
+                if (this.pls_Data[i].ToLower().StartsWith("length" + Integer.toString(entryNumber) + "=", System.StringComparison.Ordinal))
                 {
                     return Integer.valueOf(this.pls_Data[i].Split(new char[] { '=' }, 2)[1]).intValue();
                 }
