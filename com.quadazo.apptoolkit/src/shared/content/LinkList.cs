@@ -2,6 +2,7 @@ namespace com.quadazo.apptoolkit.shared.content
 {
     using global::System;
     using global::System.Runtime.Serialization;
+    using static com.quadazo.apptoolkit.shared.xml.XmlPullParser.__Fields;
     
     
     /// <summary>
@@ -399,17 +400,17 @@ namespace com.quadazo.apptoolkit.shared.content
             // Namespace processing is off, so tag and attribute names are matched exactly as
             // written, prefixes included.
             com.quadazo.apptoolkit.shared.xml.XmlPullParser xmlPullParser = new com.quadazo.apptoolkit.shared.xml.KXmlParser(null);
-            ((com.quadazo.apptoolkit.shared.xml.XmlPullParser)(xmlPullParser)).setFeature("http://xmlpull.org/v1/doc/features.html#process-namespaces", false);
-            ((com.quadazo.apptoolkit.shared.xml.XmlPullParser)(xmlPullParser)).setInput(@in);
-            ((com.quadazo.apptoolkit.shared.xml.XmlPullParser)(xmlPullParser)).nextTag();
-            ((com.quadazo.apptoolkit.shared.xml.XmlPullParser)(xmlPullParser)).require(2, null, "html");
+            xmlPullParser.setFeature("http://xmlpull.org/v1/doc/features.html#process-namespaces", false);
+            xmlPullParser.setInput(@in);
+            xmlPullParser.nextTag();
+            xmlPullParser.require(START_TAG, null, "html");
             // Elements before body are skipped whole. The first body decides the result and
             // anything after it is never read.
-            while ((((com.quadazo.apptoolkit.shared.xml.XmlPullParser)(xmlPullParser)).next() != 3)) {
-                if ((((com.quadazo.apptoolkit.shared.xml.XmlPullParser)(xmlPullParser)).getEventType() != 2)) {
+            while ((xmlPullParser.next() != END_TAG)) {
+                if ((xmlPullParser.getEventType() != START_TAG)) {
                     continue;
                 }
-                string getPdsyncParameters = ((com.quadazo.apptoolkit.shared.xml.XmlPullParser)(xmlPullParser)).getName();
+                string getPdsyncParameters = xmlPullParser.getName();
                 if ((global::java.lang.String.instancehelper_equals(getPdsyncParameters, "body"))) {
                     return global::com.quadazo.apptoolkit.shared.content.LinkList.processHtmlBody(xmlPullParser, name, baseUrl, type);
                 }
@@ -720,9 +721,9 @@ namespace com.quadazo.apptoolkit.shared.content
                 109})]
         private static Link processHtmlListItem(com.quadazo.apptoolkit.shared.xml.XmlPullParser parser, string baseUrl) {
             global::com.quadazo.apptoolkit.shared.content.Link link = null;
-            parser.require(2, null, "li");
-            while ((parser.next() != 3)) {
-                if ((parser.getEventType() != 2)) {
+            parser.require(START_TAG, null, "li");
+            while ((parser.next() != END_TAG)) {
+                if ((parser.getEventType() != START_TAG)) {
                     continue;
                 }
                 string href = parser.getName();
@@ -754,7 +755,7 @@ namespace com.quadazo.apptoolkit.shared.content
                     // readText consumes the anchor's text up to its end tag, which the require
                     // call then checks.
                     string text2 = com.quadazo.apptoolkit.shared.xml.XmlPullUtil.readText(parser);
-                    parser.require(3, null, "a");
+                    parser.require(END_TAG, null, "a");
                     // An anchor with empty text or an empty href makes no link. The next anchor in
                     // the same item may then be tried.
                     if ((((text2 != null) && !global::java.lang.String.instancehelper_equals(text2, "")) 
@@ -789,7 +790,7 @@ namespace com.quadazo.apptoolkit.shared.content
             }
             // The parser must stop on this item's end tag so the caller's loop continues with the
             // next sibling.
-            parser.require(3, null, "li");
+            parser.require(END_TAG, null, "li");
             return link;
         }
         
@@ -815,8 +816,8 @@ namespace com.quadazo.apptoolkit.shared.content
                 101})]
         private static global::java.util.List processHtmlList(com.quadazo.apptoolkit.shared.xml.XmlPullParser parser, string baseUrl) {
             global::java.util.ArrayList arrayList = new global::java.util.ArrayList();
-            while ((parser.next() != 3)) {
-                if ((parser.getEventType() != 2)) {
+            while ((parser.next() != END_TAG)) {
+                if ((parser.getEventType() != START_TAG)) {
                     continue;
                 }
                 string getPlayerEmbeddedPageUrl = parser.getName();
@@ -886,7 +887,7 @@ namespace com.quadazo.apptoolkit.shared.content
                 99,
                 138})]
         private static global::com.quadazo.apptoolkit.shared.content.LinkList processHtmlBody(com.quadazo.apptoolkit.shared.xml.XmlPullParser parser, string name, string baseUrl, string type) {
-            parser.require(2, null, "body");
+            parser.require(START_TAG, null, "body");
             string attributeValue = parser.getAttributeValue(null, "class");
             // Only a body whose class attribute is exactly "linkListPage", ignoring case, is
             // accepted. A class list such as "a linkListPage" is rejected.
@@ -899,8 +900,8 @@ namespace com.quadazo.apptoolkit.shared.content
             string text = parser.getAttributeValue(null, "data-quadazo-popup-message");
             string attributeValue1 = parser.getAttributeValue(null, "data-quadazo-item-delete-url");
             global::java.util.List list = null;
-            while ((parser.next() != 3)) {
-                if ((parser.getEventType() != 2)) {
+            while ((parser.next() != END_TAG)) {
+                if ((parser.getEventType() != START_TAG)) {
                     continue;
                 }
                 string name1 = parser.getName();
@@ -912,7 +913,7 @@ namespace com.quadazo.apptoolkit.shared.content
                     if (!global::java.lang.String.instancehelper_equals(text1, "Main Menu")) {
                         name = text1;
                     }
-                    parser.require(3, null, "h1");
+                    parser.require(END_TAG, null, "h1");
                 }
                 else if (((global::java.lang.String.instancehelper_equals(name1, "ul") || global::java.lang.String.instancehelper_equals(name1, "ol")) && ((attributeValue2 != null) && (global::java.lang.String.instancehelper_equals(attributeValue2, "numberedLinks") || global::java.lang.String.instancehelper_equals(attributeValue2, "mainLinks"))))) {
                     list = com.quadazo.apptoolkit.shared.content.LinkList.processHtmlList(parser, baseUrl);
