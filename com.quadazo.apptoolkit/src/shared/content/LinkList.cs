@@ -271,14 +271,14 @@ namespace com.quadazo.apptoolkit.shared.content
             // value wins, and "name" and "title" both set the name.
             @in.beginObject();
             while (@in.hasNext()) {
-                string getParentCategoryUrl = @in.nextName();
-                if ((global::java.lang.String.instancehelper_equals(getParentCategoryUrl, "name") || global::java.lang.String.instancehelper_equals(getParentCategoryUrl, "title"))) {
+                string key = @in.nextName();
+                if ((global::java.lang.String.instancehelper_equals(key, "name") || global::java.lang.String.instancehelper_equals(key, "title"))) {
                     name = @in.nextString();
                 }
-                else if ((global::java.lang.String.instancehelper_equals(getParentCategoryUrl, "url"))) {
+                else if ((global::java.lang.String.instancehelper_equals(key, "url"))) {
                     url = @in.nextString();
                 }
-                else if ((global::java.lang.String.instancehelper_equals(getParentCategoryUrl, "items"))) {
+                else if ((global::java.lang.String.instancehelper_equals(key, "items"))) {
                     @in.beginArray();
                     // Only an "items" key creates the list. If the key is missing, the list stays
                     // null and the constructor rejects it.
@@ -288,25 +288,25 @@ namespace com.quadazo.apptoolkit.shared.content
                     }
                     @in.endArray();
                 }
-                else if ((global::java.lang.String.instancehelper_equals(getParentCategoryUrl, "type"))) {
+                else if ((global::java.lang.String.instancehelper_equals(key, "type"))) {
                     type = @in.nextString();
                 }
-                else if ((global::java.lang.String.instancehelper_equals(getParentCategoryUrl, "network_home_url"))) {
+                else if ((global::java.lang.String.instancehelper_equals(key, "network_home_url"))) {
                     networkHomeUrl = @in.nextString();
                 }
-                else if ((global::java.lang.String.instancehelper_equals(getParentCategoryUrl, "location_search_url"))) {
+                else if ((global::java.lang.String.instancehelper_equals(key, "location_search_url"))) {
                     locationSearchUrl = @in.nextString();
                 }
-                else if ((global::java.lang.String.instancehelper_equals(getParentCategoryUrl, "keyword_search_url"))) {
+                else if ((global::java.lang.String.instancehelper_equals(key, "keyword_search_url"))) {
                     keywordSearchUrl = @in.nextString();
                 }
-                else if ((global::java.lang.String.instancehelper_equals(getParentCategoryUrl, "page_number"))) {
+                else if ((global::java.lang.String.instancehelper_equals(key, "page_number"))) {
                     pageNumber = @in.nextInt();
                 }
-                else if ((global::java.lang.String.instancehelper_equals(getParentCategoryUrl, "page_count"))) {
+                else if ((global::java.lang.String.instancehelper_equals(key, "page_count"))) {
                     pageCount = @in.nextInt();
                 }
-                else if ((global::java.lang.String.instancehelper_equals(getParentCategoryUrl, "previous_page_url"))) {
+                else if ((global::java.lang.String.instancehelper_equals(key, "previous_page_url"))) {
                     // A JSON null here is read as a null URL. nextString alone would not accept a
                     // null token.
                     if ((@in.peek() == com.quadazo.apptoolkit.shared.json.stream.JsonToken.NULL)) {
@@ -317,7 +317,7 @@ namespace com.quadazo.apptoolkit.shared.content
                         previousPageUrl = @in.nextString();
                     }
                 }
-                else if ((global::java.lang.String.instancehelper_equals(getParentCategoryUrl, "next_page_url"))) {
+                else if ((global::java.lang.String.instancehelper_equals(key, "next_page_url"))) {
                     if ((@in.peek() == com.quadazo.apptoolkit.shared.json.stream.JsonToken.NULL)) {
                         nextPageUrl = null;
                         @in.nextNull();
@@ -326,35 +326,35 @@ namespace com.quadazo.apptoolkit.shared.content
                         nextPageUrl = @in.nextString();
                     }
                 }
-                else if ((global::java.lang.String.instancehelper_equals(getParentCategoryUrl, "is_recording_sequence"))) {
+                else if ((global::java.lang.String.instancehelper_equals(key, "is_recording_sequence"))) {
                     // Both flags are false unless the key is present and true.
                     recordingSequence = (@in.nextBoolean() ? 1 : 0);
                 }
-                else if ((global::java.lang.String.instancehelper_equals(getParentCategoryUrl, "popup_message"))) {
+                else if ((global::java.lang.String.instancehelper_equals(key, "popup_message"))) {
                     popupMessage = global::com.quadazo.apptoolkit.shared.json.JsonUtil.nextStringOrNull(@in);
                 }
-                else if ((global::java.lang.String.instancehelper_equals(getParentCategoryUrl, "playback_position_url"))) {
+                else if ((global::java.lang.String.instancehelper_equals(key, "playback_position_url"))) {
                     playbackPositionUrl = global::com.quadazo.apptoolkit.shared.json.JsonUtil.nextStringOrNull(@in);
                 }
-                else if ((global::java.lang.String.instancehelper_equals(getParentCategoryUrl, "has_playback_position"))) {
+                else if ((global::java.lang.String.instancehelper_equals(key, "has_playback_position"))) {
                     kw = (@in.nextBoolean() ? 1 : 0);
                 }
-                else if ((global::java.lang.String.instancehelper_equals(getParentCategoryUrl, "player_embedded_page_url"))) {
+                else if ((global::java.lang.String.instancehelper_equals(key, "player_embedded_page_url"))) {
                     playerEmbeddedPageUrl = global::com.quadazo.apptoolkit.shared.json.JsonUtil.nextStringOrNull(@in);
                 }
-                else if ((global::java.lang.String.instancehelper_equals(getParentCategoryUrl, "item_delete_url"))) {
+                else if ((global::java.lang.String.instancehelper_equals(key, "item_delete_url"))) {
                     itemDeleteUrl = global::com.quadazo.apptoolkit.shared.json.JsonUtil.nextStringOrNull(@in);
                 }
-                else if ((global::java.lang.String.instancehelper_equals(getParentCategoryUrl, "share_url"))) {
+                else if ((global::java.lang.String.instancehelper_equals(key, "share_url"))) {
                     shareUrl = global::com.quadazo.apptoolkit.shared.json.JsonUtil.nextStringOrNull(@in);
                 }
-                else if ((global::java.lang.String.instancehelper_equals(getParentCategoryUrl, "share_message"))) {
+                else if ((global::java.lang.String.instancehelper_equals(key, "share_message"))) {
                     shareMessage = global::com.quadazo.apptoolkit.shared.json.JsonUtil.nextStringOrNull(@in);
                 }
-                else if ((global::java.lang.String.instancehelper_equals(getParentCategoryUrl, "average_user_rating"))) {
+                else if ((global::java.lang.String.instancehelper_equals(key, "average_user_rating"))) {
                     averageUserRating = global::com.quadazo.apptoolkit.shared.json.JsonUtil.nextStringOrNull(@in);
                 }
-                else if ((global::java.lang.String.instancehelper_equals(getParentCategoryUrl, "user_rating_url"))) {
+                else if ((global::java.lang.String.instancehelper_equals(key, "user_rating_url"))) {
                     userRatingUrl = global::com.quadazo.apptoolkit.shared.json.JsonUtil.nextStringOrNull(@in);
                 }
                 else {
@@ -410,8 +410,8 @@ namespace com.quadazo.apptoolkit.shared.content
                 if ((xmlPullParser.getEventType() != START_TAG)) {
                     continue;
                 }
-                string getPdsyncParameters = xmlPullParser.getName();
-                if ((global::java.lang.String.instancehelper_equals(getPdsyncParameters, "body"))) {
+                string tagName = xmlPullParser.getName();
+                if ((global::java.lang.String.instancehelper_equals(tagName, "body"))) {
                     return global::com.quadazo.apptoolkit.shared.content.LinkList.processHtmlBody(xmlPullParser, name, baseUrl, type);
                 }
                 global::com.quadazo.apptoolkit.shared.xml.XmlPullUtil.skip(xmlPullParser);
@@ -726,41 +726,41 @@ namespace com.quadazo.apptoolkit.shared.content
                 if ((parser.getEventType() != START_TAG)) {
                     continue;
                 }
-                string href = parser.getName();
+                string tagName = parser.getName();
                 // Only the first usable anchor in an item counts. Once a link exists, later
                 // anchors are skipped like any other element.
-                if ((global::java.lang.String.instancehelper_equals(href, "a") && (link == null))) {
-                    string text = parser.getAttributeValue(null, "href");
-                    if ((((text != null) 
-                                && !global::java.lang.String.instancehelper_equals(text, "")) 
-                                && (global::java.lang.String.instancehelper_indexOf(text, ":") == -1))) {
+                if ((global::java.lang.String.instancehelper_equals(tagName, "a") && (link == null))) {
+                    string href = parser.getAttributeValue(null, "href");
+                    if ((((href != null) 
+                                && !global::java.lang.String.instancehelper_equals(href, "")) 
+                                && (global::java.lang.String.instancehelper_indexOf(href, ":") == -1))) {
                         global::java.net.URL uRL = new global::java.net.URL(baseUrl);
-                        global::java.net.URL uRL1 = new global::java.net.URL(uRL, text);
-                        text = ((global::System.Object)(uRL1)).ToString();
+                        global::java.net.URL uRL1 = new global::java.net.URL(uRL, href);
+                        href = uRL1.ToString();
                     }
-                    string buf = null;
+                    string type = null;
                     string attributeValue = parser.getAttributeValue(null, "rel");
                     string text1 = parser.getAttributeValue(null, "data-quadazo-type");
                     // rel="search" takes priority over the data type attribute. With neither
                     // present, the link type is null.
                     if (((attributeValue != null) && global::java.lang.String.instancehelper_equals(attributeValue, "search"))) {
-                        buf = "search";
+                        type = "search";
                     }
                     else if (((text1 != null) && !global::java.lang.String.instancehelper_equals(text1, ""))) {
-                        buf = text1;
+                        type = text1;
                     }
                     string pdsyncParameters = parser.getAttributeValue(null, "data-quadazo-pdsync-parameters");
                     string attributeValue1 = parser.getAttributeValue(null, "data-quadazo-pdsync-supported-products");
                     string attributeValue2 = parser.getAttributeValue(null, "data-quadazo-standalone-name");
                     // readText consumes the anchor's text up to its end tag, which the require
                     // call then checks.
-                    string text2 = com.quadazo.apptoolkit.shared.xml.XmlPullUtil.readText(parser);
+                    string name = com.quadazo.apptoolkit.shared.xml.XmlPullUtil.readText(parser);
                     parser.require(END_TAG, null, "a");
                     // An anchor with empty text or an empty href makes no link. The next anchor in
                     // the same item may then be tried.
-                    if ((((text2 != null) && !global::java.lang.String.instancehelper_equals(text2, "")) 
-                                && ((text != null) && !global::java.lang.String.instancehelper_equals(text, "")))) {
-                        link = new global::com.quadazo.apptoolkit.shared.content.Link(text2, text, buf);
+                    if ((((name != null) && !global::java.lang.String.instancehelper_equals(name, "")) 
+                                && ((href != null) && !global::java.lang.String.instancehelper_equals(href, "")))) {
+                        link = new global::com.quadazo.apptoolkit.shared.content.Link(name, href, type);
                         if (((pdsyncParameters != null) && !global::java.lang.String.instancehelper_equals(pdsyncParameters, ""))) {
                             link = link.withPdsyncParameters(pdsyncParameters);
                         }
@@ -820,11 +820,11 @@ namespace com.quadazo.apptoolkit.shared.content
                 if ((parser.getEventType() != START_TAG)) {
                     continue;
                 }
-                string getPlayerEmbeddedPageUrl = parser.getName();
+                string tagName = parser.getName();
                 string attributeValue = parser.getAttributeValue(null, "class");
                 // The class test matches a substring, so any class containing "backLink", such as
                 // "noBackLinks", is also skipped.
-                if ((global::java.lang.String.instancehelper_equals(getPlayerEmbeddedPageUrl, "li") 
+                if ((global::java.lang.String.instancehelper_equals(tagName, "li") 
                             && !((attributeValue != null) && (global::java.lang.String.instancehelper_indexOf(attributeValue, "backLink") != -1)))) {
                     global::com.quadazo.apptoolkit.shared.content.Link link = com.quadazo.apptoolkit.shared.content.LinkList.processHtmlListItem(parser, baseUrl);
                     // Items without a usable link are dropped, so the result may be shorter than
@@ -904,9 +904,9 @@ namespace com.quadazo.apptoolkit.shared.content
                 if ((parser.getEventType() != START_TAG)) {
                     continue;
                 }
-                string name1 = parser.getName();
+                string tagName = parser.getName();
                 string attributeValue2 = parser.getAttributeValue(null, "id");
-                if ((global::java.lang.String.instancehelper_equals(name1, "h1"))) {
+                if ((global::java.lang.String.instancehelper_equals(tagName, "h1"))) {
                     string text1 = global::java.lang.String.instancehelper_trim(com.quadazo.apptoolkit.shared.xml.XmlPullUtil.readText(parser));
                     // The heading "Main Menu" keeps the name the caller passed in. Any other
                     // heading, trimmed, replaces it, and a later h1 overrides an earlier one.
@@ -915,7 +915,7 @@ namespace com.quadazo.apptoolkit.shared.content
                     }
                     parser.require(END_TAG, null, "h1");
                 }
-                else if (((global::java.lang.String.instancehelper_equals(name1, "ul") || global::java.lang.String.instancehelper_equals(name1, "ol")) && ((attributeValue2 != null) && (global::java.lang.String.instancehelper_equals(attributeValue2, "numberedLinks") || global::java.lang.String.instancehelper_equals(attributeValue2, "mainLinks"))))) {
+                else if (((global::java.lang.String.instancehelper_equals(tagName, "ul") || global::java.lang.String.instancehelper_equals(tagName, "ol")) && ((attributeValue2 != null) && (global::java.lang.String.instancehelper_equals(attributeValue2, "numberedLinks") || global::java.lang.String.instancehelper_equals(attributeValue2, "mainLinks"))))) {
                     list = com.quadazo.apptoolkit.shared.content.LinkList.processHtmlList(parser, baseUrl);
                 }
                 else {
