@@ -257,10 +257,10 @@ namespace com.quadazo.apptoolkit.shared.content
             int pageCount = 1;
             string previousPageUrl = null;
             string nextPageUrl = null;
-            int recordingSequence = 0;
+            bool recordingSequence = false;
             string popupMessage = null;
             string playbackPositionUrl = null;
-            int kw = 0;
+            bool hasPlaybackPosition = false;
             string playerEmbeddedPageUrl = null;
             string itemDeleteUrl = null;
             string shareUrl = null;
@@ -328,7 +328,7 @@ namespace com.quadazo.apptoolkit.shared.content
                 }
                 else if ((global::java.lang.String.instancehelper_equals(key, "is_recording_sequence"))) {
                     // Both flags are false unless the key is present and true.
-                    recordingSequence = (@in.nextBoolean() ? 1 : 0);
+                    recordingSequence = @in.nextBoolean();
                 }
                 else if ((global::java.lang.String.instancehelper_equals(key, "popup_message"))) {
                     popupMessage = global::com.quadazo.apptoolkit.shared.json.JsonUtil.nextStringOrNull(@in);
@@ -337,7 +337,7 @@ namespace com.quadazo.apptoolkit.shared.content
                     playbackPositionUrl = global::com.quadazo.apptoolkit.shared.json.JsonUtil.nextStringOrNull(@in);
                 }
                 else if ((global::java.lang.String.instancehelper_equals(key, "has_playback_position"))) {
-                    kw = (@in.nextBoolean() ? 1 : 0);
+                    hasPlaybackPosition = @in.nextBoolean();
                 }
                 else if ((global::java.lang.String.instancehelper_equals(key, "player_embedded_page_url"))) {
                     playerEmbeddedPageUrl = global::com.quadazo.apptoolkit.shared.json.JsonUtil.nextStringOrNull(@in);
@@ -375,7 +375,7 @@ namespace com.quadazo.apptoolkit.shared.content
                     }
                 }
             }
-            return new LinkList(name, url, arrayList, type, networkHomeUrl, locationSearchUrl, keywordSearchUrl, pageNumber, pageCount, previousPageUrl, nextPageUrl, (recordingSequence != 0), popupMessage, playbackPositionUrl, (kw != 0), playerEmbeddedPageUrl, itemDeleteUrl, shareUrl, shareMessage, averageUserRating, userRatingUrl);
+            return new LinkList(name, url, arrayList, type, networkHomeUrl, locationSearchUrl, keywordSearchUrl, pageNumber, pageCount, previousPageUrl, nextPageUrl, recordingSequence, popupMessage, playbackPositionUrl, hasPlaybackPosition, playerEmbeddedPageUrl, itemDeleteUrl, shareUrl, shareMessage, averageUserRating, userRatingUrl);
         }
         
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -531,11 +531,9 @@ namespace com.quadazo.apptoolkit.shared.content
                 104,
                 98,
                 135})]
-        private LinkList(string name, string url, global::java.util.List items, string type, string networkHomeUrl, string locationSearchUrl, string keywordSearchUrl, int pageNumber, int pageCount, string previousPageUrl, string nextPageUrl, bool recordingSequence, string popupMessage, string playbackPositionUrl, bool kw, string playerEmbeddedPageUrl, string itemDeleteUrl, string shareUrl, string shareMessage, string averageUserRating, string userRatingUrl) {
+        private LinkList(string name, string url, global::java.util.List items, string type, string networkHomeUrl, string locationSearchUrl, string keywordSearchUrl, int pageNumber, int pageCount, string previousPageUrl, string nextPageUrl, bool recordingSequence, string popupMessage, string playbackPositionUrl, bool hasPlaybackPosition, string playerEmbeddedPageUrl, string itemDeleteUrl, string shareUrl, string shareMessage, string averageUserRating, string userRatingUrl) {
             // Sections are rebuilt here from the items on every construction, so each with* copy
             // regroups its own list and never shares groups with the instance it came from.
-            int _recordingSequence = recordingSequence ? 1 : 0;
-            int _kw = kw ? 1 : 0;
             // Items is the one required argument. Every other field may be null. Page values are
             // not range-checked.
             if ((items == null)) {
@@ -554,10 +552,10 @@ namespace com.quadazo.apptoolkit.shared.content
             this.pageCount = pageCount;
             this.previousPageUrl = previousPageUrl;
             this.nextPageUrl = nextPageUrl;
-            this.recordingSequence = (_recordingSequence != 0);
+            this.recordingSequence = recordingSequence;
             this.popupMessage = popupMessage;
             this.playbackPositionUrl = playbackPositionUrl;
-            this.kw = (_kw != 0);
+            this.kw = hasPlaybackPosition;
             this.playerEmbeddedPageUrl = playerEmbeddedPageUrl;
             this.itemDeleteUrl = itemDeleteUrl;
             this.shareUrl = shareUrl;
@@ -643,7 +641,6 @@ namespace com.quadazo.apptoolkit.shared.content
         public string makeFullKeywordSearchUrl(string text, bool instant) {
             // keywordSearchUrl must be set: indexOf on a null string throws. The first parameter
             // is joined with "?", or with "&" when the base already has a query.
-            int _instant = instant ? 1 : 0;
             global::java.lang.StringBuilder stringBuilder = new global::java.lang.StringBuilder();
             stringBuilder.append(this.keywordSearchUrl);
             int num = global::java.lang.String.instancehelper_indexOf(this.keywordSearchUrl, "?");
@@ -665,7 +662,7 @@ namespace com.quadazo.apptoolkit.shared.content
             }
             // The instant flag is only ever added as true. When it is false, the parameter is left
             // out entirely.
-            if ((_instant != 0)) {
+            if (instant) {
                 stringBuilder.append("&instant=true");
             }
             return stringBuilder.ToString();
