@@ -94,7 +94,7 @@ namespace com.quadazo.apptoolkit.shared.content
                 21,
                 108})]
         public LinkList(string name, string url, global::java.util.List items) : 
-                this(name, url, items, ((string)(null))) {
+                this(name, url, items, null) {
         }
         
         // This returns the internal list itself, not a copy. Adding to it would get past the
@@ -467,7 +467,7 @@ namespace com.quadazo.apptoolkit.shared.content
                 26,
                 126})]
         public LinkList(string name, string url, global::java.util.List items, string type) : 
-                this(name, url, items, type, ((string)(null)), ((string)(null)), ((string)(null)), 1, 1, ((string)(null)), ((string)(null)), false, ((string)(null)), ((string)(null)), false, ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null))) {
+                this(name, url, items, type, null, null, null, 1, 1, null, null, false, null, null, false, null, null, null, null, null, null) {
         }
         
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -564,12 +564,12 @@ namespace com.quadazo.apptoolkit.shared.content
             this.userRatingUrl = userRatingUrl;
             // A single named link anywhere in the list turns on grouping for the whole list,
             // including the unnamed links before it.
-            bool flag = false;
+            bool hasSectionNames = false;
             global::java.util.Iterator it = items.iterator();
             while (it.hasNext()) {
                 global::com.quadazo.apptoolkit.shared.content.Link link = ((global::com.quadazo.apptoolkit.shared.content.Link)(it.next()));
                 if ((link.getSectionName() != null)) {
-                    flag = true;
+                    hasSectionNames = true;
                     break;
                 }
             }
@@ -577,7 +577,7 @@ namespace com.quadazo.apptoolkit.shared.content
             // name. Names A, A, null, B, A give four sections: A (2 links), a section with a null
             // name (1), B (1) and A (1). So a name can appear in more than one section, and
             // unnamed links get a section of their own.
-            if (flag) {
+            if (hasSectionNames) {
                 global::java.util.ArrayList arrayList = new global::java.util.ArrayList();
                 string currentSectionName = null;
                 global::java.util.ArrayList currentSectionItems = null;
@@ -658,7 +658,7 @@ namespace com.quadazo.apptoolkit.shared.content
                 stringBuilder.append(text1);
             }
             catch (global::java.io.UnsupportedEncodingException unsupportedEncodingException) {
-                throw new global::java.lang.RuntimeException(((global::java.lang.Throwable)(unsupportedEncodingException)));
+                throw new global::java.lang.RuntimeException(unsupportedEncodingException);
             }
             // The instant flag is only ever added as true. When it is false, the parameter is left
             // out entirely.
@@ -1069,7 +1069,7 @@ namespace com.quadazo.apptoolkit.shared.content
                 stringBuilder.append(text);
             }
             catch (global::java.io.UnsupportedEncodingException unsupportedEncodingException) {
-                throw new global::java.lang.RuntimeException(((global::java.lang.Throwable)(unsupportedEncodingException)));
+                throw new global::java.lang.RuntimeException(unsupportedEncodingException);
             }
             return stringBuilder.ToString();
         }
