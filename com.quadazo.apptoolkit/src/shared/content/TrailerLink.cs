@@ -46,23 +46,23 @@ namespace com.quadazo.apptoolkit.shared.content
             // Unknown keys are skipped. A missing key leaves its value null, so the constructor
             // throws IllegalArgumentException instead of returning a partial link.
             @in.beginObject();
-            string str1 = (string)null;
-            string str2 = (string)null;
-            string str3 = (string)null;
+            string type = null;
+            string sourceName = null;
+            string url = null;
             while (@in.hasNext())
             {
-                string str4 = @in.nextName();
-                if (java.lang.String.instancehelper_equals(str4, (object)"type"))
-                    str1 = @in.nextString();
-                else if (java.lang.String.instancehelper_equals(str4, (object)"source_name"))
-                    str2 = @in.nextString();
-                else if (java.lang.String.instancehelper_equals(str4, (object)"url"))
-                    str3 = @in.nextString();
+                string key = @in.nextName();
+                if (java.lang.String.instancehelper_equals(key, "type"))
+                    type = @in.nextString();
+                else if (java.lang.String.instancehelper_equals(key, "source_name"))
+                    sourceName = @in.nextString();
+                else if (java.lang.String.instancehelper_equals(key, "url"))
+                    url = @in.nextString();
                 else
                     @in.skipValue();
             }
             @in.endObject();
-            return new TrailerLink(str1, str2, str3);
+            return new TrailerLink(type, sourceName, url);
         }
 
         public string getType()
