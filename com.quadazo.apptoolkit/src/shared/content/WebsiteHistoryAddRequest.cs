@@ -26,14 +26,14 @@ namespace com.quadazo.apptoolkit.shared.content
         [Signature("(Ljava/lang/String;Ljava/lang/String;Lcom/quadazo/apptoolkit/shared/http/client/Response$Listener<Ljava/lang/Void;>;Lcom/quadazo/apptoolkit/shared/http/client/Response$ErrorListener;)V")]
         [LineNumberTable(new byte[] {159, 161, 112, 112, 104, 107, 114, 114, 103})]
         public WebsiteHistoryAddRequest(string siteTitle, string siteUrl, Response.Listener listener, Response.ErrorListener errorListener)
-          : base(1, "https://secure.service.example/history/add", errorListener)
+          : base(Request.Method.POST, "https://secure.service.example/history/add", errorListener)
         {
             this.addHeader("Accept", "application/json");
             // Caching is off, so every call is sent to the server.
             this.setShouldCache(false);
             this.mParams = new HashMap();
-            this.mParams.put((object)"title", (object)siteTitle);
-            this.mParams.put((object)"url", (object)siteUrl);
+            this.mParams.put("title", siteTitle);
+            this.mParams.put("url", siteUrl);
             this.mListener = listener;
         }
 
@@ -42,13 +42,13 @@ namespace com.quadazo.apptoolkit.shared.content
         public void deliverResponse(java.lang.Void response)
         {
             // Calls the listener without a null check, so this request needs a non-null listener.
-            this.mListener.onResponse((object)response);
+            this.mListener.onResponse(response);
         }
 
         [Signature("()Ljava/util/Map<Ljava/lang/String;Ljava/lang/String;>;")]
         protected internal override Map getParams()
         {
-            return (Map)this.mParams;
+            return this.mParams;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -57,7 +57,7 @@ namespace com.quadazo.apptoolkit.shared.content
         public override Response parseNetworkResponse(NetworkResponse response)
         {
             // The response body is never read; any successful network response counts as success.
-            return Response.success((object)null);
+            return Response.success(null);
         }
 
         [Modifiers(Modifiers.Public | Modifiers.Synthetic | Modifiers.Bridge)]
