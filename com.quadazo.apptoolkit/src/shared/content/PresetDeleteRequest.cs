@@ -21,7 +21,7 @@ namespace com.quadazo.apptoolkit.shared.content {
                 159, 161, 108, 112, 104, 107, 114, 103})]
         public PresetDeleteRequest(string url, string presetUrl, com.quadazo.apptoolkit.shared.http.client.Response.Listener listener, 
                 com.quadazo.apptoolkit.shared.http.client.Response.ErrorListener errorListener) : 
-                base(1, url, errorListener) {
+                base(Method.POST, url, errorListener) {
             // The reply is never parsed, so the Accept header only tells the server what format to
             // use.
             this.addHeader("Accept", "application/json");
@@ -66,7 +66,7 @@ namespace com.quadazo.apptoolkit.shared.content {
         public override void deliverResponse(object obj) {
             // Untyped entry point used by the request pipeline. It forwards to the typed overload
             // so the listener is called once.
-            this.deliverResponse(((java.lang.Void)(object)obj));
+            this.deliverResponse(((java.lang.Void)obj));
         }
     }
 }
