@@ -82,7 +82,7 @@ namespace com.quadazo.apptoolkit.shared.content {
                 if (!iterator.hasNext()) {
                     break;
                 }
-                com.quadazo.apptoolkit.shared.content.Link link = ((com.quadazo.apptoolkit.shared.content.Link)(object)iterator.next());
+                com.quadazo.apptoolkit.shared.content.Link link = ((com.quadazo.apptoolkit.shared.content.Link)iterator.next());
                 this.addRemote(link);
             }
         }
@@ -285,7 +285,7 @@ namespace com.quadazo.apptoolkit.shared.content {
                     if (!iterator.hasNext()) {
                         break;
                     }
-                    com.quadazo.apptoolkit.shared.content.Link item = ((com.quadazo.apptoolkit.shared.content.Link)(object)iterator.next());
+                    com.quadazo.apptoolkit.shared.content.Link item = ((com.quadazo.apptoolkit.shared.content.Link)iterator.next());
                     // The URL comparison uses Java String.equals and so needs a non-null URL on
                     // the remote item.
                     if (java.lang.String.instancehelper_equals(item.getUrl(), this.link.getUrl()) || item.getPlaylistUrl() != null && this.link.getPlaylistUrl() != null && java.lang.String.instancehelper_equals(item.getPlaylistUrl(), this.link.getPlaylistUrl())) {
@@ -332,7 +332,7 @@ namespace com.quadazo.apptoolkit.shared.content {
         /// </summary>
         public interface CheckCallback {
             
-            void onPresetCheckResult(bool b);
+            void onPresetCheckResult(bool hasPreset);
         }
     }
 }
