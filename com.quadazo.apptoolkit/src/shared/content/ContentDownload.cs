@@ -7,8 +7,8 @@ namespace com.quadazo.apptoolkit.shared.content
 	/// </summary>
 	public abstract class ContentDownload : java.lang.Object
 	{
-		public abstract void addOnStateChangeListener(ContentDownload.OnStateChangeListener cdoscl);
-		public abstract void removeOnStateChangeListener(ContentDownload.OnStateChangeListener cdoscl);
+		public abstract void addOnStateChangeListener(ContentDownload.OnStateChangeListener listener);
+		public abstract void removeOnStateChangeListener(ContentDownload.OnStateChangeListener listener);
 		public abstract void cancel();
 		public abstract bool isActive();
 		public abstract bool isCanceled();
@@ -28,7 +28,7 @@ namespace com.quadazo.apptoolkit.shared.content
 		/// </summary>
 		public interface OnStateChangeListener
 		{
-			void onStateChange(ContentDownload cd);
+			void onStateChange(ContentDownload download);
 		}
 	}
 }
