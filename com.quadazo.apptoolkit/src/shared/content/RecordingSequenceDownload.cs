@@ -35,42 +35,42 @@ namespace com.quadazo.apptoolkit.shared.content
             // The child downloads keep a reference to this instance from here on; the constructor
             // never removes it.
             mCanceled = false;
-            mError = (Exception)null;
+            mError = null;
             mOnStateChangeListeners = new ArrayList();
             mLinkList = linkList;
             mLink = link;
             mDownloads = downloads;
             Iterator iterator = downloads.iterator();
             while (iterator.hasNext())
-                ((RecordingDownload)iterator.next()).addOnStateChangeListener((ContentDownload.OnStateChangeListener)this);
+                ((RecordingDownload)iterator.next()).addOnStateChangeListener(this);
             mDownloadManager = downloadManager;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         [LineNumberTable(new byte[] { 159, 169, 109 })]
         public override void addOnStateChangeListener(ContentDownload.OnStateChangeListener onStateChangeListener) {
-            mOnStateChangeListeners.add((object)onStateChangeListener);
+            mOnStateChangeListeners.add(onStateChangeListener);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         [LineNumberTable(new byte[] { 159, 178, 113, 123, 103, 98 })]
         private void onStateChange() {
             // Listeners are called on a copy, so one that adds or removes listeners during the
             // callback does not disturb the loop.
-            ArrayList arrayList = new ArrayList((Collection)mOnStateChangeListeners);
+            ArrayList arrayList = new ArrayList(mOnStateChangeListeners);
             Iterator iterator = arrayList.iterator();
             while (iterator.hasNext())
-                ((ContentDownload.OnStateChangeListener)iterator.next()).onStateChange((ContentDownload)this);
+                ((ContentDownload.OnStateChangeListener)iterator.next()).onStateChange(this);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         [LineNumberTable(129)]
         public override bool hasFailed() {
-            return !object.ReferenceEquals(null, (object)this.getError());
+            return !object.ReferenceEquals(null, this.getError());
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         [LineNumberTable(new byte[] { 62, 107, 127, 4, 107, 108, 127, 1, 124, 134, 130, 133 })]
         public override Exception getError() {
             // The first error found is cached and returned from then on, even if later children
             // fail too.
-            if (!object.ReferenceEquals(null, (object)this.mError))
+            if (!object.ReferenceEquals(null, this.mError))
                 return this.mError;
             Iterator iterator = this.mDownloads.iterator();
             while (iterator.hasNext()) {
@@ -84,7 +84,7 @@ namespace com.quadazo.apptoolkit.shared.content
                         RecordingDownload obj = (RecordingDownload)iterator2.next();
                         // The failing child is skipped, as are children already canceled, done or
                         // failed, so only running ones are canceled.
-                        if (!object.ReferenceEquals((object)obj, (object)recordingDownload) && !obj.isCanceled() && (!obj.isDone() && !obj.hasFailed()))
+                        if (!object.ReferenceEquals(obj, recordingDownload) && !obj.isCanceled() && (!obj.isDone() && !obj.hasFailed()))
                             obj.cancel();
                     }
                 }
@@ -94,7 +94,7 @@ namespace com.quadazo.apptoolkit.shared.content
         [MethodImpl(MethodImplOptions.NoInlining)]
         [LineNumberTable(new byte[] { 159, 174, 109 })]
         public override void removeOnStateChangeListener(ContentDownload.OnStateChangeListener onStateChangeListener) {
-            mOnStateChangeListeners.remove((object)onStateChangeListener);
+            mOnStateChangeListeners.remove(onStateChangeListener);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         [LineNumberTable(new byte[] { 159, 186, 107, 104, 140, 127, 1, 124, 134, 130, 104 })]
@@ -102,12 +102,12 @@ namespace com.quadazo.apptoolkit.shared.content
             // Only the first reported failure is kept; later failures still trigger the cancel
             // loop but leave mError unchanged.
             if (contentDownload.hasFailed()) {
-                if (object.ReferenceEquals(null, (object)this.mError))
+                if (object.ReferenceEquals(null, this.mError))
                     this.mError = contentDownload.getError();
                 Iterator iterator = this.mDownloads.iterator();
                 while (iterator.hasNext()) {
                     RecordingDownload obj = (RecordingDownload)iterator.next();
-                    if (!object.ReferenceEquals((object)(ContentDownload)obj, (object)contentDownload) && !obj.isCanceled() && (!obj.isDone() && !obj.hasFailed()))
+                    if (!object.ReferenceEquals(obj, contentDownload) && !obj.isCanceled() && (!obj.isDone() && !obj.hasFailed()))
                         obj.cancel();
                 }
             }
@@ -133,8 +133,8 @@ namespace com.quadazo.apptoolkit.shared.content
             iterator = this.mLinkList.getItems().iterator();
             while (iterator.hasNext()) {
                 Link link = (Link)iterator.next();
-                if (this.mDownloadManager.has((Link)link))
-                    this.mDownloadManager.remove((Link)link);
+                if (this.mDownloadManager.has(link))
+                    this.mDownloadManager.remove(link);
             }
             this.mDownloadManager.remove(this.mLink);
         }
@@ -185,8 +185,8 @@ namespace com.quadazo.apptoolkit.shared.content
             Iterator iterator = this.mLinkList.getItems().iterator();
             while (iterator.hasNext()) {
                 Link link = (Link)iterator.next();
-                if (this.mDownloadManager.has((Link)link))
-                    arrayList.add((object)link);
+                if (this.mDownloadManager.has(link))
+                    arrayList.add(link);
             }
             return new Playlist(this.mLinkList.withItems(arrayList), true, -1);
         }
@@ -195,20 +195,18 @@ namespace com.quadazo.apptoolkit.shared.content
         [MethodImpl(MethodImplOptions.NoInlining)]
         [LineNumberTable(new byte[] { 100, 99, 99, 102, 127, 2, 114, 130, 106, 106, 115, 98, 127, 10, 111, 130, 105, 130, 111, 130, 111, 101, 101, 101, 101, 134 })]
         public override double getProgress() {
-            long num1 = 0L;
-            long num2 = 0L;
-            HashSet hashSet = new HashSet();
+            long bytesWritten = 0L;
+            long bytesExpected = 0L;
+            HashSet countedUrls = new HashSet();
             Iterator iterator = this.mDownloads.iterator();
             while (iterator.hasNext()) {
                 RecordingDownload recordingDownload = (RecordingDownload)iterator.next();
                 if (!recordingDownload.isCanceled() && !recordingDownload.hasFailed()) {
-                    long num3 = num1 + recordingDownload.getTotalBytesWritten();
-                    long num4 = num2 + recordingDownload.getTotalBytesExpected();
+                    bytesWritten += recordingDownload.getTotalBytesWritten();
+                    bytesExpected += recordingDownload.getTotalBytesExpected();
                     // URLs are recorded so a link is never counted twice, once from its running
                     // download and once as a stored file.
-                    hashSet.add((object)recordingDownload.getLink().getUrl());
-                    num1 = num3;
-                    num2 = num4;
+                    countedUrls.add(recordingDownload.getLink().getUrl());
                 }
             }
             iterator = this.mLinkList.getItems().iterator();
@@ -216,14 +214,14 @@ namespace com.quadazo.apptoolkit.shared.content
                 Link link = (Link)iterator.next();
                 // A stored file adds its size to both sums, so it counts as complete. For example,
                 // 50 of 100 bytes in a child plus a 100-byte stored file gives 150/200 = 0.75.
-                if (!hashSet.contains((object)link.getUrl()) && link.isDownloadable() && this.mDownloadManager.has((Link)link)) {
-                    long num3 = this.mDownloadManager.getAudioFileSize((Link)link);
-                    num1 += num3;
-                    num2 += num3;
+                if (!countedUrls.contains(link.getUrl()) && link.isDownloadable() && this.mDownloadManager.has(link)) {
+                    long fileSize = this.mDownloadManager.getAudioFileSize(link);
+                    bytesWritten += fileSize;
+                    bytesExpected += fileSize;
                 }
             }
             // Returns 0 when nothing is expected, so the division never runs with a zero divisor.
-            return num2 <= 0L ? 0.0 : (double)num1 / (double)num2;
+            return bytesExpected <= 0L ? 0.0 : (double)bytesWritten / (double)bytesExpected;
         }
     }
 }
