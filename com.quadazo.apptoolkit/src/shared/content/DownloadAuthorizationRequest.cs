@@ -26,7 +26,7 @@ namespace com.quadazo.apptoolkit.shared.content
 		}
 
 		public DownloadAuthorizationRequest(string url, string userKeyName, Response.Listener listener, Response.ErrorListener errorListener)
-			: base(1, url, errorListener)
+			: base(Method.POST, url, errorListener)
 		{
 			addHeader("Accept", "application/json");
 			// Caching is off so that each authorization is asked of the server again.

@@ -24,7 +24,7 @@ namespace com.quadazo.apptoolkit.shared.content
 		}
 
 		public DownloadAuthorizationsSyncRequest(string url, DownloadAuthorizationSet inputSet, Response.Listener listener, Response.ErrorListener errorListener)
-			: base(1, url, errorListener)
+			: base(Method.POST, url, errorListener)
 		{
 			addHeader("Accept", "application/json");
 			setShouldCache(false);
