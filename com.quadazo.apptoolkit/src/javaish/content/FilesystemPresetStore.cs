@@ -47,9 +47,9 @@ namespace com.quadazo.apptoolkit.javaish.content
                 // leaves a partial file on disk.
                 writer = new java.io.OutputStreamWriter(new java.io.BufferedOutputStream(new java.io.FileOutputStream(this.mPath)), "UTF-8");
                 com.quadazo.apptoolkit.shared.json.stream.DefaultJsonWriter jsonWriter = new com.quadazo.apptoolkit.shared.json.stream.DefaultJsonWriter(writer);
-                ((com.quadazo.apptoolkit.shared.json.stream.JsonWriter)jsonWriter).beginObject();
-                ((com.quadazo.apptoolkit.shared.json.stream.JsonWriter)jsonWriter).name("items");
-                ((com.quadazo.apptoolkit.shared.json.stream.JsonWriter)jsonWriter).beginArray();
+                jsonWriter.beginObject();
+                jsonWriter.name("items");
+                jsonWriter.beginArray();
                 // Entries are written in HashMap order, so the order in the file is not the order
                 // they were added.
                 java.util.Iterator iterator = this.mMap.values().iterator();
@@ -59,9 +59,9 @@ namespace com.quadazo.apptoolkit.javaish.content
                     link.writeJson(jsonWriter);
                 }
 
-                ((com.quadazo.apptoolkit.shared.json.stream.JsonWriter)jsonWriter).endArray();
-                ((com.quadazo.apptoolkit.shared.json.stream.JsonWriter)jsonWriter).endObject();
-                ((com.quadazo.apptoolkit.shared.json.stream.JsonWriter)jsonWriter).close();
+                jsonWriter.endArray();
+                jsonWriter.endObject();
+                jsonWriter.close();
                 writer.close();
             }
             catch (global::java.io.IOException ex)
@@ -97,43 +97,43 @@ namespace com.quadazo.apptoolkit.javaish.content
                     com.quadazo.apptoolkit.shared.json.stream.DefaultJsonReader reader = new com.quadazo.apptoolkit.shared.json.stream.DefaultJsonReader(new JavaishToSharedReaderAdapter(new java.io.InputStreamReader(new java.io.BufferedInputStream(input), "UTF-8")));
                     // Reads both a bare top-level array and an object with an "items" array; save
                     // always writes the object form.
-                    if (((com.quadazo.apptoolkit.shared.json.stream.JsonReader)reader).peek() == com.quadazo.apptoolkit.shared.json.stream.JsonToken.BEGIN_ARRAY)
+                    if (reader.peek() == com.quadazo.apptoolkit.shared.json.stream.JsonToken.BEGIN_ARRAY)
                     {
-                        ((com.quadazo.apptoolkit.shared.json.stream.JsonReader)reader).beginArray();
-                        while (((com.quadazo.apptoolkit.shared.json.stream.JsonReader)reader).hasNext())
+                        reader.beginArray();
+                        while (reader.hasNext())
                         {
                             com.quadazo.apptoolkit.shared.content.Link link = com.quadazo.apptoolkit.shared.content.Link.fromJson(reader);
                             // Links with the same URL overwrite each other, and the last one read
                             // wins.
                             this.mMap.put(link.getUrl(), link);
                         }
-                        ((com.quadazo.apptoolkit.shared.json.stream.JsonReader)reader).endArray();
+                        reader.endArray();
                     }
                     else
                     {
-                        ((com.quadazo.apptoolkit.shared.json.stream.JsonReader)reader).beginObject();
-                        while (((com.quadazo.apptoolkit.shared.json.stream.JsonReader)reader).hasNext())
+                        reader.beginObject();
+                        while (reader.hasNext())
                         {
-                            string name = ((com.quadazo.apptoolkit.shared.json.stream.JsonReader)reader).nextName();
+                            string name = reader.nextName();
                             // Other top-level keys are skipped and are lost on the next save.
                             if (name == "items")
                             {
-                                ((com.quadazo.apptoolkit.shared.json.stream.JsonReader)reader).beginArray();
-                                while (((com.quadazo.apptoolkit.shared.json.stream.JsonReader)reader).hasNext())
+                                reader.beginArray();
+                                while (reader.hasNext())
                                 {
                                     com.quadazo.apptoolkit.shared.content.Link link = com.quadazo.apptoolkit.shared.content.Link.fromJson(reader);
                                     this.mMap.put(link.getUrl(), link);
                                 }
-                                ((com.quadazo.apptoolkit.shared.json.stream.JsonReader)reader).endArray();
+                                reader.endArray();
                             }
                             else
                             {
-                                ((com.quadazo.apptoolkit.shared.json.stream.JsonReader)reader).skipValue();
+                                reader.skipValue();
                             }
                         }
-                        ((com.quadazo.apptoolkit.shared.json.stream.JsonReader)reader).endObject();
+                        reader.endObject();
                     }
-                    ((com.quadazo.apptoolkit.shared.json.stream.JsonReader)reader).close();
+                    reader.close();
                 }
                 catch (global::java.io.IOException)
                 {
