@@ -32,7 +32,7 @@ namespace com.quadazo.apptoolkit.javaish.content
                 // FileOutputStream truncates the existing file first, so a failure part way
                 // through leaves a partial file that the constructor will later read only up to
                 // the broken point.
-                osw = new java.io.OutputStreamWriter((java.io.OutputStream) (new java.io.BufferedOutputStream((java.io.OutputStream) (new java.io.FileOutputStream(mPath)))), "UTF-8");
+                osw = new java.io.OutputStreamWriter(new java.io.BufferedOutputStream(new java.io.FileOutputStream(mPath)), "UTF-8");
                 jsonWriter = new com.quadazo.apptoolkit.shared.json.stream.DefaultJsonWriter(osw);
                 jsonWriter.beginObject();
                 jsonWriter.name("items");
@@ -80,7 +80,7 @@ namespace com.quadazo.apptoolkit.javaish.content
                 fis = new java.io.FileInputStream(mPath);
                 if (fis!=null)
                 {
-                    com.quadazo.apptoolkit.shared.json.stream.JsonReader jsonReader = new com.quadazo.apptoolkit.shared.json.stream.DefaultJsonReader(new com.quadazo.apptoolkit.javaish.io.JavaishToSharedReaderAdapter(new java.io.InputStreamReader((java.io.InputStream) (new java.io.BufferedInputStream((java.io.InputStream) fis)), "UTF-8")));
+                    com.quadazo.apptoolkit.shared.json.stream.JsonReader jsonReader = new com.quadazo.apptoolkit.shared.json.stream.DefaultJsonReader(new com.quadazo.apptoolkit.javaish.io.JavaishToSharedReaderAdapter(new java.io.InputStreamReader(new java.io.BufferedInputStream(fis), "UTF-8")));
                     jsonReader.beginObject();
                     while (jsonReader.hasNext())
                     {
@@ -92,7 +92,7 @@ namespace com.quadazo.apptoolkit.javaish.content
                             while (jsonReader.hasNext())
                             {
                             com.quadazo.apptoolkit.javaish.content.FilesystemItemPlaybackPositionStore.Entry e = com.quadazo.apptoolkit.javaish.content.FilesystemItemPlaybackPositionStore.Entry.fromJson(jsonReader);
-                            mMap.put(e.getUrl(), (object) e);
+                            mMap.put(e.getUrl(), e);
                             }
                             jsonReader.endArray();
                     }
@@ -145,7 +145,7 @@ namespace com.quadazo.apptoolkit.javaish.content
                             jsonReader.endObject();
                             com.quadazo.apptoolkit.javaish.content.FilesystemItemPlaybackPositionStore.Entry e = new com.quadazo.apptoolkit.javaish.content.FilesystemItemPlaybackPositionStore.Entry(_url, _position, _link, _synced);
                             // An address seen in both layouts keeps whichever entry was read last.
-                            mMap.put(e.getUrl(), (object) e);
+                            mMap.put(e.getUrl(), e);
                     }
                     else
                     {
@@ -250,9 +250,9 @@ namespace com.quadazo.apptoolkit.javaish.content
             public static com.quadazo.apptoolkit.javaish.content.FilesystemItemPlaybackPositionStore.Entry fromJson(com.quadazo.apptoolkit.shared.json.stream.JsonReader jsonReader)
             {
                 jsonReader.beginObject();
-            string url = (string) null;
-            com.quadazo.apptoolkit.shared.content.ItemPlaybackPosition position = (com.quadazo.apptoolkit.shared.content.ItemPlaybackPosition) null;
-            com.quadazo.apptoolkit.shared.content.Link link = (com.quadazo.apptoolkit.shared.content.Link) null;
+            string url = null;
+            com.quadazo.apptoolkit.shared.content.ItemPlaybackPosition position = null;
+            com.quadazo.apptoolkit.shared.content.Link link = null;
             bool synced = false;
             while (jsonReader.hasNext())
             {
@@ -320,7 +320,7 @@ namespace com.quadazo.apptoolkit.javaish.content
         public com.quadazo.apptoolkit.shared.content.ItemPlaybackPosition get(string url)
         {
             if (!mMap.containsKey(url))
-            return (com.quadazo.apptoolkit.shared.content.ItemPlaybackPosition) null;
+            return null;
             else
             return ((com.quadazo.apptoolkit.shared.content.ItemPlaybackPositionStore.Entry) mMap.get(url)).getPosition();
         }

@@ -70,7 +70,7 @@ namespace com.quadazo.apptoolkit.javaish.content
             try
             {
                 fis = new java.io.FileInputStream(getFile(url));
-                java.io.InputStreamReader isr = new java.io.InputStreamReader((java.io.InputStream) (new java.io.BufferedInputStream((java.io.InputStream) fis)), "UTF-8");
+                java.io.InputStreamReader isr = new java.io.InputStreamReader(new java.io.BufferedInputStream(fis), "UTF-8");
                 com.quadazo.apptoolkit.shared.json.stream.JsonReader jsonReader = new com.quadazo.apptoolkit.shared.json.stream.DefaultJsonReader(new com.quadazo.apptoolkit.javaish.io.JavaishToSharedReaderAdapter(isr));
                 com.quadazo.apptoolkit.shared.content.LinkList _result = com.quadazo.apptoolkit.shared.content.LinkList.fromJson(jsonReader, null, url, null);
                 jsonReader.close();
@@ -96,7 +96,7 @@ namespace com.quadazo.apptoolkit.javaish.content
             {
                 // Overwrites any earlier list for this address; a failed write can leave a
                 // truncated file.
-                osw = new java.io.OutputStreamWriter((java.io.OutputStream) (new java.io.BufferedOutputStream((java.io.OutputStream) (new java.io.FileOutputStream(getFile(url))))), "UTF-8");
+                osw = new java.io.OutputStreamWriter(new java.io.BufferedOutputStream(new java.io.FileOutputStream(getFile(url))), "UTF-8");
                 com.quadazo.apptoolkit.shared.json.stream.JsonWriter jsonWriter = new com.quadazo.apptoolkit.shared.json.stream.DefaultJsonWriter(osw);
                 linkList.writeJson(jsonWriter);
                 // Closing flushes the buffered output; without it the file may stay empty.

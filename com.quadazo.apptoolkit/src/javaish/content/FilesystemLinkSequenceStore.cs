@@ -27,7 +27,7 @@ namespace com.quadazo.apptoolkit.javaish.content
             {
                 // Truncates the file before writing, so a failure part way through leaves it
                 // partial.
-                osw = new java.io.OutputStreamWriter((java.io.OutputStream) (new java.io.BufferedOutputStream((java.io.OutputStream) (new java.io.FileOutputStream(mPath)))), "UTF-8");
+                osw = new java.io.OutputStreamWriter(new java.io.BufferedOutputStream(new java.io.FileOutputStream(mPath)), "UTF-8");
                 jsonWriter = new com.quadazo.apptoolkit.shared.json.stream.DefaultJsonWriter(osw);
                 jsonWriter.beginObject();
                 jsonWriter.name("items");
@@ -72,7 +72,7 @@ namespace com.quadazo.apptoolkit.javaish.content
                 fis = new java.io.FileInputStream(mPath);
                 if (fis!=null)
                 {
-                    com.quadazo.apptoolkit.shared.json.stream.JsonReader jsonReader = new com.quadazo.apptoolkit.shared.json.stream.DefaultJsonReader(new com.quadazo.apptoolkit.javaish.io.JavaishToSharedReaderAdapter(new java.io.InputStreamReader((java.io.InputStream) (new java.io.BufferedInputStream((java.io.InputStream) fis)), "UTF-8")));
+                    com.quadazo.apptoolkit.shared.json.stream.JsonReader jsonReader = new com.quadazo.apptoolkit.shared.json.stream.DefaultJsonReader(new com.quadazo.apptoolkit.javaish.io.JavaishToSharedReaderAdapter(new java.io.InputStreamReader(new java.io.BufferedInputStream(fis), "UTF-8")));
                     // A bare top-level array is the older layout; anything else must be the object
                     // form with an "items" array.
                     if (jsonReader.peek() == com.quadazo.apptoolkit.shared.json.stream.JsonToken.BEGIN_ARRAY)
