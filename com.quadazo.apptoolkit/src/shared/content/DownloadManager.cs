@@ -62,7 +62,7 @@ namespace com.quadazo.apptoolkit.shared.content
 			mPendingDownloadsStore = pendingDownloadsStore;
 			mScheduler = scheduler;
 			mApiClient.addOnLogoutListener(new DownloadManager.LogoutListener(this));
-			java.util.HashMap hashMap = new java.util.HashMap();
+			java.util.HashMap recordingsBySequenceUrl = new java.util.HashMap();
 			java.util.Iterator enumerator = mPendingDownloadsStore.getLinks().iterator();
 			while (enumerator.hasNext())
 			{
@@ -75,11 +75,11 @@ namespace com.quadazo.apptoolkit.shared.content
 				// the parent into the index for this reason.
 				if (parentCategoryUrl != null && mLinkListStore.has(parentCategoryUrl) && mLinkListStore.get(parentCategoryUrl).isRecordingSequence() && mIndex.has(new com.quadazo.apptoolkit.shared.content.Link("", parentCategoryUrl)))
 				{
-					if (!hashMap.containsKey(parentCategoryUrl))
+					if (!recordingsBySequenceUrl.containsKey(parentCategoryUrl))
 					{
-						hashMap.put(parentCategoryUrl, new java.util.ArrayList());
+						recordingsBySequenceUrl.put(parentCategoryUrl, new java.util.ArrayList());
 					}
-					((java.util.ArrayList)hashMap.get(parentCategoryUrl)).add(recordingDownload);
+					((java.util.ArrayList)recordingsBySequenceUrl.get(parentCategoryUrl)).add(recordingDownload);
 				}
 				else
 				{
@@ -89,13 +89,13 @@ namespace com.quadazo.apptoolkit.shared.content
 			// Runs only after every pending link is queued, so the isInQueue checks below see all
 			// restored recordings. A sequence download is rebuilt only if each downloadable item
 			// is already downloaded or queued; otherwise its recordings report on their own.
-			java.util.Iterator enumerator2 = hashMap.entrySet().iterator();
+			java.util.Iterator enumerator2 = recordingsBySequenceUrl.entrySet().iterator();
 			while (enumerator2.hasNext())
 			{
 				java.util.Map.Entry entry = (java.util.Map.Entry)enumerator2.next();
-				string s = (string)entry.getKey();
+				string sequenceUrl = (string)entry.getKey();
 				java.util.ArrayList arrayList = (java.util.ArrayList)entry.getValue();
-				com.quadazo.apptoolkit.shared.content.LinkList list = mLinkListStore.get(s);
+				com.quadazo.apptoolkit.shared.content.LinkList list = mLinkListStore.get(sequenceUrl);
 				java.util.Iterator enumerator3 = arrayList.iterator();
 				while (enumerator3.hasNext())
 				{
@@ -103,18 +103,18 @@ namespace com.quadazo.apptoolkit.shared.content
 					recordingDownload2.setLinkList(list);
 				}
 				com.quadazo.apptoolkit.shared.content.Link sequenceLink = new com.quadazo.apptoolkit.shared.content.Link(list.getName(), list.getUrl(), "category");
-				bool flag = true;
+				bool allDownloadedOrQueued = true;
 				java.util.Iterator enumerator4 = list.getItems().iterator();
 				while (enumerator4.hasNext())
 				{
 					com.quadazo.apptoolkit.shared.content.Link link2 = (com.quadazo.apptoolkit.shared.content.Link)enumerator4.next();
 					if (link2.isDownloadable() && !has(link2) && !isInQueue(link2))
 					{
-						flag = false;
+						allDownloadedOrQueued = false;
 						break;
 					}
 				}
-				if (flag)
+				if (allDownloadedOrQueued)
 				{
 					com.quadazo.apptoolkit.shared.content.RecordingSequenceDownload recordingSequenceDownload = new com.quadazo.apptoolkit.shared.content.RecordingSequenceDownload(list, sequenceLink, arrayList, this);
 					// The manager listens to the sequence, not its recordings, so listeners hear
@@ -212,12 +212,12 @@ namespace com.quadazo.apptoolkit.shared.content
 			mIndex.remove(link);
 			if (link.getParentCategoryUrl() != null)
 			{
-				com.quadazo.apptoolkit.shared.content.Link link5 = new com.quadazo.apptoolkit.shared.content.Link("", link.getParentCategoryUrl(), "category");
+				com.quadazo.apptoolkit.shared.content.Link parentLink = new com.quadazo.apptoolkit.shared.content.Link("", link.getParentCategoryUrl(), "category");
 				// The count includes queued recordings, so the sequence entry stays while any of
 				// its recordings is still downloading.
-				if (mIndex.has(link5) && getDownloadedRecordingCountForSequence(link5) == 0)
+				if (mIndex.has(parentLink) && getDownloadedRecordingCountForSequence(parentLink) == 0)
 				{
-					mIndex.remove(link5);
+					mIndex.remove(parentLink);
 				}
 			}
 		}
@@ -229,8 +229,8 @@ namespace com.quadazo.apptoolkit.shared.content
 		/// </summary>
 		private void removeAllProtected()
 		{
-			java.util.ArrayList arrayList = new java.util.ArrayList();
-			java.util.ArrayList arrayList2 = new java.util.ArrayList();
+			java.util.ArrayList protectedLinks = new java.util.ArrayList();
+			java.util.ArrayList parentLinks = new java.util.ArrayList();
 			java.util.Iterator enumerator = mIndex.getAllLinks().iterator();
 			while (enumerator.hasNext())
 			{
@@ -244,18 +244,18 @@ namespace com.quadazo.apptoolkit.shared.content
 					com.quadazo.apptoolkit.shared.content.Link link2 = new com.quadazo.apptoolkit.shared.content.Link("test", link.getParentCategoryUrl());
 					if (mIndex.has(link2))
 					{
-						arrayList2.add(link2);
+						parentLinks.add(link2);
 					}
 				}
-				arrayList.add(link);
+				protectedLinks.add(link);
 			}
-			enumerator = arrayList.iterator();
+			enumerator = protectedLinks.iterator();
 			while (enumerator.hasNext())
 			{
 				com.quadazo.apptoolkit.shared.content.Link link3 = (com.quadazo.apptoolkit.shared.content.Link)enumerator.next();
 				removeNoCommit(link3);
 			}
-			enumerator = arrayList2.iterator();
+			enumerator = parentLinks.iterator();
 			while (enumerator.hasNext())
 			{
 				com.quadazo.apptoolkit.shared.content.Link link4 = (com.quadazo.apptoolkit.shared.content.Link)enumerator.next();
@@ -946,8 +946,8 @@ namespace com.quadazo.apptoolkit.shared.content
 			/// </summary>
 			public virtual void onResponse(DownloadAuthorizationList downloadAuthorizationList)
 			{
-				java.util.ArrayList arrayList = new java.util.ArrayList();
-				java.util.ArrayList arrayList2 = new java.util.ArrayList();
+				java.util.ArrayList linksToRemove = new java.util.ArrayList();
+				java.util.ArrayList updatedLinks = new java.util.ArrayList();
 				java.util.Iterator enumerator = mManager.mIndex.getAllLinks().iterator();
 				while (enumerator.hasNext())
 				{
@@ -957,21 +957,21 @@ namespace com.quadazo.apptoolkit.shared.content
 						DownloadAuthorization downloadAuthorization = downloadAuthorizationList.get(link.getDownloadAuthorizationInstanceUrl());
 						if (downloadAuthorization == null)
 						{
-							arrayList.add(link);
+							linksToRemove.add(link);
 						}
 						else
 						{
-							arrayList2.add(link.withDownloadAuthorization(downloadAuthorization));
+							updatedLinks.add(link.withDownloadAuthorization(downloadAuthorization));
 						}
 					}
 				}
-				enumerator = arrayList.iterator();
+				enumerator = linksToRemove.iterator();
 				while (enumerator.hasNext())
 				{
 					com.quadazo.apptoolkit.shared.content.Link link2 = (com.quadazo.apptoolkit.shared.content.Link)enumerator.next();
 					mManager.removeNoCommit(link2);
 				}
-				enumerator = arrayList2.iterator();
+				enumerator = updatedLinks.iterator();
 				while (enumerator.hasNext())
 				{
 					com.quadazo.apptoolkit.shared.content.Link link3 = (com.quadazo.apptoolkit.shared.content.Link)enumerator.next();
