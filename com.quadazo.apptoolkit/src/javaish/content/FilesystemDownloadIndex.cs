@@ -117,10 +117,10 @@ namespace com.quadazo.apptoolkit.javaish.content
                     jsonReader.beginObject();
                     while (jsonReader.hasNext())
                     {
-                        string text = jsonReader.nextName();
+                        string name = jsonReader.nextName();
                         // Only "items" is read, and other names are skipped, so extra top-level
                         // fields are tolerated.
-                        if (String.instancehelper_equals(text, (object)"items"))
+                        if (String.instancehelper_equals(name, "items"))
                         {
                             jsonReader.beginArray();
                             while (jsonReader.hasNext())
