@@ -26,8 +26,7 @@ namespace com.quadazo.apptoolkit.javaish.download
         {
             if (!finalUrl.StartsWith("file:", StringComparison.Ordinal))
             {
-                string message = "finalUrl must be a file URL";
-                throw new global::java.lang.IllegalArgumentException(message);
+                throw new global::java.lang.IllegalArgumentException("finalUrl must be a file URL");
             }
 
             global::java.io.File finalFile;
