@@ -35,9 +35,9 @@ namespace com.quadazo.apptoolkit.shared.xml
             // Stays empty when the element has no text, so an empty element and an element with
             // empty text both return the empty string.
             string str = "";
-            // Any event other than 4 leaves the parser where next() stopped, which is already past
+            // Any event other than TEXT leaves the parser where next() stopped, which is already past
             // an empty element.
-            if (parser.next() == 4)
+            if (parser.next() == XmlPullParser.__Fields.TEXT)
             {
                 str = parser.getText();
                 // Moves on from the text to the following tag, so the caller always resumes on a
@@ -60,28 +60,28 @@ namespace com.quadazo.apptoolkit.shared.xml
         {
             // Only a start tag can be skipped, because the depth count below assumes the current
             // tag is already open.
-            if (parser.getEventType() != 2)
+            if (parser.getEventType() != XmlPullParser.__Fields.START_TAG)
             {
                 throw new IllegalStateException();
             }
             // Depth of open elements, counting the current one. The loop returns on the end tag
             // that brings it to 0. For <a><b/>x</a> started on a, depth goes 1, 2, 1, stays at 1
             // for the text, then 0 on </a>.
-            int num = 1;
-            while (num != 0)
+            int depth = 1;
+            while (depth != 0)
             {
-                int num1 = parser.next();
-                if (num1 != 2)
+                int eventType = parser.next();
+                if (eventType != XmlPullParser.__Fields.START_TAG)
                 {
-                    if (num1 != 3)
+                    if (eventType != XmlPullParser.__Fields.END_TAG)
                     {
                         continue;
                     }
-                    num--;
+                    depth--;
                 }
                 else
                 {
-                    num++;
+                    depth++;
                 }
             }
         }
