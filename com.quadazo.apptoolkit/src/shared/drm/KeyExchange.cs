@@ -48,28 +48,27 @@ namespace com.quadazo.apptoolkit.shared.drm
         [LineNumberTable(new byte[] {0, 98, 135, 100, 105, 100, 103, 103, 122, 162, 103, 100})]
         private static string processKeyName(XmlPullParser parser)
         {
-            // Collects text until the closing KeyName element. Event 4 is text, 3 is an end tag
-            // and 1 is end of document.
+            // Collects text until the closing KeyName element.
             string str = (string)null;
             int eventType = parser.getEventType();
             do
             {
-                if (eventType == 4)
+                if (eventType == XmlPullParser.__Fields.TEXT)
                 {
                     // Each text event replaces the previous one, so only the last text chunk
                     // before the end tag is kept.
                     str = parser.getText();
                 }
-                else if (eventType == 3)
+                else if (eventType == XmlPullParser.__Fields.END_TAG)
                 {
-                    string strA = parser.getNamespace();
-                    string strB = parser.getName();
-                    if (java.lang.String.instancehelper_equals(NS_DSIG, (object)strA) && java.lang.String.instancehelper_equals(TAG_KEYNAME, (object)strB))
+                    string @namespace = parser.getNamespace();
+                    string name = parser.getName();
+                    if (java.lang.String.instancehelper_equals(NS_DSIG, @namespace) && java.lang.String.instancehelper_equals(TAG_KEYNAME, name))
                         break;
                 }
                 eventType = parser.next();
             }
-            while (eventType != 1);
+            while (eventType != XmlPullParser.__Fields.END_DOCUMENT);
             // Returns null if the element has no text.
             return str;
         }
@@ -85,20 +84,20 @@ namespace com.quadazo.apptoolkit.shared.drm
             int eventType = parser.getEventType();
             do
             {
-                if (eventType == 4)
+                if (eventType == XmlPullParser.__Fields.TEXT)
                 {
                     str = parser.getText();
                 }
-                else if (eventType == 3)
+                else if (eventType == XmlPullParser.__Fields.END_TAG)
                 {
-                    string strA = parser.getNamespace();
-                    string strB = parser.getName();
-                    if (java.lang.String.instancehelper_equals(NS_DENC, (object)strA) && java.lang.String.instancehelper_equals(TAG_CIPHERVALUE, (object)strB))
+                    string @namespace = parser.getNamespace();
+                    string name = parser.getName();
+                    if (java.lang.String.instancehelper_equals(NS_DENC, @namespace) && java.lang.String.instancehelper_equals(TAG_CIPHERVALUE, name))
                         break;
                 }
                 eventType = parser.next();
             }
-            while (eventType != 1);
+            while (eventType != XmlPullParser.__Fields.END_DOCUMENT);
             // Decodes the Base64 text with flags 0. Text that is null or not valid Base64 goes to
             // Base64.decode as it is.
             return Base64.decode(str, 0);
@@ -120,39 +119,38 @@ namespace com.quadazo.apptoolkit.shared.drm
         {
             string deviceKeyName = (string)null;
             string userKeyName = (string)null;
-            byte[] body = (byte[])null;
+            byte[] userKeyEncryptedDer = null;
             // Namespace processing must be on, because every element is matched by namespace and
             // local name.
             KXmlParser parser = new KXmlParser(null);
-            ((XmlPullParser)parser).setFeature("http://xmlpull.org/v1/doc/features.html#process-namespaces", true);
-            ((XmlPullParser)parser).setInput(@in);
-            int eventType = ((XmlPullParser)parser).getEventType();
+            parser.setFeature("http://xmlpull.org/v1/doc/features.html#process-namespaces", true);
+            parser.setInput(@in);
+            int eventType = parser.getEventType();
             do
             {
-                // Event 2 is a start tag.
-                if (eventType == 2)
+                if (eventType == XmlPullParser.__Fields.START_TAG)
                 {
-                    string strA = ((XmlPullParser)parser).getNamespace();
-                    string strB = ((XmlPullParser)parser).getName();
-                    if (java.lang.String.instancehelper_equals(NS_DSIG, (object)strA) && java.lang.String.instancehelper_equals(TAG_KEYNAME, (object)strB))
+                    string @namespace = parser.getNamespace();
+                    string name = parser.getName();
+                    if (java.lang.String.instancehelper_equals(NS_DSIG, @namespace) && java.lang.String.instancehelper_equals(TAG_KEYNAME, name))
                     {
                         // Order decides roles: the first KeyName in the document is taken as the
                         // device key and every later one as the user key, so a third KeyName
                         // overwrites the second.
-                        if (object.ReferenceEquals(null, (object)deviceKeyName))
+                        if (deviceKeyName == null)
                             deviceKeyName = KeyExchange.processKeyName(parser);
                         else
                             userKeyName = KeyExchange.processKeyName(parser);
                     }
-                    else if (java.lang.String.instancehelper_equals(NS_DENC, (object)strA) && java.lang.String.instancehelper_equals(TAG_CIPHERVALUE, (object)strB))
-                        body = KeyExchange.processCipherValue(parser);
+                    else if (java.lang.String.instancehelper_equals(NS_DENC, @namespace) && java.lang.String.instancehelper_equals(TAG_CIPHERVALUE, name))
+                        userKeyEncryptedDer = KeyExchange.processCipherValue(parser);
                 }
-                eventType = ((XmlPullParser)parser).next();
+                eventType = parser.next();
             }
-            while (eventType != 1);
+            while (eventType != XmlPullParser.__Fields.END_DOCUMENT);
             // Any field whose element never appeared stays null; nothing here checks that all
             // three were found.
-            return new KeyExchange(deviceKeyName, userKeyName, body);
+            return new KeyExchange(deviceKeyName, userKeyName, userKeyEncryptedDer);
         }
     }
 }
