@@ -49,9 +49,8 @@ namespace com.quadazo.apptoolkit.shared.drm
 		}
 
         /// <summary>
-        /// Scans from the current position up to the closing dsig:KeyName tag. In the XmlPull API,
-        /// event 4 is TEXT, 3 is END_TAG and 1 is END_DOCUMENT. If several text events come before
-        /// the end tag, only the last one is kept. Returns null when there is no text.
+        /// Scans from the current position up to the closing dsig:KeyName tag. If several text
+        /// events come before the end tag, only the last one is kept. Returns null when there is no text.
         /// </summary>
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		[global::IKVM.Attributes.Throws(new string[] { "com.quadazo.apptoolkit.shared.xml.XmlPullParserException", "java.io.IOException" })]
@@ -62,11 +61,11 @@ namespace com.quadazo.apptoolkit.shared.drm
 			int eventType = parser.getEventType();
 			do
 			{
-				if (eventType == 4)
+				if (eventType == global::com.quadazo.apptoolkit.shared.xml.XmlPullParser.__Fields.TEXT)
 				{
 					text = parser.getText();
 				}
-				else if (eventType == 3)
+				else if (eventType == global::com.quadazo.apptoolkit.shared.xml.XmlPullParser.__Fields.END_TAG)
 				{
 					string @namespace = parser.getNamespace();
 					string name = parser.getName();
@@ -78,7 +77,7 @@ namespace com.quadazo.apptoolkit.shared.drm
 				}
 				eventType = parser.next();
 			}
-			while (eventType != 1);
+			while (eventType != global::com.quadazo.apptoolkit.shared.xml.XmlPullParser.__Fields.END_DOCUMENT);
 			return text;
 		}
 
@@ -95,11 +94,11 @@ namespace com.quadazo.apptoolkit.shared.drm
 			int eventType = parser.getEventType();
 			do
 			{
-				if (eventType == 4)
+				if (eventType == global::com.quadazo.apptoolkit.shared.xml.XmlPullParser.__Fields.TEXT)
 				{
 					text = parser.getText();
 				}
-				else if (eventType == 3)
+				else if (eventType == global::com.quadazo.apptoolkit.shared.xml.XmlPullParser.__Fields.END_TAG)
 				{
 					string @namespace = parser.getNamespace();
 					string name = parser.getName();
@@ -110,12 +109,12 @@ namespace com.quadazo.apptoolkit.shared.drm
 				}
 				eventType = parser.next();
 			}
-			while (eventType != 1);
+			while (eventType != global::com.quadazo.apptoolkit.shared.xml.XmlPullParser.__Fields.END_DOCUMENT);
 			return global::com.quadazo.apptoolkit.shared.util.Base64.decode(text, 0);
 		}
 
         /// <summary>
-        /// Scans until the closing dsig:KeyInfo tag (event 2 is START_TAG). Only dsig:KeyName
+        /// Scans until the closing dsig:KeyInfo tag. Only dsig:KeyName
         /// children count. If several appear, the last one wins; null is returned when there are
         /// none.
         /// </summary>
@@ -128,7 +127,7 @@ namespace com.quadazo.apptoolkit.shared.drm
 			int eventType = parser.getEventType();
 			do
 			{
-				if (eventType == 2)
+				if (eventType == global::com.quadazo.apptoolkit.shared.xml.XmlPullParser.__Fields.START_TAG)
 				{
 					string @namespace = parser.getNamespace();
 					string name = parser.getName();
@@ -137,7 +136,7 @@ namespace com.quadazo.apptoolkit.shared.drm
 						text = global::com.quadazo.apptoolkit.shared.drm.PdtbAuthorization.processKeyName(parser);
 					}
 				}
-				else if (eventType == 3)
+				else if (eventType == global::com.quadazo.apptoolkit.shared.xml.XmlPullParser.__Fields.END_TAG)
 				{
 					string @namespace = parser.getNamespace();
 					string name = parser.getName();
@@ -148,7 +147,7 @@ namespace com.quadazo.apptoolkit.shared.drm
 				}
 				eventType = parser.next();
 			}
-			while (eventType != 1);
+			while (eventType != global::com.quadazo.apptoolkit.shared.xml.XmlPullParser.__Fields.END_DOCUMENT);
 			return text;
 		}
 
@@ -166,7 +165,7 @@ namespace com.quadazo.apptoolkit.shared.drm
 			int eventType = parser.getEventType();
 			do
 			{
-				if (eventType == 2)
+				if (eventType == global::com.quadazo.apptoolkit.shared.xml.XmlPullParser.__Fields.START_TAG)
 				{
 					string @namespace = parser.getNamespace();
 					string name = parser.getName();
@@ -175,7 +174,7 @@ namespace com.quadazo.apptoolkit.shared.drm
 						array = global::com.quadazo.apptoolkit.shared.drm.PdtbAuthorization.processCipherValue(parser);
 					}
 				}
-				else if (eventType == 3)
+				else if (eventType == global::com.quadazo.apptoolkit.shared.xml.XmlPullParser.__Fields.END_TAG)
 				{
 					string @namespace = parser.getNamespace();
 					string name = parser.getName();
@@ -186,7 +185,7 @@ namespace com.quadazo.apptoolkit.shared.drm
 				}
 				eventType = parser.next();
 			}
-			while (eventType != 1);
+			while (eventType != global::com.quadazo.apptoolkit.shared.xml.XmlPullParser.__Fields.END_DOCUMENT);
 			return array;
 		}
 
@@ -224,19 +223,19 @@ namespace com.quadazo.apptoolkit.shared.drm
 			// reports as empty when the feature is off, so no element would match and all three
 			// values would stay null.
 			global::com.quadazo.apptoolkit.shared.xml.KXmlParser kXmlParser = new global::com.quadazo.apptoolkit.shared.xml.KXmlParser(null);
-			((global::com.quadazo.apptoolkit.shared.xml.XmlPullParser)kXmlParser).setFeature("http://xmlpull.org/v1/doc/features.html#process-namespaces", true);
-			((global::com.quadazo.apptoolkit.shared.xml.XmlPullParser)kXmlParser).setInput(@in);
-			int eventType = ((global::com.quadazo.apptoolkit.shared.xml.XmlPullParser)kXmlParser).getEventType();
+			kXmlParser.setFeature("http://xmlpull.org/v1/doc/features.html#process-namespaces", true);
+			kXmlParser.setInput(@in);
+			int eventType = kXmlParser.getEventType();
 			while (true)
 			{
-				if (eventType == 2)
+				if (eventType == global::com.quadazo.apptoolkit.shared.xml.XmlPullParser.__Fields.START_TAG)
 				{
-					string @namespace = ((global::com.quadazo.apptoolkit.shared.xml.XmlPullParser)kXmlParser).getNamespace();
-					string name = ((global::com.quadazo.apptoolkit.shared.xml.XmlPullParser)kXmlParser).getName();
+					string @namespace = kXmlParser.getNamespace();
+					string name = kXmlParser.getName();
 					if (global::java.lang.String.instancehelper_equals("http://www.daisy.org/DRM/2005/BookAuthorization", @namespace) && global::java.lang.String.instancehelper_equals("Book", name))
 					{
 						// The uid attribute is read with a null namespace argument.
-						contentId = ((global::com.quadazo.apptoolkit.shared.xml.XmlPullParser)kXmlParser).getAttributeValue((string)null, "uid");
+						contentId = kXmlParser.getAttributeValue(null, "uid");
 					}
 					else if (global::java.lang.String.instancehelper_equals("http://www.w3.org/2000/09/xmldsig#", @namespace) && global::java.lang.String.instancehelper_equals("KeyInfo", name))
 					{
@@ -249,10 +248,10 @@ namespace com.quadazo.apptoolkit.shared.drm
 						contentKeyEncrypted = global::com.quadazo.apptoolkit.shared.drm.PdtbAuthorization.processContentKey(kXmlParser);
 					}
 				}
-				eventType = ((global::com.quadazo.apptoolkit.shared.xml.XmlPullParser)kXmlParser).next();
-				// The loop ends only at END_DOCUMENT (1). A document without the expected elements
+				eventType = kXmlParser.next();
+				// The loop ends only at END_DOCUMENT. A document without the expected elements
 				// still yields an object, with null fields.
-				if (eventType == 1)
+				if (eventType == global::com.quadazo.apptoolkit.shared.xml.XmlPullParser.__Fields.END_DOCUMENT)
 				{
 					break;
 				}
