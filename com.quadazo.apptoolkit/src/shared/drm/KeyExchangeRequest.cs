@@ -31,7 +31,7 @@ namespace com.quadazo.apptoolkit.shared.drm
 		[global::IKVM.Attributes.Signature("(Ljava/lang/String;Lcom/quadazo/apptoolkit/shared/drm/KeyExchangeStore;Ljava/lang/String;Lcom/quadazo/apptoolkit/shared/http/client/Response$Listener<Lcom/quadazo/apptoolkit/shared/drm/KeyExchange;>;Lcom/quadazo/apptoolkit/shared/http/client/Response$ErrorListener;)V")]
 		[global::IKVM.Attributes.LineNumberTable(new byte[] { 159, 162, 108, 112, 104, 103, 107, 114, 104 })]
 		public KeyExchangeRequest(string url, global::com.quadazo.apptoolkit.shared.drm.KeyExchangeStore store, string deviceKeyName, global::com.quadazo.apptoolkit.shared.http.client.Response.Listener listener, global::com.quadazo.apptoolkit.shared.http.client.Response.ErrorListener errorListener)
-			: base(1, url, errorListener)
+			: base(global::com.quadazo.apptoolkit.shared.http.client.Request.Method.POST, url, errorListener)
 		{
 			this.addHeader("Accept", "application/x-pdtbkxo+xml");
 			// Responses to this request are kept out of the cache.

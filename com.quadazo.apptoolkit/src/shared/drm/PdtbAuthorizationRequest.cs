@@ -26,7 +26,7 @@ namespace com.quadazo.apptoolkit.shared.drm
 		[global::IKVM.Attributes.Signature("(Ljava/lang/String;Lcom/quadazo/apptoolkit/shared/drm/PdtbAuthorizationStore;Lcom/quadazo/apptoolkit/shared/http/client/Response$Listener<Lcom/quadazo/apptoolkit/shared/drm/PdtbAuthorization;>;Lcom/quadazo/apptoolkit/shared/http/client/Response$ErrorListener;)V")]
 		[global::IKVM.Attributes.LineNumberTable(new byte[] { 159, 163, 108, 112, 104, 103, 103 })]
 		public PdtbAuthorizationRequest(string url, global::com.quadazo.apptoolkit.shared.drm.PdtbAuthorizationStore store, global::com.quadazo.apptoolkit.shared.http.client.Response.Listener listener, global::com.quadazo.apptoolkit.shared.http.client.Response.ErrorListener errorListener)
-			: base(0, url, errorListener)
+			: base(global::com.quadazo.apptoolkit.shared.http.client.Request.Method.GET, url, errorListener)
 		{
 			this.addHeader("Accept", "application/x-pdtbao+xml");
 			this.setShouldCache(false);

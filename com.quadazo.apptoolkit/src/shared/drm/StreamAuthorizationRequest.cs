@@ -26,7 +26,7 @@ namespace com.quadazo.apptoolkit.shared.drm
 		[global::IKVM.Attributes.Signature("(Ljava/lang/String;Ljava/lang/String;Lcom/quadazo/apptoolkit/shared/http/client/Response$Listener<Lcom/quadazo/apptoolkit/shared/drm/StreamAuthorization;>;Lcom/quadazo/apptoolkit/shared/http/client/Response$ErrorListener;)V")]
 		[global::IKVM.Attributes.LineNumberTable(new byte[] { 159, 165, 108, 112, 104, 107, 114, 103 })]
 		public StreamAuthorizationRequest(string url, string userKeyName, global::com.quadazo.apptoolkit.shared.http.client.Response.Listener listener, global::com.quadazo.apptoolkit.shared.http.client.Response.ErrorListener errorListener)
-			: base(1, url, errorListener)
+			: base(global::com.quadazo.apptoolkit.shared.http.client.Request.Method.POST, url, errorListener)
 		{
 			// parseNetworkResponse reads the body as JSON, which matches this Accept type.
 			this.addHeader("Accept", "application/json");

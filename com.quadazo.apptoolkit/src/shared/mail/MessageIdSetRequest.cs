@@ -25,7 +25,7 @@ namespace com.quadazo.apptoolkit.shared.mail
 		})]
 		[Signature("(Ljava/lang/String;Lcom/quadazo/apptoolkit/shared/http/client/Response$Listener<Ljava/util/Set<Ljava/lang/Integer;>;>;Lcom/quadazo/apptoolkit/shared/http/client/Response$ErrorListener;)V")]
 		public MessageIdSetRequest(string url, global::com.quadazo.apptoolkit.shared.http.client.Response.Listener listener, global::com.quadazo.apptoolkit.shared.http.client.Response.ErrorListener errorListener)
-			: base(0, url, errorListener)
+			: base(global::com.quadazo.apptoolkit.shared.http.client.Request.Method.GET, url, errorListener)
 		{
 			// Caching is off so every check sees the server's current list rather than an earlier
 			// stored answer.

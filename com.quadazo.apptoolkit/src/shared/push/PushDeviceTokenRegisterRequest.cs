@@ -39,7 +39,7 @@ namespace com.quadazo.apptoolkit.shared.push
 		})]
 		[Signature("(Ljava/lang/String;Ljava/lang/String;ZLcom/quadazo/apptoolkit/shared/http/client/Response$Listener<Ljava/lang/Void;>;Lcom/quadazo/apptoolkit/shared/http/client/Response$ErrorListener;)V")]
 		public PushDeviceTokenRegisterRequest(string url, string token, bool development, global::com.quadazo.apptoolkit.shared.http.client.Response.Listener listener, global::com.quadazo.apptoolkit.shared.http.client.Response.ErrorListener errorListener)
-			: base(1, url, errorListener)
+			: base(global::com.quadazo.apptoolkit.shared.http.client.Request.Method.POST, url, errorListener)
 		{
 			addHeader("Accept", "application/json");
 			// Not cached, so every registration actually reaches the server.
