@@ -260,7 +260,7 @@ namespace com.quadazo.apptoolkit.shared.util
 			foreach (Match m in getMatchingBlocks()) {
 				int ai = m.indexA, bj = m.indexB, size = m.length;
 				// detect if the two blocks have changed (one of them is non-empty)
-				int changeType = -1;
+				int changeType = Operation.NONE;
 				if (i < ai && j < bj) {
 					changeType = Operation.REPLACE;
 				} else if (i < ai) {
@@ -268,7 +268,7 @@ namespace com.quadazo.apptoolkit.shared.util
 				} else if (j < bj) {
 					changeType = Operation.INSERT;
 				}
-				if (changeType != -1) {
+				if (changeType != Operation.NONE) {
 					operations.Add(new Operation(changeType, i, ai, j, bj));
 				}
 				i = ai + size;
