@@ -24,7 +24,7 @@ namespace com.quadazo.apptoolkit.shared.chat
 				users.add(u);
 			}
 
-			java.util.Comparator comparator = new g();
+			java.util.Comparator comparator = new DisplayNameComparator();
 			// Collections.sort is stable, so users whose names match ignoring case keep their
 			// iteration order: "bob", "Alice", "BOB" becomes "Alice", "bob", "BOB".
 			java.util.Collections.sort(users, comparator);
@@ -33,7 +33,7 @@ namespace com.quadazo.apptoolkit.shared.chat
 
 		[global::System.Runtime.CompilerServices.SpecialName]
 		[global::IKVM.Attributes.EnclosingMethod(null, "getSortedUserList", "(Lcom.quadazo.apptoolkit.shared.chat.ChatSession;)Ljava.util.List;")]
-		internal sealed class g : java.lang.Object, java.util.Comparator
+		internal sealed class DisplayNameComparator : java.lang.Object, java.util.Comparator
 		{
 			[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			public int compare(ChatSession.User a, ChatSession.User b)
@@ -44,11 +44,11 @@ namespace com.quadazo.apptoolkit.shared.chat
 			[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			public int compare(object a, object b)
 			{
-				return this.compare((ChatSession.User)(object)a, (ChatSession.User)(object)b);
+				return this.compare((ChatSession.User)a, (ChatSession.User)b);
 			}
 
 			[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			internal g() : base()
+			internal DisplayNameComparator() : base()
 			{
 			}
 		}
