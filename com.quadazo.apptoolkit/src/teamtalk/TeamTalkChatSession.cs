@@ -78,18 +78,16 @@ namespace com.quadazo.apptoolkit.teamtalk {
 		/// push-to-talk press still in progress is not cut off.
 		/// </summary>
 		public void setFullDuplexEnabled(bool enabled) {
-			int enabled2 = enabled ? 1 : 0;
-			
 			if (!isFullDuplexSupported()) {
 				throw new java.lang.IllegalStateException();
 			}
 			
-			int oldFullDuplexEnabled = mFullDuplexEnabled ? 1 : 0;
-			mFullDuplexEnabled = enabled2 != 0;
+			bool oldFullDuplexEnabled = mFullDuplexEnabled;
+			mFullDuplexEnabled = enabled;
 			
-			if (enabled2 != 0) {
+			if (enabled) {
 				startTalking();
-			} else if (oldFullDuplexEnabled != 0) {
+			} else if (oldFullDuplexEnabled) {
 				stopTalking();
 			}
 		}
@@ -386,8 +384,8 @@ namespace com.quadazo.apptoolkit.teamtalk {
 				listener.onUserUpdate(userAdapter);
 			}
 			
-			int talking = (user.uUserState & 1) != 0 ? 1 : 0;
-			if (talking != 0 && !mTalkingUsers.contains(java.lang.Integer.valueOf(user.nUserID))) {
+			bool talking = (user.uUserState & 1) != 0;
+			if (talking && !mTalkingUsers.contains(java.lang.Integer.valueOf(user.nUserID))) {
 				mTalkingUsers.add(java.lang.Integer.valueOf(user.nUserID));
 				
 				java.util.Iterator iterator2 = mListeners.iterator();
@@ -395,7 +393,7 @@ namespace com.quadazo.apptoolkit.teamtalk {
 					ChatSession.Listener listener = (ChatSession.Listener)iterator2.next();
 					listener.onUserStartTalking(userAdapter);
 				}
-			} else if (talking == 0 && mTalkingUsers.contains(java.lang.Integer.valueOf(user.nUserID))) {
+			} else if (!talking && mTalkingUsers.contains(java.lang.Integer.valueOf(user.nUserID))) {
 				mTalkingUsers.remove(java.lang.Integer.valueOf(user.nUserID));
 				
 				java.util.Iterator iterator2 = mListeners.iterator();
@@ -622,10 +620,10 @@ namespace com.quadazo.apptoolkit.teamtalk {
 				return;
 			}
 			
-			int useVoiceActivation = mFullDuplexEnabled && mParameters.isVoiceActivationEnabled() ? 1 : 0;
+			bool useVoiceActivation = mFullDuplexEnabled && mParameters.isVoiceActivationEnabled();
 
 			if (mTalking) {
-				if (useVoiceActivation != 0) {
+				if (useVoiceActivation) {
 					if (mTTVoiceTransmissionEnabled) {
 						mClient.enableVoiceTransmission(false);
 						mTTVoiceTransmissionEnabled = false;
@@ -821,8 +819,8 @@ namespace com.quadazo.apptoolkit.teamtalk {
 				string password = null;
 				string channelPath = null;
 				string channelPassword = null;
-				int fullDuplex = 0;
-				int voiceActivationEnabled = 0;
+				bool fullDuplex = false;
+				bool voiceActivationEnabled = false;
 				int voiceActivationLevel = 2;
 				string roomName = null;
 				
@@ -846,9 +844,9 @@ namespace com.quadazo.apptoolkit.teamtalk {
 					} else if (name.Equals("channel_password")) {
 						channelPassword = JsonUtil.nextStringOrNull(@in);
 					} else if (name.Equals("is_full_duplex")) {
-						fullDuplex = @in.nextBoolean() ? 1 : 0;
+						fullDuplex = @in.nextBoolean();
 					} else if (name.Equals("is_voice_activation_enabled")) {
-						voiceActivationEnabled = @in.nextBoolean() ? 1 : 0;
+						voiceActivationEnabled = @in.nextBoolean();
 					} else if (name.Equals("voice_activation_level")) {
 						voiceActivationLevel = @in.nextInt();
 					} else if (name.Equals("room_name")) {
@@ -859,12 +857,10 @@ namespace com.quadazo.apptoolkit.teamtalk {
 				}
 				@in.endObject();
 				
-				return new Parameters(host, tcpPort, udpPort, userDisplayName, username, password, channelPath, channelPassword, fullDuplex != 0, voiceActivationEnabled != 0, voiceActivationLevel, roomName);
+				return new Parameters(host, tcpPort, udpPort, userDisplayName, username, password, channelPath, channelPassword, fullDuplex, voiceActivationEnabled, voiceActivationLevel, roomName);
 			}
 			
 			public Parameters(string host, int tcpPort, int udpPort, string userDisplayName, string username, string password, string channelPath, string channelPassword, bool fullDuplex, bool voiceActivationEnabled, int voiceActivationLevel, string roomName) {
-				int fullDuplex2 = fullDuplex ? 1 : 0;
-				int voiceActivationEnabled2 = voiceActivationEnabled ? 1 : 0;
 				// Host, display name, channel path and room name must be non-empty, and both ports
 				// must be positive. Username, password and channel password become empty strings
 				// when null.
@@ -904,8 +900,8 @@ namespace com.quadazo.apptoolkit.teamtalk {
 				mPassword = password;
 				mChannelPath = channelPath;
 				mChannelPassword = channelPassword;
-				mFullDuplex = fullDuplex2 != 0;
-				mVoiceActivationEnabled = voiceActivationEnabled2 != 0;
+				mFullDuplex = fullDuplex;
+				mVoiceActivationEnabled = voiceActivationEnabled;
 				mVoiceActivationLevel = voiceActivationLevel;
 				mRoomName = roomName;
 			}
@@ -963,7 +959,7 @@ namespace com.quadazo.apptoolkit.teamtalk {
 			}
 
 			public bool isTalking() {
-				return ((mTTUser.uUserState & 1) != 0 ? 1 : 0) != 0;
+				return (mTTUser.uUserState & 1) != 0;
 			}
 			
 			/// <summary>
