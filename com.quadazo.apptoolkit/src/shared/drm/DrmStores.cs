@@ -8,14 +8,14 @@ namespace com.quadazo.apptoolkit.shared.drm
         bool exists();
         void remove();
         KeyExchange get();
-        KeyExchange add(string value);
+        KeyExchange add(string xml);
     }
 
     public interface PdtbAuthorizationStore
     {
-        bool has(string key);
-        void remove(string key);
-        PdtbAuthorization get(string key);
-        PdtbAuthorization add(string key);
+        bool has(string contentId);
+        void remove(string contentId);
+        PdtbAuthorization get(string contentId);
+        PdtbAuthorization add(string xml);
     }
 }
