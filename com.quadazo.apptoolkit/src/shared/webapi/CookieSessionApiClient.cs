@@ -213,7 +213,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
             this.mAccessTokenStore.remove();
             CookieSessionApiClient.LogoutListener listener = new CookieSessionApiClient.LogoutListener(this);
             CookieSessionApiClient.LogoutErrorListener listener2 = new CookieSessionApiClient.LogoutErrorListener(this);
-            this.performRequest(new VoidRequest(1, "https://secure.sessionhost.example/logout", listener, listener2));
+            this.performRequest(new VoidRequest(Request.Method.POST, "https://secure.sessionhost.example/logout", listener, listener2));
             // Cleared after the logout request is queued. The next request therefore repeats
             // client auth, and also the token login if a new token has been stored by then.
             this.mSessionAuthenticated = false;

@@ -27,7 +27,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
         /// </summary>
         [LineNumberTable(new byte[] { 159, 164, 108, 112, 104, 107, 114, 103 }), Signature("(Ljava/lang/String;Ljava/lang/String;Lcom/quadazo/apptoolkit/shared/http/client/Response$Listener<Lcom/quadazo/apptoolkit/shared/webapi/CookieSessionLoginResult;>;Lcom/quadazo/apptoolkit/shared/http/client/Response$ErrorListener;)V"), MethodImpl(MethodImplOptions.NoInlining)]
         public CookieSessionAuthTokenLoginRequest(String url, string authToken, Response.Listener listener, Response.ErrorListener errorListener)
-            : base(1, url, errorListener)
+            : base(Method.POST, url, errorListener)
         {
             {
                 this.addHeader("Accept", "application/json");

@@ -14,7 +14,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
 		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		[global::IKVM.Attributes.Signature("(Ljava/lang/String;Ljava/lang/String;Ljava/lang/String;Ljava/lang/Iterable<Ljava/lang/String;>;Ljava/lang/String;[BLcom/quadazo/apptoolkit/shared/http/client/Response$Listener<Ljava/lang/Void;>;Lcom/quadazo/apptoolkit/shared/http/client/Response$ErrorListener;)V")]
 		[global::IKVM.Attributes.LineNumberTable(new byte[] { 159, 159, 110, 104, 107, 114, 114, 115, 127, 19, 110, 114, 102, 99, 127, 1, 100, 133, 137, 105, 98, 119 })]
-		public CookieSessionClientAuthRequest(string url, string clientName, string clientVersion, global::java.lang.Iterable clientCapabilities, string deviceId, byte[] key, global::com.quadazo.apptoolkit.shared.http.client.Response.Listener listener, global::com.quadazo.apptoolkit.shared.http.client.Response.ErrorListener errorListener) : base(1, url, listener, errorListener)
+		public CookieSessionClientAuthRequest(string url, string clientName, string clientVersion, global::java.lang.Iterable clientCapabilities, string deviceId, byte[] key, global::com.quadazo.apptoolkit.shared.http.client.Response.Listener listener, global::com.quadazo.apptoolkit.shared.http.client.Response.ErrorListener errorListener) : base(Method.POST, url, listener, errorListener)
 		{
 			setShouldCache(false);
 			this.mParams = new global::java.util.HashMap();

@@ -18,7 +18,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
 		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		[global::IKVM.Attributes.Signature("(Ljava/lang/String;Ljava/lang/String;Ljava/lang/String;Lcom/quadazo/apptoolkit/shared/http/client/Response$Listener<Lcom/quadazo/apptoolkit/shared/webapi/CookieSessionLoginResult;>;Lcom/quadazo/apptoolkit/shared/http/client/Response$ErrorListener;)V")]
 		[global::IKVM.Attributes.LineNumberTable(new byte[] { 159, 164, 108, 112, 104, 107, 114, 114, 104 })]
-		public CookieSessionUsernamePasswordLoginRequest(string url, string username, string password, global::com.quadazo.apptoolkit.shared.http.client.Response.Listener listener, global::com.quadazo.apptoolkit.shared.http.client.Response.ErrorListener errorListener) : base(1, url, errorListener)
+		public CookieSessionUsernamePasswordLoginRequest(string url, string username, string password, global::com.quadazo.apptoolkit.shared.http.client.Response.Listener listener, global::com.quadazo.apptoolkit.shared.http.client.Response.ErrorListener errorListener) : base(Method.POST, url, errorListener)
 		{
 			// Asks for JSON because parseNetworkResponse only understands a JSON object.
 			addHeader("Accept", "application/json");

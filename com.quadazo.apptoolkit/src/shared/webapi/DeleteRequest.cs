@@ -2,7 +2,7 @@ using System;
 namespace com.quadazo.apptoolkit.shared.webapi
 {
 	/// <summary>
-	/// Sends a request with method code 3 and no parameters; any reply body is ignored and the
+	/// Sends a DELETE request with no parameters; any reply body is ignored and the
 	/// listener gets null.
 	/// </summary>
 	[global::IKVM.Attributes.Signature("Lcom/quadazo/apptoolkit/shared/webapi/ApiRequest<Ljava/lang/Void;>;")]
@@ -15,7 +15,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
 		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		[global::IKVM.Attributes.Signature("(Ljava/lang/String;Lcom/quadazo/apptoolkit/shared/http/client/Response$Listener<Ljava/lang/Void;>;Lcom/quadazo/apptoolkit/shared/http/client/Response$ErrorListener;)V")]
 		[global::IKVM.Attributes.LineNumberTable(new byte[] { 159, 155, 107, 112, 104, 103 })]
-		public DeleteRequest(string url, global::com.quadazo.apptoolkit.shared.http.client.Response.Listener listener, global::com.quadazo.apptoolkit.shared.http.client.Response.ErrorListener errorListener) : base(3, url, errorListener)
+		public DeleteRequest(string url, global::com.quadazo.apptoolkit.shared.http.client.Response.Listener listener, global::com.quadazo.apptoolkit.shared.http.client.Response.ErrorListener errorListener) : base(Method.DELETE, url, errorListener)
 		{
 			// The header only states what the caller accepts; the reply is never parsed.
 			addHeader("Accept", "application/json");

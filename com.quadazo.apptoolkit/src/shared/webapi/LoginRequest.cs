@@ -28,7 +28,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
 		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		[global::IKVM.Attributes.Signature("(Ljava/lang/String;Ljava/lang/String;Ljava/lang/String;Ljava/lang/String;Ljava/lang/String;Lcom/quadazo/apptoolkit/shared/http/client/Response$Listener<Lcom/quadazo/apptoolkit/shared/webapi/LoginResult;>;Lcom/quadazo/apptoolkit/shared/http/client/Response$ErrorListener;)V")]
 		[global::IKVM.Attributes.LineNumberTable(new byte[] { 159, 164, 108, 112, 104, 107, 118, 114, 99, 146, 115, 115, 104 })]
-		public LoginRequest(string url, string clientId, string deviceId, string username, string password, global::com.quadazo.apptoolkit.shared.http.client.Response.Listener listener, global::com.quadazo.apptoolkit.shared.http.client.Response.ErrorListener errorListener) : base(1, url, errorListener)
+		public LoginRequest(string url, string clientId, string deviceId, string username, string password, global::com.quadazo.apptoolkit.shared.http.client.Response.Listener listener, global::com.quadazo.apptoolkit.shared.http.client.Response.ErrorListener errorListener) : base(Method.POST, url, errorListener)
 		{
 			addHeader("Accept", "application/json");
 			setShouldCache(false);

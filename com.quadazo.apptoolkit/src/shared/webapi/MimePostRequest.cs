@@ -19,7 +19,7 @@ public abstract class MimePostRequest : com.quadazo.apptoolkit.shared.webapi.Api
 	private static byte[] HYPHENS;
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-public MimePostRequest(string url, global::java.util.Map fields, global::java.util.Map files, com.quadazo.apptoolkit.shared.http.client.Response.ErrorListener errorListener) : base(1, url, errorListener)
+public MimePostRequest(string url, global::java.util.Map fields, global::java.util.Map files, com.quadazo.apptoolkit.shared.http.client.Response.ErrorListener errorListener) : base(Method.POST, url, errorListener)
 {
 			global::java.io.ByteArrayOutputStream outputStream = new global::java.io.ByteArrayOutputStream();
 			try {

@@ -203,35 +203,35 @@ namespace com.quadazo.apptoolkit.javaish.http.client
 	        // error.
 	        switch (method) {
 
-		        case 0:
+		        case Request.Method.GET:
 			        httpURLConnection.setRequestMethod ("GET");
 			        break;
 
-                case 3:
+                case Request.Method.DELETE:
                     httpURLConnection.setRequestMethod("DELETE");
                     break;
 
-                case 1:
+                case Request.Method.POST:
 			        httpURLConnection.setRequestMethod ("POST");
 			        break;
 
-		        case 2:
+		        case Request.Method.PUT:
 			        httpURLConnection.setRequestMethod ("PUT");
 			        break;
 
-                case 4:
+                case Request.Method.HEAD:
                     httpURLConnection.setRequestMethod("HEAD");
                     break;
 
-                case 5:
+                case Request.Method.OPTIONS:
                     httpURLConnection.setRequestMethod("OPTIONS");
                     break;
 
-                case 6:
+                case Request.Method.TRACE:
                     httpURLConnection.setRequestMethod("TRACE");
                     break;
 
-                case 7:
+                case Request.Method.PATCH:
                     httpURLConnection.setRequestMethod("PATCH");
                     break;
 
@@ -262,7 +262,7 @@ namespace com.quadazo.apptoolkit.javaish.http.client
 	        }
 
 	        // POST, PUT and PATCH send a body.
-	        if (method == 1 || method == 2 || method == 7) {
+	        if (method == Request.Method.POST || method == Request.Method.PUT || method == Request.Method.PATCH) {
 		        byte[] body;
 		        try {
                     body = request.getBodyBytes();
