@@ -27,37 +27,37 @@ namespace com.quadazo.apptoolkit.javaish.media
 			}
 			switch (what)
 			{
-			case 1: 
+			case MEDIA_PREPARED: 
 				if (mp.mOnPreparedListener != null)
 				{
 					mp.mOnPreparedListener.onPrepared(mp);
 				}
 				break;
-			case 2: 
+			case MEDIA_PLAYBACK_COMPLETE: 
 				if (mp.mOnCompletionListener != null)
 				{
 					mp.mOnCompletionListener.onCompletion(mp);
 				}
 				break;
-			case 3: 
+			case MEDIA_BUFFERING_UPDATE: 
 				if (mp.mOnBufferingUpdateListener != null)
 				{
 					mp.mOnBufferingUpdateListener.onBufferingUpdate(mp, arg1);
 				}
 				break;
-			case 4: 
+			case MEDIA_SEEK_COMPLETE: 
 				if (mp.mOnSeekCompleteListener != null)
 				{
 					mp.mOnSeekCompleteListener.onSeekComplete(mp);
 				}
 				break;
-			case 5: 
+			case MEDIA_SET_VIDEO_SIZE: 
 				if (mp.mOnVideoSizeChangedListener != null)
 				{
 					mp.mOnVideoSizeChangedListener.onVideoSizeChanged(mp, arg1, arg2);
 				}
 				break;
-			case 100: 
+			case MEDIA_ERROR: 
 				bool handled = false;
 				if (mp.mOnErrorListener != null)
 				{
@@ -70,7 +70,7 @@ namespace com.quadazo.apptoolkit.javaish.media
 					mp.mOnCompletionListener.onCompletion(mp);
 				}
 				break;
-			case 200: 
+			case MEDIA_INFO: 
 				if (mp.mOnInfoListener != null)
 				{
 					mp.mOnInfoListener.onInfo(mp, arg1, arg2);
@@ -140,7 +140,7 @@ namespace com.quadazo.apptoolkit.javaish.media
 
 		public void setDataSource(string path)
 		{
-			setDataSource(path, (string[])null, (string[])null);
+			setDataSource(path, null, null);
 		}
 
 		public void setDataSource(string path, global::java.util.Map headers)
@@ -220,7 +220,7 @@ namespace com.quadazo.apptoolkit.javaish.media
 			// Info code 2 (MEDIA_INFO_STARTED_AS_NEXT) calls start() here on the native callback
 			// thread, before the event is queued, so it never waits on the main thread. The info
 			// listener still gets the event afterwards.
-			if (what == 200 && arg1 == 2)
+			if (what == MEDIA_INFO && arg1 == MEDIA_INFO_STARTED_AS_NEXT)
 			{
 				mp.start();
 			}
