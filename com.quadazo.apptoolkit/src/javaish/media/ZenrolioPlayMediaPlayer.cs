@@ -272,12 +272,12 @@ namespace com.quadazo.apptoolkit.javaish.media
 
 		public interface OnInfoListener
 		{
-			bool onInfo(com.quadazo.apptoolkit.shared.media.MediaPlayer mp, int i1, int i2);
+			bool onInfo(com.quadazo.apptoolkit.shared.media.MediaPlayer mp, int what, int extra);
 		}
 
 		public interface OnVideoSizeChangedListener
 		{
-			void onVideoSizeChanged(com.quadazo.apptoolkit.shared.media.MediaPlayer mp, int i1, int i2);
+			void onVideoSizeChanged(com.quadazo.apptoolkit.shared.media.MediaPlayer mp, int width, int height);
 		}
 
 		/// <summary>
