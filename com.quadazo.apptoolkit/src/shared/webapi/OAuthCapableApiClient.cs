@@ -92,8 +92,8 @@ public com.quadazo.apptoolkit.shared.util.Cancelable logIn(string username, stri
 			if (isLoggedIn()) {
 				logOut();
 			}
-			com.quadazo.apptoolkit.shared.webapi.OAuthCapableApiClient.loginComplete local43 = new com.quadazo.apptoolkit.shared.webapi.OAuthCapableApiClient.loginComplete(this, clientListener);
-			return performRequest(new com.quadazo.apptoolkit.shared.webapi.LoginRequest("https://secure.auth-service.example/oauth/token/", this.mClientId, this.mDeviceId, username, password, local43, clientErrorListener));
+			com.quadazo.apptoolkit.shared.webapi.OAuthCapableApiClient.loginComplete loginListener = new com.quadazo.apptoolkit.shared.webapi.OAuthCapableApiClient.loginComplete(this, clientListener);
+			return performRequest(new com.quadazo.apptoolkit.shared.webapi.LoginRequest("https://secure.auth-service.example/oauth/token/", this.mClientId, this.mDeviceId, username, password, loginListener, clientErrorListener));
 		}
 
 [MethodImpl(MethodImplOptions.NoInlining)]
