@@ -161,17 +161,17 @@ namespace com.quadazo.apptoolkit.shared.webapi
                 // Set before queuing, so the set-up requests issued below cannot start set-up a
                 // second time.
                 this.mSessionAuthenticated = true;
-                CookieSessionApiClient.SessionErrorListener listener = new CookieSessionApiClient.SessionErrorListener(this);
-                CookieSessionApiClient.ClientAuthListener listener2 = new CookieSessionApiClient.ClientAuthListener(this);
+                CookieSessionApiClient.SessionErrorListener sessionErrorListener = new CookieSessionApiClient.SessionErrorListener(this);
+                CookieSessionApiClient.ClientAuthListener clientAuthListener = new CookieSessionApiClient.ClientAuthListener(this);
                 // Client auth goes first so that the token login runs on an authenticated session.
                 // Both set-up requests share one error listener that clears the flag.
-                this.mHttpClient.performRequest(new CookieSessionClientAuthRequest("https://secure.sessionhost.example/client_auth", this.mClientName, this.mClientVersion, this.mClientCapabilities, this.mDeviceId, this.mClientAuthKey, listener2, listener), this.getExtraRequestHeaders());
+                this.mHttpClient.performRequest(new CookieSessionClientAuthRequest("https://secure.sessionhost.example/client_auth", this.mClientName, this.mClientVersion, this.mClientCapabilities, this.mDeviceId, this.mClientAuthKey, clientAuthListener, sessionErrorListener), this.getExtraRequestHeaders());
                 // Without a stored token only client auth is sent. A username and password login
                 // comes later through logIn.
                 if (this.mAccessTokenStore.exists())
                 {
-                    CookieSessionApiClient.TokenLoginListener listener3 = new CookieSessionApiClient.TokenLoginListener(this);
-                    this.mHttpClient.performRequest(new CookieSessionAuthTokenLoginRequest("https://secure.sessionhost.example/login.json", this.mAccessTokenStore.get(), listener3, listener), this.getExtraRequestHeaders());
+                    CookieSessionApiClient.TokenLoginListener tokenLoginListener = new CookieSessionApiClient.TokenLoginListener(this);
+                    this.mHttpClient.performRequest(new CookieSessionAuthTokenLoginRequest("https://secure.sessionhost.example/login.json", this.mAccessTokenStore.get(), tokenLoginListener, sessionErrorListener), this.getExtraRequestHeaders());
                 }
             }
             // Extra headers are added to every request, the set-up requests included.
@@ -211,9 +211,9 @@ namespace com.quadazo.apptoolkit.shared.webapi
             // Removed before the logout request is sent. If the session is set up again at that
             // point, it then skips the token login.
             this.mAccessTokenStore.remove();
-            CookieSessionApiClient.LogoutListener listener = new CookieSessionApiClient.LogoutListener(this);
-            CookieSessionApiClient.LogoutErrorListener listener2 = new CookieSessionApiClient.LogoutErrorListener(this);
-            this.performRequest(new VoidRequest(Request.Method.POST, "https://secure.sessionhost.example/logout", listener, listener2));
+            CookieSessionApiClient.LogoutListener logoutListener = new CookieSessionApiClient.LogoutListener(this);
+            CookieSessionApiClient.LogoutErrorListener logoutErrorListener = new CookieSessionApiClient.LogoutErrorListener(this);
+            this.performRequest(new VoidRequest(Request.Method.POST, "https://secure.sessionhost.example/logout", logoutListener, logoutErrorListener));
             // Cleared after the logout request is queued. The next request therefore repeats
             // client auth, and also the token login if a new token has been stored by then.
             this.mSessionAuthenticated = false;
@@ -272,9 +272,9 @@ namespace com.quadazo.apptoolkit.shared.webapi
             [Modifiers(Modifiers.Final | Modifiers.Synthetic)]
             internal CookieSessionApiClient mClient;
             [LineNumberTable(59), MethodImpl(MethodImplOptions.NoInlining)]
-            internal SessionErrorListener(CookieSessionApiClient obj)
+            internal SessionErrorListener(CookieSessionApiClient client)
             {
-                this.mClient = obj;
+                this.mClient = client;
             }
             [LineNumberTable(new byte[] { 12, 109 }), MethodImpl(MethodImplOptions.NoInlining)]
             public void onErrorResponse(HttpClientError httpClientError)
@@ -289,9 +289,9 @@ namespace com.quadazo.apptoolkit.shared.webapi
             internal CookieSessionApiClient mClient;
 
             [LineNumberTable(65), MethodImpl(MethodImplOptions.NoInlining)]
-            internal ClientAuthListener(CookieSessionApiClient obj)
+            internal ClientAuthListener(CookieSessionApiClient client)
             {
-                this.mClient = obj;
+                this.mClient = client;
             }
             public void onResponse(object x0)
             {
@@ -313,9 +313,9 @@ namespace com.quadazo.apptoolkit.shared.webapi
             internal CookieSessionApiClient mClient;
 
             [LineNumberTable(72), MethodImpl(MethodImplOptions.NoInlining)]
-            internal TokenLoginListener(CookieSessionApiClient obj)
+            internal TokenLoginListener(CookieSessionApiClient client)
             {
-                this.mClient = obj;
+                this.mClient = client;
             }
             [LineNumberTable(new byte[] { 25, 104, 141 }), MethodImpl(MethodImplOptions.NoInlining)]
             public void onResponse(CookieSessionLoginResult response)
@@ -348,9 +348,9 @@ namespace com.quadazo.apptoolkit.shared.webapi
             internal Response.Listener mListener;
 
             [LineNumberTable(106), MethodImpl(MethodImplOptions.NoInlining)]
-            internal LoginListener(CookieSessionApiClient obj, Response.ErrorListener errorListener, Response.Listener listener)
+            internal LoginListener(CookieSessionApiClient client, Response.ErrorListener errorListener, Response.Listener listener)
             {
-                this.mClient = obj;
+                this.mClient = client;
                 this.mErrorListener = errorListener;
                 this.mListener = listener;
             }
@@ -391,9 +391,9 @@ namespace com.quadazo.apptoolkit.shared.webapi
             internal CookieSessionApiClient mClient;
 
             [LineNumberTable(142), MethodImpl(MethodImplOptions.NoInlining)]
-            internal LogoutListener(CookieSessionApiClient obj)
+            internal LogoutListener(CookieSessionApiClient client)
             {
-                this.mClient = obj;
+                this.mClient = client;
             }
             public void onResponse(object x0)
             {
@@ -411,15 +411,15 @@ namespace com.quadazo.apptoolkit.shared.webapi
             internal CookieSessionApiClient mClient;
 
             [LineNumberTable(147), MethodImpl(MethodImplOptions.NoInlining)]
-            internal LogoutErrorListener(CookieSessionApiClient obj)
+            internal LogoutErrorListener(CookieSessionApiClient client)
             {
-                this.mClient = obj;
+                this.mClient = client;
             }
             /// <summary>
             /// Logout failures are ignored. The token was already removed locally and is not
             /// restored.
             /// </summary>
-            public void onErrorResponse(HttpClientError x0)
+            public void onErrorResponse(HttpClientError error)
             {
             }
         }
