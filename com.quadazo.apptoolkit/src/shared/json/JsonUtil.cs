@@ -18,7 +18,7 @@ namespace com.quadazo.apptoolkit.shared.json
 		public static string nextStringOrNull(global::com.quadazo.apptoolkit.shared.json.stream.JsonReader @in)
 		{
 			// A JSON null must be consumed with nextNull, or the reader stays on that token.
-			if ((object)@in.peek() == (object)global::com.quadazo.apptoolkit.shared.json.stream.JsonToken.NULL)
+			if (@in.peek() == global::com.quadazo.apptoolkit.shared.json.stream.JsonToken.NULL)
 			{
 				@in.nextNull();
 				return null;
