@@ -18,9 +18,9 @@ namespace com.quadazo.apptoolkit.shared.webapi
 		{
 			setShouldCache(false);
 			this.mParams = new global::java.util.HashMap();
-			this.mParams.put((object) "client", (object) clientName);
-			this.mParams.put((object) "client_version", (object) clientVersion);
-			this.mParams.put((object) "device_id", (object) deviceId);
+			this.mParams.put("client", clientName);
+			this.mParams.put("client_version", clientVersion);
+			this.mParams.put("device_id", deviceId);
 			// The signed text is name, version and device id joined by colons, e.g.
 			// "app:2.1:dev42"; the server side must build the same string in the same order or the
 			// signature will not match.
@@ -28,7 +28,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
 			// The bytes come from the platform default charset, so non-ASCII names can sign
 			// differently on machines with different defaults.
 			string s = com.quadazo.apptoolkit.shared.util.Hmac.hmac(key, java.lang.String.instancehelper_getBytes(text));
-			this.mParams.put((object) "signature", (object) s);
+			this.mParams.put("signature", s);
 			global::java.lang.StringBuilder stringBuilder = new global::java.lang.StringBuilder();
 			int num = 1;
 			global::java.util.Iterator iterator = clientCapabilities.iterator();
@@ -43,11 +43,11 @@ namespace com.quadazo.apptoolkit.shared.webapi
 				}
 				else
 				{
-					stringBuilder.append('\u002c');
+					stringBuilder.append(',');
 				}
 				stringBuilder.append(value);
 			}
-			this.mParams.put((object) "client_capabilities", (object) stringBuilder.toString());
+			this.mParams.put("client_capabilities", stringBuilder.toString());
 		}
 		
 		[global::IKVM.Attributes.Signature("()Ljava/util/Map<Ljava/lang/String;Ljava/lang/String;>;")]

@@ -36,12 +36,12 @@ namespace com.quadazo.apptoolkit.shared.webapi
 			while (@in.hasNext())
 			{
 				string name = @in.nextName();
-				if (java.lang.String.instancehelper_equals(name, (object) "auth_token"))
+				if (java.lang.String.instancehelper_equals(name, "auth_token"))
 				{
 					text = com.quadazo.apptoolkit.shared.json.JsonUtil.nextStringOrNull(@in);
 					continue;
 				}
-				if (java.lang.String.instancehelper_equals(name, (object) "error"))
+				if (java.lang.String.instancehelper_equals(name, "error"))
 				{
 					text2 = com.quadazo.apptoolkit.shared.json.JsonUtil.nextStringOrNull(@in);
 					continue;

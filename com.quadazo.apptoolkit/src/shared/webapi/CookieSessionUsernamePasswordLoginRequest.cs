@@ -27,8 +27,8 @@ namespace com.quadazo.apptoolkit.shared.webapi
 			setShouldCache(false);
 			this.mParams = new global::java.util.HashMap();
 			// Username and password go as form parameters in the POST body, not in the URL.
-			this.mParams.put((object) "username", (object) username);
-			this.mParams.put((object) "password", (object) password);
+			this.mParams.put("username", username);
+			this.mParams.put("password", password);
 			this.mListener = listener;
 		}
 		
@@ -36,7 +36,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
 		[global::IKVM.Attributes.LineNumberTable(new byte[] { 0, 110 })]
 		public void deliverResponse(global::com.quadazo.apptoolkit.shared.webapi.CookieSessionLoginResult response)
 		{
-			this.mListener.onResponse((object) response);
+			this.mListener.onResponse(response);
 		}
 		
 		[global::IKVM.Attributes.Signature("()Ljava/util/Map<Ljava/lang/String;Ljava/lang/String;>;")]

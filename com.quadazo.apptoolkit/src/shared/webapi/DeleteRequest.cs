@@ -28,7 +28,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
 		[global::IKVM.Attributes.LineNumberTable(new byte[] { 159, 168, 110 })]
 		public void deliverResponse(global::java.lang.Void response)
 		{
-			this.mListener.onResponse((object) response);
+			this.mListener.onResponse(response);
 		}
 		
 		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -37,7 +37,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
 		public override global::com.quadazo.apptoolkit.shared.http.client.Response parseNetworkResponse(global::com.quadazo.apptoolkit.shared.http.client.NetworkResponse response)
 		{
 			// Any successful HTTP reply counts as done, whatever its body, including an empty one.
-			return global::com.quadazo.apptoolkit.shared.http.client.Response.success((global::java.lang.Void) null);
+			return global::com.quadazo.apptoolkit.shared.http.client.Response.success(null);
 		}
 		
 		/// <summary>

@@ -61,7 +61,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Detour(string message, string detourTitle, string detourUrl, com.quadazo.apptoolkit.shared.http.client.NetworkResponse
-             response) : base(message, (string)null, (string)null, response)
+             response) : base(message, null, null, response)
         {
             this.mDetourTitle = detourTitle;
             this.mDetourUrl = detourUrl;

@@ -22,7 +22,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
 		[global::IKVM.Attributes.LineNumberTable(new byte[] { 5, 110 })]
 		public void deliverResponse(global::com.quadazo.apptoolkit.shared.webapi.LoginResult response)
 		{
-			this.mListener.onResponse((object) response);
+			this.mListener.onResponse(response);
 		}
 		
 		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -35,15 +35,15 @@ namespace com.quadazo.apptoolkit.shared.webapi
 			// The grant type is fixed to "password", so only username and password credentials are
 			// sent through this request.
 			this.mParams = new global::java.util.HashMap();
-			this.mParams.put((object) "grant_type", (object) "password");
-			this.mParams.put((object) "client_id", (object) clientId);
+			this.mParams.put("grant_type", "password");
+			this.mParams.put("client_id", clientId);
 			// The device id parameter is left out entirely when null rather than sent empty.
 			if (deviceId != null)
 			{
-				this.mParams.put((object) "quadazo_device_id", (object) deviceId);
+				this.mParams.put("quadazo_device_id", deviceId);
 			}
-			this.mParams.put((object) "username", (object) username);
-			this.mParams.put((object) "password", (object) password);
+			this.mParams.put("username", username);
+			this.mParams.put("password", password);
 			this.mListener = listener;
 		}
 		

@@ -19,7 +19,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
 			while (@in.hasNext())
 			{
 				string name = @in.nextName();
-				if (java.lang.String.instancehelper_equals(name, (object) "access_token"))
+				if (java.lang.String.instancehelper_equals(name, "access_token"))
 				{
 					// nextString is strict: a JSON null here throws rather than returning null.
 					accessToken = @in.nextString();
