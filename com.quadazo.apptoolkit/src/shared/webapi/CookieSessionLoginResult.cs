@@ -30,27 +30,27 @@ namespace com.quadazo.apptoolkit.shared.webapi
 		{
 			// Both stay null when their key is absent, so an empty object {} yields a result with
 			// no token and no error.
-			string text = null;
-			string text2 = null;
+			string authToken = null;
+			string error = null;
 			@in.beginObject();
 			while (@in.hasNext())
 			{
 				string name = @in.nextName();
 				if (java.lang.String.instancehelper_equals(name, "auth_token"))
 				{
-					text = com.quadazo.apptoolkit.shared.json.JsonUtil.nextStringOrNull(@in);
+					authToken = com.quadazo.apptoolkit.shared.json.JsonUtil.nextStringOrNull(@in);
 					continue;
 				}
 				if (java.lang.String.instancehelper_equals(name, "error"))
 				{
-					text2 = com.quadazo.apptoolkit.shared.json.JsonUtil.nextStringOrNull(@in);
+					error = com.quadazo.apptoolkit.shared.json.JsonUtil.nextStringOrNull(@in);
 					continue;
 				}
 				// Unknown keys are skipped, so extra fields in the reply do not break parsing.
 				@in.skipValue();
 			}
 			@in.endObject();
-			return new global::com.quadazo.apptoolkit.shared.webapi.CookieSessionLoginResult(text, text2);
+			return new global::com.quadazo.apptoolkit.shared.webapi.CookieSessionLoginResult(authToken, error);
 		}
 		
 		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
