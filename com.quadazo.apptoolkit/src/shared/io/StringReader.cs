@@ -27,8 +27,7 @@ namespace com.quadazo.apptoolkit.shared.io
 			// Rejecting null here keeps a null input field meaning closed.
 			if (@in == null)
 			{
-				string message = "in == null";
-				throw new global::java.lang.NullPointerException(message);
+				throw new global::java.lang.NullPointerException("in == null");
 			}
 			this.@in = @in;
 			this.length = global::java.lang.String.instancehelper_length(@in);
@@ -55,8 +54,7 @@ namespace com.quadazo.apptoolkit.shared.io
 			// close clears the input, so a null field marks a closed reader.
 			if (this.@in == null)
 			{
-				string message = "already closed";
-				throw new global::java.lang.IllegalStateException(message);
+				throw new global::java.lang.IllegalStateException("already closed");
 			}
 			// The off + len < 0 test catches int overflow, e.g. off 10 and len int.MaxValue wrap
 			// negative and would slip past the bound check.
@@ -71,8 +69,7 @@ namespace com.quadazo.apptoolkit.shared.io
 			}
 			if (this.next >= this.length)
 			{
-				int result = -1;
-				return result;
+				return -1;
 			}
 			// Copies at most what remains, e.g. 3 chars left and len 8 copies 3 and returns 3; the
 			// next call returns -1.
