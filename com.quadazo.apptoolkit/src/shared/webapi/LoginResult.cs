@@ -42,8 +42,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
 			// Rejecting null here lets getAccessToken callers use the value without checking.
 			if (accessToken == null)
 			{
-				string text = "accessToken cannot be null";
-				throw new global::java.lang.IllegalArgumentException(text);
+				throw new global::java.lang.IllegalArgumentException("accessToken cannot be null");
 			}
 			this.accessToken = accessToken;
 		}
