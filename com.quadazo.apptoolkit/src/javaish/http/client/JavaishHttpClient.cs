@@ -332,8 +332,7 @@ namespace com.quadazo.apptoolkit.javaish.http.client
 	        // Duration covers the whole exchange, from opening the connection to reading the body.
 	        long duration = java.lang.System.currentTimeMillis () - start;
 
-	        NetworkResponse NetworkResponse = new NetworkResponse (responseCode, bytes, caseInsensitiveResponseHeaders, false, duration);
-	        return NetworkResponse;
+	        return new NetworkResponse (responseCode, bytes, caseInsensitiveResponseHeaders, false, duration);
         }
 
         internal class DeliverErrorRunnable : java.lang.Object, Runnable
