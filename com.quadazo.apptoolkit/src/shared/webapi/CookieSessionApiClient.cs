@@ -117,7 +117,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
         /// True once the client-auth and token-login requests have been queued, not once they have
         /// succeeded. Error handlers reset it so the next request runs them again.
         /// </summary>
-        bool mSessionAuthenticated = false;
+        bool mSessionSetUpStarted = false;
 
         [LineNumberTable(new byte[] { 159, 177, 232, 59, 107, 107, 199, 103, 103, 103, 104, 104, 104, 104, 104 }), Signature("(Lcom/quadazo/apptoolkit/shared/http/client/HttpClient;Ljava/lang/String;Lcom/quadazo/apptoolkit/shared/webapi/AccessTokenStore;Ljava/lang/String;Ljava/lang/String;Ljava/lang/Iterable<Ljava/lang/String;>;Ljava/lang/String;[B)V"), MethodImpl(MethodImplOptions.NoInlining)]
         public CookieSessionApiClient(HttpClient httpClient, string userAgent, AccessTokenStore accessTokenStore, string clientName, string clientVersion, java.lang.Iterable clientCapabilities, string deviceId, byte[] clientAuthKey)
@@ -156,11 +156,11 @@ namespace com.quadazo.apptoolkit.shared.webapi
         [LineNumberTable(new byte[] { 7, 107, 103, 231, 70, 231, 69, 127, 29, 109, 231, 72, 191, 10 }), Signature("<T:Ljava/lang/Object;>(Lcom/quadazo/apptoolkit/shared/http/client/Request<TT;>;)Lcom/quadazo/apptoolkit/shared/util/Cancelable;"), MethodImpl(MethodImplOptions.NoInlining)]
         public Cancelable performRequest(Request request)
         {
-            if (!this.mSessionAuthenticated)
+            if (!this.mSessionSetUpStarted)
             {
                 // Set before queuing, so the set-up requests issued below cannot start set-up a
                 // second time.
-                this.mSessionAuthenticated = true;
+                this.mSessionSetUpStarted = true;
                 CookieSessionApiClient.SessionErrorListener sessionErrorListener = new CookieSessionApiClient.SessionErrorListener(this);
                 CookieSessionApiClient.ClientAuthListener clientAuthListener = new CookieSessionApiClient.ClientAuthListener(this);
                 // Client auth goes first so that the token login runs on an authenticated session.
@@ -216,7 +216,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
             this.performRequest(new VoidRequest(Request.Method.POST, "https://secure.sessionhost.example/logout", logoutListener, logoutErrorListener));
             // Cleared after the logout request is queued. The next request therefore repeats
             // client auth, and also the token login if a new token has been stored by then.
-            this.mSessionAuthenticated = false;
+            this.mSessionSetUpStarted = false;
         }
 
         [LineNumberTable(new byte[] { 43, 109 }), MethodImpl(MethodImplOptions.NoInlining)]
@@ -279,7 +279,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
             [LineNumberTable(new byte[] { 12, 109 }), MethodImpl(MethodImplOptions.NoInlining)]
             public void onErrorResponse(HttpClientError httpClientError)
             {
-                this.mClient.mSessionAuthenticated = false;
+                this.mClient.mSessionSetUpStarted = false;
             }
         }
 
@@ -326,7 +326,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
                 if (response.getError() != null)
                 {
                     this.mClient.logOut();
-                    this.mClient.mSessionAuthenticated = false;
+                    this.mClient.mSessionSetUpStarted = false;
                 }
             }
 
