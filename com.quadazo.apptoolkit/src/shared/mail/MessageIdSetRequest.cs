@@ -60,7 +60,7 @@ namespace com.quadazo.apptoolkit.shared.mail
 			// in the set. A body with no "ids" key yields an empty set.
 			try
 			{
-				global::com.quadazo.apptoolkit.shared.json.stream.NonBufferedJsonReader.mt();
+				global::com.quadazo.apptoolkit.shared.json.stream.NonBufferedJsonReader.initEscapes();
 				global::com.quadazo.apptoolkit.shared.json.stream.NonBufferedJsonReader reader = new global::com.quadazo.apptoolkit.shared.json.stream.NonBufferedJsonReader(response.getBodyString());
 				global::java.util.HashSet ids = new global::java.util.HashSet();
 				reader.beginObject();

@@ -39,7 +39,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
                 try
                 {
                     NonBufferedJsonReader nonBufferedJsonReader;
-                    NonBufferedJsonReader.mt();
+                    NonBufferedJsonReader.initEscapes();
                     nonBufferedJsonReader = new NonBufferedJsonReader(error.networkResponse.getBodyString());
                     // A body that Detour accepts wins, and ApiError is never tried.
                     return Detour.fromJson(nonBufferedJsonReader, error.networkResponse);
@@ -55,7 +55,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
                     try
                     {
                         NonBufferedJsonReader nonBufferedJsonReader;
-                        NonBufferedJsonReader.mt();
+                        NonBufferedJsonReader.initEscapes();
                         nonBufferedJsonReader = new NonBufferedJsonReader(error.networkResponse.getBodyString());
                         // Each attempt reads the body again with its own reader, because the first
                         // reader may have consumed part of it.

@@ -68,7 +68,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
             {
                 NonBufferedJsonReader nonBufferedJsonReader;
                 CookieSessionLoginResult cookieSessionLoginResult;
-                NonBufferedJsonReader.mt();
+                NonBufferedJsonReader.initEscapes();
                 nonBufferedJsonReader = new NonBufferedJsonReader(response.getBodyString());
                 // An error reported by the server is part of the parsed result and is not treated
                 // as a failed response here.

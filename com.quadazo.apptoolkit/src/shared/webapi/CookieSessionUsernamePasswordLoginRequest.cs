@@ -55,7 +55,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
 			{
 				// Called before each reader is built; parsing depends on this setup step running
 				// first.
-				com.quadazo.apptoolkit.shared.json.stream.NonBufferedJsonReader.mt();
+				com.quadazo.apptoolkit.shared.json.stream.NonBufferedJsonReader.initEscapes();
 				global::com.quadazo.apptoolkit.shared.json.stream.NonBufferedJsonReader nonBufferedJsonReader = new global::com.quadazo.apptoolkit.shared.json.stream.NonBufferedJsonReader(response.getBodyString());
 				// A reply without auth_token still counts as success here, so the listener must
 				// look at getError and getAuthToken.

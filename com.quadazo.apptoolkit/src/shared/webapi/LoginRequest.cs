@@ -63,7 +63,7 @@ namespace com.quadazo.apptoolkit.shared.webapi
 			{
 				// Called before each reader is built; parsing depends on this setup step running
 				// first.
-				com.quadazo.apptoolkit.shared.json.stream.NonBufferedJsonReader.mt();
+				com.quadazo.apptoolkit.shared.json.stream.NonBufferedJsonReader.initEscapes();
 				global::com.quadazo.apptoolkit.shared.json.stream.NonBufferedJsonReader nonBufferedJsonReader = new global::com.quadazo.apptoolkit.shared.json.stream.NonBufferedJsonReader(response.getBodyString());
 				// fromJson throws when access_token is missing, so a success here always carries a
 				// token.

@@ -26,7 +26,7 @@ namespace com.quadazo.apptoolkit.shared.json.stream
 
 		public DefaultJsonReader(com.quadazo.apptoolkit.shared.io.Reader @in)
 		{
-			mt();
+			initEscapes();
 			mIn = @in;
 			mStack[0] = EMPTY_DOCUMENT;
 		}
@@ -34,7 +34,7 @@ namespace com.quadazo.apptoolkit.shared.json.stream
 		/// <summary>
 		/// Builds the shared escape table; later calls do nothing.
 		/// </summary>
-		public static void mt()
+		public static void initEscapes()
 		{
 			if (sEscapes != null)
 				return;
