@@ -7,11 +7,11 @@ namespace com.quadazo.apptoolkit.shared.chat
 		/// <summary>
 		/// Listeners registered here receive the session events declared in ChatSession.Listener.
 		/// </summary>
-		void addListener(ChatSession.Listener csl);
-		void removeListener(ChatSession.Listener csl);
+		void addListener(ChatSession.Listener listener);
+		void removeListener(ChatSession.Listener listener);
 		bool isFullDuplexSupported();
 		bool isFullDuplexEnabled();
-		void setFullDuplexEnabled(bool b);
+		void setFullDuplexEnabled(bool enabled);
 		string getRoomName();
 		bool isOpen();
 		void open();
@@ -24,7 +24,7 @@ namespace com.quadazo.apptoolkit.shared.chat
 		bool isTalking();
 		void startTalking();
 		void stopTalking();
-		void sendTextMessageToRoom(string str);
+		void sendTextMessageToRoom(string message);
 		/// <summary>A Parameters object is used to create a ChatSession</summary>
 		[global::System.Serializable]
 		public abstract class Parameters : java.lang.Object, java.io.Serializable.__Interface, global::System.Runtime.Serialization.ISerializable
@@ -82,20 +82,20 @@ namespace com.quadazo.apptoolkit.shared.chat
 		{
 			string getChatSessionParametersJsonMimeType();
 			/// <exception cref="global::java.io.IOException"/>
-			ChatSession.Parameters chatSessionParametersFromJson(com.quadazo.apptoolkit.shared.json.stream.JsonReader jr);
-			ChatSession newChatSession(ChatSession.Parameters csp);
+			ChatSession.Parameters chatSessionParametersFromJson(com.quadazo.apptoolkit.shared.json.stream.JsonReader reader);
+			ChatSession newChatSession(ChatSession.Parameters parameters);
 		}
 
 		public interface Listener
 		{
-			void onError(string str);
+			void onError(string message);
 			void onOpen();
-			void onUserJoin(ChatSession.User csu);
-			void onUserLeave(ChatSession.User csu);
-			void onUserUpdate(ChatSession.User csu);
-			void onUserStartTalking(ChatSession.User csu);
-			void onUserStopTalking(ChatSession.User csu);
-			void onTextMessageFromRoom(ChatSession.TextMessage cstm);
+			void onUserJoin(ChatSession.User user);
+			void onUserLeave(ChatSession.User user);
+			void onUserUpdate(ChatSession.User user);
+			void onUserStartTalking(ChatSession.User user);
+			void onUserStopTalking(ChatSession.User user);
+			void onTextMessageFromRoom(ChatSession.TextMessage textMessage);
 		}
 
 		public interface TextMessage

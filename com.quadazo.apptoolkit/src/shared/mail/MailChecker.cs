@@ -205,12 +205,12 @@ namespace com.quadazo.apptoolkit.shared.mail
 
 		public interface Callback
 		{
-			void onMailCheckResult(bool b);
+			void onMailCheckResult(bool hasNewMail);
 		}
 
 		public interface OnCompletionListener
 		{
-			void onCompletion(MailChecker mc);
+			void onCompletion(MailChecker checker);
 		}
 	}
 }
