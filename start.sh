@@ -13,5 +13,5 @@ fi
 export ZENROLIO_APPDATA_DIR="${ZENROLIO_APPDATA_DIR:-$HOME/.zenrolio}" MONO_IOMAP=all
 mkdir -p "$ZENROLIO_APPDATA_DIR"
 export PATH="$PWD/stubs/browser:$PATH"
-cd 002_AlraTec/bin/Debug/net48
+cd AlraTec/bin/Debug/net48
 if [ -n "${DISPLAY:-}" ]; then mono AlraTec.exe "$@"; else xvfb-run -a mono AlraTec.exe "$@"; fi
