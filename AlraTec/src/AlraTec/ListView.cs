@@ -3,6 +3,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using com.quadazo.apptoolkit.shared.content;
+using com.quadazo.apptoolkit.shared.util;
 using java.util;
 
 namespace AlraTec {
@@ -51,13 +52,13 @@ namespace AlraTec {
 		/// replacements, so unchanged rows and the selection survive.
 		/// </summary>
 		public static void UpdateListViewInPlace(ListView listView, ArrayList oldItemNames, ArrayList itemNames) {
-			var operations = new com.quadazo.apptoolkit.shared.util.SequenceMatcher<object>(oldItemNames.Cast<object>().ToList(), itemNames.Cast<object>().ToList()).getOperations();
+			var operations = new SequenceMatcher<object>(oldItemNames.Cast<object>().ToList(), itemNames.Cast<object>().ToList()).getOperations();
 			// Mono lays out no rows while updating, so FocusedItem would look up stale positions there.
 			if (Environment.OSVersion.Platform == PlatformID.Win32NT)
 				listView.BeginUpdate();
 			foreach (var operation in operations) {
 				switch (operation.type) {
-					case 1: // insert
+					case SequenceMatcher<object>.Operation.INSERT:
 						// Positions b are indexes into the new list; earlier operations have
 						// already brought the list view into line with them.
 						for (var i = operation.blo; i < operation.bhi; i++) {
@@ -69,7 +70,7 @@ namespace AlraTec {
 							}
 						}
 						break;
-					case 2: { // delete
+					case SequenceMatcher<object>.Operation.DELETE: {
 						var isSelected = false;
 						if (listView.SelectedIndices.Count > 0) {
 							var index = listView.SelectedIndices[0];
@@ -99,7 +100,7 @@ namespace AlraTec {
 						}
 						break;
 					}
-					case 3: { // replace
+					case SequenceMatcher<object>.Operation.REPLACE: {
 						var isSelected = false;
 						if (listView.SelectedIndices.Count > 0) {
 							var index = listView.SelectedIndices[0];
