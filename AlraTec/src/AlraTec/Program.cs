@@ -411,7 +411,7 @@ namespace AlraTec
                     callback();
             }));
 
-            apiClient.performRequest(new StringRequest(0, "https://secure.example/profile/sa.cfg", responseListener, errorListener));
+            apiClient.performRequest(new StringRequest(Request.Method.GET, "https://secure.example/profile/sa.cfg", responseListener, errorListener));
         }
 
         private static System.Media.SoundPlayer emailSoundPlayer = new System.Media.SoundPlayer(Resources.email);

@@ -30,7 +30,7 @@ namespace AlraTec
 			{
 				// Start message for the companion tool; Stop posts the paired message to the same
 				// window.
-				PostMessage(hwnd, 1059, 0, 0);
+				PostMessage(hwnd, WM_USER + 35, 0, 0);
 			}
 			else
 			{
@@ -70,7 +70,7 @@ namespace AlraTec
 			IntPtr hwnd = FindWindow("FBSAHiddenWindow", null);
 			if (hwnd != IntPtr.Zero)
 			{
-				PostMessage(hwnd, 1060, 0, 0);
+				PostMessage(hwnd, WM_USER + 36, 0, 0);
 			}
 			// Runs whether or not the companion window exists, so a local loop started earlier is
 			// always ended here.
