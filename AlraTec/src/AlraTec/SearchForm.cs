@@ -124,8 +124,8 @@ namespace AlraTec {
 				var msg = "Zenrolio was unable to load the content you requested. Please make sure you're connected to the Internet, then try again.";
 				// Only an ApiError carries a message meant for the user; any other HTTP failure
 				// gets the generic connectivity text.
-				if ((object) response is com.quadazo.apptoolkit.shared.webapi.ApiError) {
-					msg = ((java.lang.Throwable) (object) response).getMessage();
+				if (response is com.quadazo.apptoolkit.shared.webapi.ApiError) {
+					msg = response.getMessage();
 				}
 				MessageBox.Show(this, msg, "Zenrolio");
 			});

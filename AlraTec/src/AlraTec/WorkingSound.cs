@@ -41,7 +41,7 @@ namespace AlraTec
 				}
 				soundType = AlraTec.LegacySettings.Current.WorkingSound;
 				// Any value other than "none" or "click" falls back to the working sound.
-				if (!(soundType == "none"))
+				if (soundType != "none")
 				{
 					if (soundType == "click")
 					{
