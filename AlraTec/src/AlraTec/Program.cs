@@ -603,11 +603,11 @@ namespace AlraTec
 
         public static void ApplyDisplaySettings(Control control)
         {
-            LegacySettings params_ = LegacySettings.Current;
+            LegacySettings settings = LegacySettings.Current;
 
-            control.BackColor = params_.BackgroundColor;
-            control.ForeColor = params_.ForegroundColor;
-            control.Font = new Font(new FontFamily(params_.FontFamily), params_.FontSize);
+            control.BackColor = settings.BackgroundColor;
+            control.ForeColor = settings.ForegroundColor;
+            control.Font = new Font(new FontFamily(settings.FontFamily), settings.FontSize);
 
             if (control is Label)
             {
