@@ -203,10 +203,13 @@ namespace seroplay
 		}
 
 		// Reads the media as far as the clock has played it, and completes at its end.
+		// A tick that finds the player busy, as with another tick still reading, leaves the reading to that one.
 		void tick(object state)
 		{
 			int what = 0;
-			lock (this)
+			if (!Monitor.TryEnter(this))
+				return;
+			try
 			{
 				if (!playing)
 					return;
@@ -223,6 +226,10 @@ namespace seroplay
 					what = 2;
 				if (what != 0)
 					pause();
+			}
+			finally
+			{
+				Monitor.Exit(this);
 			}
 			if (what != 0)
 				post(what, what == 100 ? 1 : 0, what == 100 ? ErrorIo : 0);
